@@ -1,0 +1,3164 @@
+using System;
+using System.Linq;
+using System.Threading;
+
+namespace Castlevania_OoS
+{
+    public class AvatarSimon : SideScrollingWorldObj, SPDefines, Game_Defines
+    {
+
+        public const int AVATARSIMON_ANIMATION_SPEED = 1;
+
+        public const int KNEEL_TIME = 750;
+
+        public const int BACKDASH_TIME = 750;
+
+        public bool bUnderAnimation = false;
+
+        public GraphicsEngine _graphic = new GraphicsEngine();
+
+        public Weapon m_weapon;
+
+        public Magic[] m_magix = new Magic[14];
+
+        public int m_projectile;
+
+        public int[] m_inventory;
+
+        public int m_subweapon;
+
+        public int m_offhand;
+
+        public int m_currWhip;
+
+        protected internal playerStats m_pStats;
+
+        protected internal sbyte TILE_SIZE;
+
+        protected internal gs_SideScrolling m_maingameState;
+
+        protected internal Switcher m_handler;
+
+        protected internal int m_weaponType;
+
+        protected internal int m_torsoAnim;
+
+        protected internal int m_legAnim;
+
+        protected internal int m_specialAnim;
+
+        protected internal long m_tAnimStart;
+
+        protected internal long m_animSpeed;
+
+        protected internal sbyte m_walkSpeed;
+
+        protected internal int[] m_toLevel = new int[9];
+
+        protected internal bool m_canUseStairs;
+
+        protected internal AEERect m_stairBottom;
+
+        protected internal int m_stairEventDir;
+
+        protected internal bool m_walkingOnStairs;
+
+        protected internal bool m_canContinueClimbing;
+
+        protected internal bool m_onStairs;
+
+        protected internal long m_exitStairsTimer;
+
+        protected internal bool m_stopOnStairs;
+
+        protected internal int m_backdashVel;
+
+        protected internal int m_slideVel;
+
+        protected internal long m_slideTimer;
+
+        protected internal bool m_doubleJump;
+
+        protected internal DashImage m_imgLegs;
+
+        protected internal DashImage m_imgTorso;
+
+        protected internal DashImage m_imgWeapon;
+
+        protected internal long m_invulnerableTime;
+
+        protected internal bool m_invulnerableDraw;
+
+        protected internal long m_manaRegenTimer;
+
+        protected internal long m_bubbleTimer;
+
+        protected internal long m_silenceTimer;
+
+        protected internal long m_stoneTimer;
+
+        protected internal long m_reflectTimer;
+
+        protected internal int m_reflectFrame;
+
+        protected internal int m_healFrame;
+
+        protected internal int m_gamblerFrame;
+
+        protected internal bool m_gamblerAttackBuff;
+
+        protected internal long m_gamblerTimer;
+
+        protected internal int m_jumpFrameCounter;
+
+        protected internal long m_kneelTimer;
+
+        protected internal bool m_walkAfterSubweapon;
+
+        protected internal long m_subWeaponMidAirTimer;
+
+        public bool landedDuringAttack;
+
+        protected internal int m_camSlideExit;
+
+        public int camOffset;
+
+        public bool backdashUnlocked;
+
+        public bool doubleJumpUnlocked;
+
+        public bool slideUnlocked;
+
+        protected internal const int EAS_TORSO_WALK1 = 0;
+
+        protected internal const int EAS_TORSO_WALK2 = 1;
+
+        protected internal const int EAS_TORSO_WALK3 = 2;
+
+        protected internal const int EAS_TORSO_WALK4 = 3;
+
+        protected internal const int EAS_TORSO_WALK5 = 4;
+
+        protected internal const int EAS_TORSO_WALK6 = 5;
+
+        protected internal const int EAS_TORSO_HIT = 6;
+
+        protected internal const int EAS_TORSO_ATTACK1 = 7;
+
+        protected internal const int EAS_TORSO_ATTACK2 = 8;
+
+        protected internal const int EAS_TORSO_ATTACK3 = 9;
+
+        protected internal const int EAS_TORSO_ATTACK3b = 10;
+
+        protected internal const int EAS_TORSO_ATTACK4 = 11;
+
+        protected internal const int EAS_TORSO_ATTACK5 = 12;
+
+        protected internal const int EAS_TORSO_OH_ATTACK1 = 13;
+
+        protected internal const int EAS_TORSO_OH_ATTACK2 = 14;
+
+        protected internal const int EAS_TORSO_OH_ATTACK3 = 15;
+
+        protected internal const int EAS_TORSO_OH_ATTACK3b = 16;
+
+        protected internal const int EAS_TORSO_OH_ATTACK4 = 17;
+
+        protected internal const int EAS_TORSO_OH_ATTACK4b = 18;
+
+        protected internal const int EAS_TORSO_OH_ATTACK5 = 19;
+
+        protected internal const int EAS_TORSO_OH_ATTACK5b = 20;
+
+        protected internal const int EAS_TORSO_MAGIC1 = 21;
+
+        protected internal const int EAS_TORSO_MAGIC2 = 22;
+
+        protected internal const int EAS_TORSO_MAGIC2b = 23;
+
+        protected internal const int EAS_TORSO_DEAD = 24;
+
+        protected internal const int EAS_TORSO_DEAD2 = 25;
+
+        protected internal const int EAS_TORSO_BACKDASH = 26;
+
+        protected internal const int EAS_TORSO_SHOOT = 27;
+
+        protected internal const int EAS_TORSO_IDLE = 28;
+
+        protected internal const int EAS_TORSO_LANDED = 29;
+
+        protected internal const int EAS_TORSO_SLIDE = 30;
+
+        public const int EWT_FOWARDSLASH = 0;
+
+        public const int EWT_OVERHEAD = 1;
+
+        protected internal const int EAS_SPECIAL_JUMP = 55;
+
+        protected internal const int EAS_LEG_WALK1 = 0;
+
+        protected internal const int EAS_LEG_WALK2 = 1;
+
+        protected internal const int EAS_LEG_WALK3 = 2;
+
+        protected internal const int EAS_LEG_WALK4 = 3;
+
+        protected internal const int EAS_LEG_WALK5 = 4;
+
+        protected internal const int EAS_LEG_WALK6 = 5;
+
+        protected internal const int EAS_LEG_STAIR_UP1 = 6;
+
+        protected internal const int EAS_LEG_STAIR_DOWN1 = 7;
+
+        protected internal const int EAS_LEG_KNEEL = 8;
+
+        protected internal const int EAS_LEG_BACKDASH = 9;
+
+        protected internal const int EAS_LEG_SLIDE1 = 10;
+
+        protected internal const int EAS_LEG_SLIDE2 = 11;
+
+        protected internal const int EAS_LEG_IDLE = 12;
+
+        protected internal const int EAS_LEG_STAIR_UP2 = 13;
+
+        protected internal const int EAS_LEG_STAIR_DOWN2 = 14;
+
+        protected internal const int EWT_LEATHER = 0;
+
+        protected internal const int EWT_CHAIN = 1;
+
+        protected internal const int EWT_EXTENDED = 2;
+
+        public void SetupAnimation()
+        {
+            this.bUnderAnimation = true;
+            this.m_animSpeed = 100L;
+        }
+
+        public void ReleaseAnimation()
+        {
+            this.bUnderAnimation = false;
+            this.m_animSpeed = 1L;
+        }
+
+        public virtual AEERect AttackArea
+        {
+            get
+            {
+                AEERect result = new AEERect();
+                bool flag = this.m_torsoAnim < 7 || this.m_torsoAnim > 20;
+                AEERect result2;
+                if (flag)
+                {
+                    result2 = result;
+                }
+                else
+                {
+                    bool flag2 = this.m_weapon.type == 0;
+                    int num;
+                    if (flag2)
+                    {
+                        num = 7;
+                    }
+                    else
+                    {
+                        bool flag3 = this.m_weapon.type == 1;
+                        if (flag3)
+                        {
+                            num = 13;
+                        }
+                        else
+                        {
+                            num = 0;
+                        }
+                    }
+                    int num2 = this.m_torsoAnim - num;
+                    bool flag4 = this.m_weapon.type == 0;
+                    if (flag4)
+                    {
+                        bool flag5 = this.m_torsoAnim > 9;
+                        if (flag5)
+                        {
+                            num2--;
+                        }
+                    }
+                    else
+                    {
+                        bool flag6 = this.m_weapon.type == 1;
+                        if (flag6)
+                        {
+                            bool flag7 = this.m_torsoAnim > 15;
+                            if (flag7)
+                            {
+                                num2--;
+                            }
+                            bool flag8 = this.m_torsoAnim > 17;
+                            if (flag8)
+                            {
+                                num2--;
+                            }
+                            bool flag9 = this.m_torsoAnim > 19;
+                            if (flag9)
+                            {
+                                num2--;
+                            }
+                        }
+                    }
+                    bool facingRight = this.facingRight;
+                    if (facingRight)
+                    {
+                        result.x = this.pos.x + this.m_weapon.frameOffsetsX[num2];
+                        result.dx = this.m_weapon.frameCollisionX[num2];
+                        bool flag10 = (this.m_weapon.wtype == 0 || this.m_weapon.wtype == 1 || this.m_weapon.wtype == 2) && this.m_torsoAnim == 9;
+                        if (flag10)
+                        {
+                            result.x -= (int)this.TILE_SIZE;
+                            result.dx += (int)this.TILE_SIZE;
+                        }
+                    }
+                    else
+                    {
+                        result.x = this.pos.x + this.pos.dx - this.m_weapon.frameOffsetsX[num2] - this.m_weapon.frameWidth + (this.m_weapon.frameWidth - this.m_weapon.frameCollisionX[num2]);
+                        result.dx = this.m_weapon.frameCollisionX[num2];
+                        bool flag11 = this.m_weapon.wtype == 0 || this.m_weapon.wtype == 1 || this.m_weapon.wtype == 2;
+                        if (flag11)
+                        {
+                            bool flag12 = this.m_torsoAnim == 9;
+                            if (flag12)
+                            {
+                                result.dx += (int)this.TILE_SIZE;
+                            }
+                        }
+                    }
+                    int num3 = this.pos.y + this.m_weapon.frameOffsetsY[num2];
+                    bool flag13 = this.m_legAnim == 8;
+                    if (flag13)
+                    {
+                        num3 += this.m_imgTorso.Height / 2;
+                    }
+                    result.y = num3;
+                    result.dy = this.m_weapon.frameCollisionY[num2];
+                    result2 = result;
+                }
+                return result2;
+            }
+        }
+
+        public virtual bool Invulnerable
+        {
+            get
+            {
+                bool flag = this.m_invulnerableTime > 0L;
+                return flag || false;
+            }
+        }
+
+        public virtual int Health
+        {
+            get
+            {
+                return this.m_pStats.currHP;
+            }
+        }
+
+        public virtual bool Dead
+        {
+            get
+            {
+                return this.m_pStats.currHP < 1;
+            }
+        }
+
+        public virtual int MaxHealth
+        {
+            get
+            {
+                return (int)this.m_pStats.maxHP;
+            }
+        }
+
+        public virtual int Mana
+        {
+            get
+            {
+                return (int)this.m_pStats.currMP;
+            }
+        }
+
+        public virtual int MaxMana
+        {
+            get
+            {
+                return (int)this.m_pStats.maxMP;
+            }
+        }
+
+        public virtual string WeaponName
+        {
+            get
+            {
+                return this.m_weapon.name;
+            }
+        }
+
+        public virtual int WeaponImgID
+        {
+            get
+            {
+                return (int)this.m_weapon.imgID;
+            }
+        }
+
+        public virtual int WeaponWType
+        {
+            get
+            {
+                return this.m_weapon.wtype;
+            }
+        }
+
+        public virtual string MagicName
+        {
+            get
+            {
+                return this.m_magix[this.m_projectile].name;
+            }
+        }
+
+        public virtual int AttackPower
+        {
+            get
+            {
+                int i = (int)this.m_pStats.attackPower;
+                bool flag = this.m_gamblerTimer > 0L && this.GamblorAttackBuff;
+                if (flag)
+                {
+                    i += (int)this.m_pStats.attackPower / 2;
+                }
+                return i;
+            }
+        }
+
+        public virtual bool Petrified
+        {
+            get
+            {
+                return this.m_stoneTimer > 0L;
+            }
+        }
+
+        public virtual bool Silenced
+        {
+            get
+            {
+                return this.m_silenceTimer > 0L;
+            }
+        }
+
+        public virtual bool Reflecting
+        {
+            get
+            {
+                return this.m_reflectTimer > 0L;
+            }
+        }
+
+        public virtual bool Gamblor
+        {
+            get
+            {
+                return this.m_gamblerTimer > 0L;
+            }
+        }
+
+        public virtual bool Sliding
+        {
+            get
+            {
+                return this.m_slideVel > 0;
+            }
+        }
+
+        public virtual bool Attacking
+        {
+            get
+            {
+                return this.m_torsoAnim >= 7 && this.m_torsoAnim <= 20;
+            }
+        }
+
+        public virtual bool Whipping
+        {
+            get
+            {
+                return this.m_legAnim != 8 && this.m_torsoAnim >= 7 && this.m_torsoAnim <= 12 && this.WeaponWType <= 2 && this.m_specialAnim == 0 && !this.m_onStairs;
+            }
+        }
+
+        public virtual bool GamblorAttackBuff
+        {
+            get
+            {
+                return this.m_gamblerAttackBuff;
+            }
+        }
+
+        public virtual bool Kneeling
+        {
+            get
+            {
+                return this.m_legAnim == 8;
+            }
+        }
+
+        public AvatarSimon(int imgTorsoResID, int imgLegsResID, gs_SideScrolling gs_sidescrolling)
+        {
+            this.m_maingameState = gs_sidescrolling;
+            this.m_handler = gs_sidescrolling.m_handler;
+            this.m_imgTorso = DashResourceProvider.getImage(imgTorsoResID);
+            this.m_imgLegs = DashResourceProvider.getImage(imgLegsResID);
+            this.m_pStats = this.m_handler.m_savedGame.ps;
+            this.m_inventory = new int[21];
+            this.m_offhand = -1;
+            this.Init();
+
+        }
+
+        public override void Init()
+        {
+            this.m_torsoAnim = 28;
+            this.m_legAnim = 12;
+            this.m_specialAnim = 0;
+            this.TILE_SIZE = (sbyte)DashResourceProvider.getImage(SPDefines_Fields.IMG_LEVEL_01).Height;
+            bool flag = !this.bUnderAnimation;
+            if (flag)
+            {
+                this.m_animSpeed = 1L;
+            }
+            else
+            {
+                this.m_animSpeed = 100L;
+            }
+            this.m_walkSpeed = (sbyte)((int)this.TILE_SIZE / 2);
+            this.m_canUseStairs = false;
+            this.m_walkingOnStairs = false;
+            this.m_canContinueClimbing = false;
+            this.m_onStairs = false;
+            this.m_stopOnStairs = false;
+            this.m_stairEventDir = 0;
+            this.m_backdashVel = 0;
+            this.m_slideVel = 0;
+            this.m_slideTimer = 0L;
+            this.m_doubleJump = false;
+            this.pos.dx = this.m_imgTorso.Width;
+            this.pos.dy = this.m_imgTorso.Height * 2;
+            this.m_weaponType = 0;
+            this.m_projectile = 0;
+            this.m_invulnerableTime = -1L;
+            this.m_invulnerableDraw = false;
+            this.m_manaRegenTimer = DashResourceProvider.getTime(1);
+            this.m_bubbleTimer = -1L;
+            this.m_reflectTimer = -1L;
+            this.m_reflectFrame = -1;
+            this.m_silenceTimer = -1L;
+            this.m_stoneTimer = -1L;
+            this.m_healFrame = -1;
+            this.m_gamblerFrame = -1;
+            this.m_gamblerTimer = -1L;
+            this.velX = 0;
+            this.velY = 0;
+            this.m_toLevel[0] = 50;
+            this.m_toLevel[1] = 100;
+            this.m_toLevel[2] = 250;
+            this.m_toLevel[3] = 500;
+            this.m_toLevel[4] = 1000;
+            this.m_toLevel[5] = 2000;
+            this.m_toLevel[6] = 3500;
+            this.m_toLevel[7] = 6000;
+            this.m_toLevel[8] = 9999;
+            bool flag2 = this.m_weapon == null;
+            if (flag2)
+            {
+                this.m_weapon = new Weapon();
+            }
+            this.m_subweapon = 0;
+            bool flag3 = this.m_weapon.wtype <= 2;
+            if (flag3)
+            {
+                this.m_currWhip = this.m_weapon.wtype;
+            }
+            this.m_jumpFrameCounter = 0;
+            this.setupMagic();
+            this.calculateStats();
+            this.m_kneelTimer = -1L;
+            this.m_walkAfterSubweapon = false;
+            this.m_subWeaponMidAirTimer = -1L;
+            this.m_camSlideExit = 0;
+            this.camOffset = 0;
+            this.landedDuringAttack = false;
+            SaveGame savedGame = this.m_handler.m_savedGame;
+            this.backdashUnlocked = savedGame.movesUnlocked[0];
+            this.doubleJumpUnlocked = savedGame.movesUnlocked[2];
+            this.slideUnlocked = savedGame.movesUnlocked[1];
+            this.m_exitStairsTimer = 0L;
+        }
+
+        public override void handleAction(int wParam, bool start)
+        {
+            bool flag = (this.m_torsoAnim > 5 && this.m_torsoAnim != 28 && this.m_torsoAnim != 29) || this.m_specialAnim != 0;
+            switch (wParam)
+            {
+                case 0:
+                case 9:
+                    bool flag3 = (this.m_canUseStairs || this.m_onStairs) && start && this.m_backdashVel == 0 && this.m_slideVel == 0 && this.m_torsoAnim != 6 && this.onGround;
+                    if (flag3)
+                    {
+                        bool flag4 = this.m_legAnim == 8;
+                        if (!flag4)
+                        {
+                            bool flag5 = !this.m_onStairs && DashResourceProvider.getTime(1) - this.m_exitStairsTimer > 500L;
+                            if (flag5)
+                            {
+                                bool flag6 = this.m_stairEventDir == 1;
+                                if (flag6)
+                                {
+                                    this.pos.x = this.m_stairBottom.x;
+                                    this.pos.y = this.m_stairBottom.y;
+                                    this.pos.x -= this.m_stairBottom.dx;
+                                    this.pos.y -= this.pos.dy - this.m_stairBottom.dy;
+                                }
+                                else
+                                {
+                                    this.pos.x = this.m_stairBottom.x;
+                                    this.pos.y = this.m_stairBottom.y;
+                                    this.pos.y -= this.pos.dy - this.m_stairBottom.dy;
+                                }
+                            }
+                            bool flag7 = !this.facingRight;
+                            if (flag7)
+                            {
+                                bool flag8 = this.m_stairEventDir == 1 || this.m_stairEventDir == 2;
+                                if (flag8)
+                                {
+                                    this.facingRight = true;
+                                }
+                            }
+                            bool flag9 = this.facingRight;
+                            if (flag9)
+                            {
+                                bool flag10 = this.m_stairEventDir == 3 || this.m_stairEventDir == 4;
+                                if (flag10)
+                                {
+                                    this.facingRight = false;
+                                }
+                            }
+                            this.velX = this.velY = 0;
+                            this.m_torsoAnim = 28;
+                            this.m_legAnim = 6;
+                            this.m_walkingOnStairs = true;
+                            this.ignoreGravity = true;
+                            this.m_onStairs = true;
+                        }
+                    }
+                    else
+                    {
+                        bool flag11 = start && !this.m_onStairs && this.m_slideVel == 0 && this.m_torsoAnim != 6 && this.m_legAnim != 8;
+                        if (flag11)
+                        {
+                            bool flag12 = this.m_torsoAnim < 7 || this.m_torsoAnim > 20;
+                            if (flag12)
+                            {
+                                bool flag13 = !flag && this.onGround;
+                                if (flag13)
+                                {
+                                    this.m_specialAnim = 55;
+                                    this.m_torsoAnim = 28;
+                                    this.m_tAnimStart = DashResourceProvider.getTime(1);
+                                    this.velX = (int)this.m_walkSpeed * ((!this.facingRight) ? -1 : 1);
+                                    this.velY -= (int)this.TILE_SIZE + (int)this.TILE_SIZE / 8;
+                                    this.pos.dy -= this.m_imgLegs.Height / 2;
+                                    this.onGround = false;
+                                    this.m_jumpFrameCounter = 0;
+                                    DashResourceProvider.playSound(SPDefines_Fields.SE_2, 1, true);
+                                }
+                                else
+                                {
+                                    bool flag14 = !this.m_doubleJump && this.doubleJumpUnlocked;
+                                    if (flag14)
+                                    {
+                                        this.m_doubleJump = true;
+                                        this.m_tAnimStart = DashResourceProvider.getTime(1);
+                                        this.velX = (int)this.m_walkSpeed * ((!this.facingRight) ? -1 : 1);
+                                        this.velY = -1 * ((int)this.TILE_SIZE / 2 + (int)this.TILE_SIZE / 8);
+                                        this.onGround = false;
+                                        bool flag15 = this.m_jumpFrameCounter == -1 || (this.m_specialAnim != 55 && !this.onGround);
+                                        if (flag15)
+                                        {
+                                            this.pos.dy -= this.m_imgLegs.Height / 2;
+                                        }
+                                        this.m_jumpFrameCounter = 0;
+                                        this.m_specialAnim = 55;
+                                    }
+                                }
+                            }
+                        }
+                        bool flag16 = start && this.m_kneelTimer > 0L && this.m_legAnim == 8 && (this.m_torsoAnim < 7 || this.m_torsoAnim > 12);
+                        if (flag16)
+                        {
+                            this.m_legAnim = 12;
+                            this.m_tAnimStart = DashResourceProvider.getTime(1);
+                            this.m_kneelTimer = -1L;
+                        }
+                        if (!start)
+                        {
+                            if (this.m_specialAnim == 55)
+                            {
+                                this.velX = 0;
+                            }
+                            if (this.m_walkingOnStairs)
+                            {
+                                this.m_stopOnStairs = true;
+                            }
+                        }
+                    }
+                    break;
+                case 1:
+                case 15:
+                    {
+                        bool flag17 = this.m_onStairs;
+                        if (flag17)
+                        {
+                            bool flag18 = !start && this.m_walkingOnStairs;
+                            if (flag18)
+                            {
+                                this.m_stopOnStairs = true;
+                            }
+                            bool flag19 = this.m_torsoAnim == 6;
+                            if (!flag19)
+                            {
+                                bool flag20 = (this.m_legAnim == 6 || this.m_legAnim == 7) && start;
+                                if (flag20)
+                                {
+                                    this.m_legAnim = 7;
+                                    bool flag21 = this.facingRight && (this.m_stairEventDir == 1 || this.m_stairEventDir == 2);
+                                    if (flag21)
+                                    {
+                                        this.facingRight = false;
+                                    }
+                                    bool flag22 = !this.facingRight && (this.m_stairEventDir == 3 || this.m_stairEventDir == 4);
+                                    if (flag22)
+                                    {
+                                        this.facingRight = true;
+                                    }
+                                    this.m_walkingOnStairs = true;
+                                    this.ignoreGravity = true;
+                                    this.m_onStairs = true;
+                                }
+                            }
+                        }
+                        else
+                        {
+                            bool canContinueClimbing = this.m_canContinueClimbing;
+                            if (canContinueClimbing)
+                            {
+                                bool flag23 = start && this.m_slideVel == 0;
+                                if (flag23)
+                                {
+                                    bool flag24 = this.m_torsoAnim == 6;
+                                    if (flag24)
+                                    {
+                                        return;
+                                    }
+                                    bool flag25 = !this.facingRight && this.m_stairEventDir == 2;
+                                    if (flag25)
+                                    {
+                                        this.pos.x = this.m_stairBottom.x - (int)this.TILE_SIZE;
+                                        this.pos.y = this.m_stairBottom.y - this.pos.dy + (int)this.TILE_SIZE;
+                                    }
+                                    else
+                                    {
+                                        bool flag26 = this.facingRight && this.m_stairEventDir == 4;
+                                        if (flag26)
+                                        {
+                                            this.pos.x = this.m_stairBottom.x;
+                                            this.pos.y = this.m_stairBottom.y - this.pos.dy + (int)this.TILE_SIZE;
+                                        }
+                                        else
+                                        {
+                                            this.m_canContinueClimbing = false;
+                                            this.handleAction(1, true);
+                                            return;
+                                        }
+                                    }
+                                    this.velX = this.velY = 0;
+                                    this.m_torsoAnim = 28;
+                                    this.m_tAnimStart = DashResourceProvider.getTime(1);
+                                    this.m_walkingOnStairs = true;
+                                    this.ignoreGravity = true;
+                                    this.m_onStairs = true;
+                                    this.m_legAnim = 7;
+                                    return;
+                                }
+                            }
+                            bool flag27 = this.onGround;
+                            if (flag27)
+                            {
+                                bool flag28 = start;
+                                if (flag28)
+                                {
+                                    bool flag29 = this.m_kneelTimer > 0L && this.slideUnlocked && this.m_backdashVel == 0;
+                                    if (flag29)
+                                    {
+                                        bool flag30 = this.m_torsoAnim < 7 || this.m_torsoAnim > 12;
+                                        if (flag30)
+                                        {
+                                            this.doSlide();
+                                            this.m_kneelTimer = -1L;
+                                            break;
+                                        }
+                                    }
+                                    bool flag31 = this.m_torsoAnim == 28;
+                                    if (flag31)
+                                    {
+                                        this.m_legAnim = 8;
+                                        this.m_tAnimStart = DashResourceProvider.getTime(1);
+                                        break;
+                                    }
+                                    bool flag32 = this.m_torsoAnim >= 7 && this.m_torsoAnim <= 12;
+                                    if (flag32)
+                                    {
+                                        this.m_kneelTimer = DashResourceProvider.getTime(1);
+                                    }
+                                    break;
+                                }
+                                else
+                                {
+                                    bool flag33 = this.m_legAnim != 8;
+                                    if (!flag33)
+                                    {
+                                        this.m_kneelTimer = DashResourceProvider.getTime(1);
+                                    }
+                                }
+                            }
+                            else
+                            {
+                                this.m_subWeaponMidAirTimer = DashResourceProvider.getTime(1);
+                            }
+                        }
+                        break;
+                    }
+                case 2:
+                case 3:
+                case 11:
+                case 13:
+                    {
+                        bool flag34 = this.m_onStairs;
+                        if (!flag34)
+                        {
+                            bool flag35 = (this.facingRight && (wParam == 2 || wParam == 11)) || (!this.facingRight && (wParam == 3 || wParam == 13));
+                            if (start)
+                            {
+                                bool flag36 = this.m_subWeaponMidAirTimer > 0L;
+                                if (flag36)
+                                {
+                                    bool flag37 = !flag35;
+                                    if (flag37)
+                                    {
+                                        this.useItem();
+                                    }
+                                }
+                                else
+                                {
+                                    bool flag38 = this.m_kneelTimer > 0L;
+                                    if (flag38)
+                                    {
+                                        if (flag35)
+                                        {
+                                            bool flag39 = start && !this.m_onStairs && this.m_backdashVel == 0 && this.onGround && this.m_slideVel == 0 && this.m_torsoAnim != 6 && this.backdashUnlocked;
+                                            if (flag39)
+                                            {
+                                                bool flag40 = this.m_specialAnim == 0 && this.m_torsoAnim <= 5;
+                                                if (flag40)
+                                                {
+                                                    this.m_torsoAnim = 28;
+                                                    this.m_legAnim = 12;
+                                                    this.m_tAnimStart = DashResourceProvider.getTime(1);
+                                                    this.velX = 0;
+                                                }
+                                                this.m_backdashVel = (int)this.TILE_SIZE;
+                                                this.m_torsoAnim = 26;
+                                                this.m_legAnim = 9;
+                                                this.m_kneelTimer = -1L;
+                                                this.camOffset = 0;
+                                            }
+                                        }
+                                        else
+                                        {
+                                            bool flag41 = this.m_torsoAnim < 7 || this.m_torsoAnim > 12;
+                                            if (flag41)
+                                            {
+                                                bool flag42 = this.m_legAnim == 8;
+                                                if (flag42)
+                                                {
+                                                    this.m_legAnim = 12;
+                                                    this.m_tAnimStart = DashResourceProvider.getTime(1);
+                                                    this.m_kneelTimer = -1L;
+                                                }
+                                                this.useItem();
+                                                this.m_walkAfterSubweapon = true;
+                                            }
+                                        }
+                                    }
+                                    else
+                                    {
+                                        bool flag43 = !flag || (this.m_specialAnim != 0 && (this.m_torsoAnim < 7 || this.m_torsoAnim > 20));
+                                        if (flag43)
+                                        {
+                                            this.facingRight = (wParam == 3 || wParam == 13);
+                                        }
+                                    }
+                                    bool flag44 = this.m_torsoAnim == 28 && this.m_legAnim != 8 && this.m_specialAnim == 0;
+                                    if (flag44)
+                                    {
+                                        this.m_torsoAnim = 1;
+                                        this.m_legAnim = 1;
+                                        this.m_tAnimStart = DashResourceProvider.getTime(1);
+                                        this.velX = (int)this.m_walkSpeed * ((!this.facingRight) ? -1 : 1);
+                                    }
+                                }
+                            }
+                            else
+                            {
+                                this.m_walkAfterSubweapon = false;
+                                bool flag45 = this.m_specialAnim != 0 || this.m_torsoAnim > 5;
+                                if (!flag45)
+                                {
+                                    this.m_torsoAnim = 28;
+                                    this.m_legAnim = 12;
+                                    this.m_tAnimStart = DashResourceProvider.getTime(1);
+                                    this.velX = 0;
+                                }
+                            }
+                        }
+                        break;
+                    }
+                case 4:
+                case 12:
+                    {
+                        bool flag46 = start && (!flag || this.m_specialAnim != 0) && (this.m_torsoAnim < 7 || this.m_torsoAnim > 20) && this.m_torsoAnim != 6;
+                        if (flag46)
+                        {
+                            bool flag47 = this.m_weapon.wtype != this.m_currWhip;
+                            if (flag47)
+                            {
+                                this.switchWeapon(this.m_currWhip);
+                            }
+                            bool flag48 = this.m_weapon.type == 0;
+                            if (flag48)
+                            {
+                                this.m_torsoAnim = 7;
+                            }
+                            else
+                            {
+                                bool flag49 = this.m_weapon.type == 1;
+                                if (flag49)
+                                {
+                                    this.m_torsoAnim = 13;
+                                }
+                            }
+                            this.m_tAnimStart = DashResourceProvider.getTime(1);
+                            bool flag50 = !this.bUnderAnimation;
+                            if (flag50)
+                            {
+                                this.m_animSpeed = 1L;
+                            }
+                            else
+                            {
+                                this.m_animSpeed = 100L;
+                            }
+                            bool flag51 = this.m_specialAnim == 0;
+                            if (flag51)
+                            {
+                                this.velX = 0;
+                            }
+                        }
+                        break;
+                    }
+                case 5:
+                case 6:
+                case 7:
+                case 10:
+                    break;
+                case 8:
+                    {
+                        bool flag52 = start && !this.m_onStairs && this.m_backdashVel == 0 && this.onGround && this.m_slideVel == 0 && this.m_torsoAnim != 6 && this.backdashUnlocked;
+                        if (flag52)
+                        {
+                            bool flag53 = this.m_specialAnim == 0 && this.m_torsoAnim <= 5;
+                            if (flag53)
+                            {
+                                this.m_torsoAnim = 28;
+                                this.m_legAnim = 12;
+                                this.m_tAnimStart = DashResourceProvider.getTime(1);
+                                this.velX = 0;
+                            }
+                            this.m_backdashVel = (int)this.TILE_SIZE;
+                            this.m_torsoAnim = 26;
+                            this.m_legAnim = 9;
+                            this.camOffset = 0;
+                        }
+                        break;
+                    }
+                case 14:
+                    {
+                        bool flag54 = start && !this.m_onStairs && this.m_backdashVel == 0 && this.onGround && this.m_slideVel == 0 && this.m_torsoAnim != 6 && this.slideUnlocked;
+                        if (flag54)
+                        {
+                            bool flag55 = this.m_torsoAnim < 7 || this.m_torsoAnim > 12;
+                            if (flag55)
+                            {
+                                this.doSlide();
+                            }
+                        }
+                        break;
+                    }
+                default:
+                    break;
+            }
+        }
+
+        public override void Update()
+        {
+            long animTimeDiff = DashResourceProvider.getTime(1) - this.m_tAnimStart;
+            bool flag = this.m_invulnerableTime > 0L;
+            if (flag)
+            {
+                this.m_invulnerableTime -= animTimeDiff;
+            }
+            bool flag2 = this.m_stoneTimer > 0L && DashResourceProvider.getTime(1) - this.m_stoneTimer > 3000L;
+            if (flag2)
+            {
+                this.m_stoneTimer = -1L;
+            }
+            bool flag3 = this.m_silenceTimer > 0L && DashResourceProvider.getTime(1) - this.m_silenceTimer > 3000L;
+            if (flag3)
+            {
+                this.m_silenceTimer = -1L;
+            }
+            bool flag4 = this.m_bubbleTimer > 0L && DashResourceProvider.getTime(1) - this.m_bubbleTimer > 5000L;
+            if (flag4)
+            {
+                this.m_bubbleTimer = -1L;
+            }
+            bool flag5 = this.m_reflectTimer > 0L && DashResourceProvider.getTime(1) - this.m_reflectTimer > 3500L;
+            if (flag5)
+            {
+                this.m_reflectTimer = -1L;
+            }
+            bool flag6 = this.m_gamblerTimer > 0L && DashResourceProvider.getTime(1) - this.m_gamblerTimer > 25000L;
+            if (flag6)
+            {
+                this.m_gamblerTimer = -1L;
+            }
+            bool flag7 = DashResourceProvider.getTime(1) - this.m_manaRegenTimer > 7000L;
+            if (flag7)
+            {
+                playerStats pStats = this.m_pStats;
+                bool flag8 = pStats.currMP < pStats.maxMP;
+                if (flag8)
+                {
+                    int thousandth = pStats.maxMP / 100;
+                    bool flag9 = thousandth < 1;
+                    if (flag9)
+                    {
+                        thousandth = 1;
+                    }
+                    pStats.currMP += thousandth;
+                }
+                bool flag10 = pStats.currMP > pStats.maxMP;
+                if (flag10)
+                {
+                    pStats.currMP = pStats.maxMP;
+                }
+                this.m_manaRegenTimer = DashResourceProvider.getTime(1);
+            }
+            bool flag11 = this.m_pStats.level < 9 && (int)this.m_pStats.currXP >= this.m_toLevel[(int)this.m_pStats.level];
+            if (flag11)
+            {
+                playerStats pStats2 = this.m_pStats;
+                int playerStats_level = pStats2.level;
+                pStats2.level = (sbyte)(playerStats_level + 1);
+                bool flag12 = this.m_pStats.level < 3;
+                if (flag12)
+                {
+                    playerStats pStats3 = this.m_pStats;
+                    pStats3.strength = (sbyte)((int)pStats3.strength + DashResourceProvider.getRand(3, 5));
+                    playerStats pStats4 = this.m_pStats;
+                    pStats4.stamina = (sbyte)((int)pStats4.stamina + DashResourceProvider.getRand(3, 5));
+                    playerStats pStats5 = this.m_pStats;
+                    pStats5.defense = (sbyte)((int)pStats5.defense + DashResourceProvider.getRand(3, 5));
+                    playerStats pStats6 = this.m_pStats;
+                    pStats6.intelligence = (sbyte)((int)pStats6.intelligence + DashResourceProvider.getRand(3, 5));
+                }
+                else
+                {
+                    bool flag13 = this.m_pStats.level >= 3 && this.m_pStats.level < 7;
+                    if (flag13)
+                    {
+                        playerStats pStats7 = this.m_pStats;
+                        pStats7.strength = (sbyte)((int)pStats7.strength + DashResourceProvider.getRand(5, 8));
+                        playerStats pStats8 = this.m_pStats;
+                        pStats8.stamina = (sbyte)((int)pStats8.stamina + DashResourceProvider.getRand(5, 8));
+                        playerStats pStats9 = this.m_pStats;
+                        pStats9.defense = (sbyte)((int)pStats9.defense + DashResourceProvider.getRand(5, 8));
+                        playerStats pStats10 = this.m_pStats;
+                        pStats10.intelligence = (sbyte)((int)pStats10.intelligence + DashResourceProvider.getRand(5, 8));
+                    }
+                    else
+                    {
+                        bool flag14 = this.m_pStats.level >= 7;
+                        if (flag14)
+                        {
+                            playerStats pStats11 = this.m_pStats;
+                            pStats11.strength = (sbyte)((int)pStats11.strength + DashResourceProvider.getRand(9, 12));
+                            playerStats pStats12 = this.m_pStats;
+                            pStats12.stamina = (sbyte)((int)pStats12.stamina + DashResourceProvider.getRand(9, 12));
+                            playerStats pStats13 = this.m_pStats;
+                            pStats13.defense = (sbyte)((int)pStats13.defense + DashResourceProvider.getRand(9, 12));
+                            playerStats pStats14 = this.m_pStats;
+                            pStats14.intelligence = (sbyte)((int)pStats14.intelligence + DashResourceProvider.getRand(9, 12));
+                        }
+                    }
+                }
+                this.calculateStats();
+                this.m_pStats.currHP = this.m_pStats.maxHP;
+                this.m_pStats.currMP = this.m_pStats.maxMP;
+                this.m_maingameState.ParticleSystem.createDamageNumbers(this.pos.x + this.pos.dx / 2, this.pos.y + this.pos.dy / 2, "LEVEL UP!");
+                DashResourceProvider.playSound(SPDefines_Fields.SE_7, 1, true);
+            }
+            bool flag15 = this.m_kneelTimer != -1L && DashResourceProvider.getTime(1) - this.m_kneelTimer > 750L && this.m_legAnim == 8;
+            if (flag15)
+            {
+                bool flag16 = this.m_torsoAnim < 7 || this.m_torsoAnim > 12;
+                if (flag16)
+                {
+                    this.m_legAnim = 12;
+                    this.m_tAnimStart = DashResourceProvider.getTime(1);
+                    this.m_kneelTimer = -1L;
+                }
+            }
+            bool flag17 = this.m_subWeaponMidAirTimer != -1L && DashResourceProvider.getTime(1) - this.m_subWeaponMidAirTimer > 750L;
+            if (flag17)
+            {
+                this.m_subWeaponMidAirTimer = -1L;
+            }
+            bool walkingOnStairs = this.m_walkingOnStairs;
+            if (walkingOnStairs)
+            {
+                bool flag18 = animTimeDiff > this.m_animSpeed;
+                if (flag18)
+                {
+                    this.m_tAnimStart = DashResourceProvider.getTime(1);
+                    bool flag19 = this.m_legAnim == 6 || this.m_legAnim == 7;
+                    if (flag19)
+                    {
+                        bool canContinueClimbing = this.m_canContinueClimbing;
+                        if (canContinueClimbing)
+                        {
+                            bool flag20 = this.m_legAnim == 6 && this.facingRight && this.m_stairEventDir == 1;
+                            if (flag20)
+                            {
+                                this.pos.y -= (int)this.TILE_SIZE;
+                            }
+                            else
+                            {
+                                bool flag21 = this.m_legAnim == 7 && !this.facingRight && this.m_stairEventDir == 2;
+                                if (flag21)
+                                {
+                                    this.pos.x -= (int)this.TILE_SIZE;
+                                }
+                                else
+                                {
+                                    bool flag22 = this.m_legAnim == 6 && !this.facingRight && this.m_stairEventDir == 3;
+                                    if (flag22)
+                                    {
+                                        this.pos.y -= (int)this.TILE_SIZE;
+                                    }
+                                    else
+                                    {
+                                        bool flag23 = this.m_legAnim == 7 && this.facingRight && this.m_stairEventDir == 4;
+                                        if (flag23)
+                                        {
+                                            this.pos.x += (int)this.TILE_SIZE;
+                                        }
+                                    }
+                                }
+                            }
+                            this.m_legAnim = 8;
+                            bool flag24 = !this.bUnderAnimation;
+                            if (flag24)
+                            {
+                                this.m_animSpeed = 1L;
+                            }
+                            else
+                            {
+                                this.m_animSpeed = 100L;
+                            }
+                        }
+                        else
+                        {
+                            bool flag25 = this.m_legAnim == 6 && this.facingRight && this.m_stairEventDir == 1;
+                            if (flag25)
+                            {
+                                this.pos.x += (int)this.TILE_SIZE;
+                                this.pos.y -= (int)this.TILE_SIZE;
+                            }
+                            else
+                            {
+                                bool flag26 = this.m_legAnim == 7 && !this.facingRight && this.m_stairEventDir == 2;
+                                if (flag26)
+                                {
+                                    this.pos.x -= (int)this.TILE_SIZE;
+                                }
+                                else
+                                {
+                                    bool flag27 = this.m_legAnim == 6 && !this.facingRight && this.m_stairEventDir == 3;
+                                    if (flag27)
+                                    {
+                                        this.pos.x -= (int)this.TILE_SIZE;
+                                        this.pos.y -= (int)this.TILE_SIZE;
+                                    }
+                                    else
+                                    {
+                                        bool flag28 = this.m_legAnim == 7 && this.facingRight && this.m_stairEventDir == 4;
+                                        if (flag28)
+                                        {
+                                            this.pos.x += (int)this.TILE_SIZE;
+                                        }
+                                    }
+                                }
+                            }
+                            this.ignoreGravity = false;
+                            this.m_walkingOnStairs = false;
+                            this.m_stopOnStairs = false;
+                            this.m_onStairs = false;
+                            this.m_exitStairsTimer = DashResourceProvider.getTime(1);
+                            this.m_torsoAnim = 28;
+                            this.m_legAnim = 12;
+                        }
+                    }
+                    else
+                    {
+                        bool flag29 = this.m_legAnim == 8;
+                        if (flag29)
+                        {
+                            bool flag30 = this.facingRight && this.m_stairEventDir == 1;
+                            if (flag30)
+                            {
+                                this.m_legAnim = 6;
+                                this.pos.x += (int)this.TILE_SIZE;
+                            }
+                            else
+                            {
+                                bool flag31 = !this.facingRight && this.m_stairEventDir == 2;
+                                if (flag31)
+                                {
+                                    this.m_legAnim = 7;
+                                    this.pos.y += (int)this.TILE_SIZE;
+                                }
+                                else
+                                {
+                                    bool flag32 = !this.facingRight && this.m_stairEventDir == 3;
+                                    if (flag32)
+                                    {
+                                        this.m_legAnim = 6;
+                                        this.pos.x -= (int)this.TILE_SIZE;
+                                    }
+                                    else
+                                    {
+                                        bool flag33 = this.facingRight && this.m_stairEventDir == 4;
+                                        if (flag33)
+                                        {
+                                            this.m_legAnim = 7;
+                                            this.pos.y += (int)this.TILE_SIZE;
+                                        }
+                                    }
+                                }
+                            }
+                            bool flag34 = !this.bUnderAnimation;
+                            if (flag34)
+                            {
+                                this.m_animSpeed = 1L;
+                            }
+                            else
+                            {
+                                this.m_animSpeed = 100L;
+                            }
+                            bool stopOnStairs = this.m_stopOnStairs;
+                            if (stopOnStairs)
+                            {
+                                this.m_stopOnStairs = false;
+                                this.m_walkingOnStairs = false;
+                            }
+                        }
+                    }
+                }
+            }
+            else
+            {
+                bool flag35 = this.m_backdashVel > 0;
+                if (flag35)
+                {
+                    bool facingRight = this.facingRight;
+                    if (facingRight)
+                    {
+                        this.velX = -1 * this.m_backdashVel;
+                    }
+                    else
+                    {
+                        this.velX = this.m_backdashVel;
+                    }
+                    this.m_backdashVel--;
+                    bool flag36 = this.m_backdashVel == 0;
+                    if (flag36)
+                    {
+                        this.m_torsoAnim = 28;
+                        this.m_legAnim = 12;
+                        this.velX = 0;
+                        bool flag37 = !this.bUnderAnimation;
+                        if (flag37)
+                        {
+                            this.m_animSpeed = 1L;
+                        }
+                        else
+                        {
+                            this.m_animSpeed = 100L;
+                        }
+                    }
+                }
+            }
+            bool flag38 = this.m_specialAnim == 55 && !this.onGround;
+            if (flag38)
+            {
+                bool flag39 = (int)this.m_jumpFrameCounter >= 0;
+                if (flag39)
+                {
+                    this.m_jumpFrameCounter = (sbyte)((int)this.m_jumpFrameCounter + 1);
+                }
+                bool flag40 = (int)this.m_jumpFrameCounter > 12;
+                if (flag40)
+                {
+                    this.m_jumpFrameCounter = -1;
+                    AEERect pos = new AEERect(this.pos);
+                    pos.dy += this.m_imgLegs.Height / 2 + this.m_imgLegs.Height / 2;
+                    bool flag41 = this.m_maingameState.m_world.QueryStaticCollision(pos, 27);
+                    if (flag41)
+                    {
+                        this.m_jumpFrameCounter = -2;
+                    }
+                    else
+                    {
+                        this.pos.dy += this.m_imgLegs.Height / 2;
+                    }
+                }
+            }
+            switch (this.m_torsoAnim)
+            {
+                case 0:
+                case 1:
+                case 2:
+                case 3:
+                case 4:
+                case 5:
+                    {
+                        bool flag42 = animTimeDiff > this.m_animSpeed + 20L;
+                        if (flag42)
+                        {
+                            this.m_tAnimStart = DashResourceProvider.getTime(1);
+                            this.m_torsoAnim++;
+                            this.m_legAnim++;
+                            bool flag43 = this.m_torsoAnim > 5;
+                            if (flag43)
+                            {
+                                this.m_torsoAnim = 0;
+                                this.m_legAnim = 0;
+                            }
+                        }
+                        break;
+                    }
+                case 29:
+                    {
+                        bool flagLanded = animTimeDiff > this.m_animSpeed;
+                        if (flagLanded)
+                        {
+                            this.m_tAnimStart = DashResourceProvider.getTime(1);
+                            this.m_kneelTimer = -1L;
+                            this.m_torsoAnim = 28;
+                            this.m_legAnim = 12;
+                        }
+                        break;
+                    }
+                case 6:
+                    {
+                        bool flag44 = animTimeDiff > 500L;
+                        if (flag44)
+                        {
+                            this.m_torsoAnim = 28;
+                            bool flag45 = !this.m_onStairs;
+                            if (flag45)
+                            {
+                                this.m_legAnim = 12;
+                            }
+                            this.velX = 0;
+                            this.m_tAnimStart = DashResourceProvider.getTime(1);
+                            this.m_invulnerableTime = 1000L;
+                        }
+                        break;
+                    }
+                case 7:
+                case 8:
+                case 9:
+                case 11:
+                case 12:
+                case 13:
+                case 14:
+                case 15:
+                case 17:
+                case 19:
+                    {
+                        bool flag46 = animTimeDiff > this.m_animSpeed * (long)this.m_weapon.speed / 100L;
+                        if (flag46)
+                        {
+                            this.m_tAnimStart = DashResourceProvider.getTime(1);
+                            bool flag47 = this.m_torsoAnim == 9 && this.WeaponWType <= 2;
+                            if (flag47)
+                            {
+                                bool flag48 = !this.bUnderAnimation;
+                                if (flag48)
+                                {
+                                    this.m_animSpeed = 1L;
+                                }
+                                else
+                                {
+                                    this.m_animSpeed = 100L;
+                                }
+                            }
+                            this.m_torsoAnim++;
+                            bool flag49 = this.m_torsoAnim == 9 && this.WeaponWType <= 2;
+                            if (flag49)
+                            {
+                                bool flag50 = this.WeaponWType == 0;
+                                if (flag50)
+                                {
+                                    DashResourceProvider.playSound(SPDefines_Fields.SE_1, 1, true);
+                                }
+                                else
+                                {
+                                    DashResourceProvider.playSound(SPDefines_Fields.SE_9, 1, true);
+                                }
+                            }
+                            bool flag51 = this.m_torsoAnim == 10 || this.m_torsoAnim == 16 || this.m_torsoAnim == 18 || this.m_torsoAnim == 20;
+                            if (flag51)
+                            {
+                                this.m_torsoAnim++;
+                            }
+                            bool flag52 = this.m_torsoAnim == 9 && this.WeaponWType <= 2;
+                            if (flag52)
+                            {
+                                bool flag53 = !this.bUnderAnimation;
+                                if (flag53)
+                                {
+                                    this.m_animSpeed = 1L;
+                                }
+                                else
+                                {
+                                    this.m_animSpeed = 100L;
+                                }
+                            }
+                            bool flag54 = !this.landedDuringAttack && this.m_legAnim != 8 && this.WeaponWType <= 2 && this.m_specialAnim == 0 && !this.m_onStairs && this.m_torsoAnim <= 12;
+                            if (flag54)
+                            {
+                                int[] animToLegAnim = new int[]
+                                {
+                                    1,
+                                    3,
+                                    -1,
+                                    1,
+                                    0
+                                };
+                                int[] animToLegAnimPos = new int[]
+                                {
+                                    (int)this.TILE_SIZE / 4,
+                                    (int)this.TILE_SIZE / 2,
+                                    0,
+                                    -(int)this.TILE_SIZE / 2,
+                                    -(int)this.TILE_SIZE / 4
+                                };
+                                this.m_legAnim = animToLegAnim[this.m_torsoAnim - 7 - 1];
+                                int forward = this.facingRight ? animToLegAnimPos[this.m_torsoAnim - 7 - 1] : (-animToLegAnimPos[this.m_torsoAnim - 7 - 1]);
+                                this.pos.x += forward;
+                                this.camOffset += forward;
+                            }
+                            bool flag55 = this.WeaponWType == 8 && this.m_torsoAnim == 19;
+                            if (flag55)
+                            {
+                                AEERect aoe = this.AttackArea;
+                                int projx = this.facingRight ? (aoe.x + aoe.dx - DashResourceProvider.getImage(SPDefines_Fields.IMG_PROJECTILE_ARC).Width / 2) : (aoe.x - DashResourceProvider.getImage(SPDefines_Fields.IMG_PROJECTILE_ARC).Width / 2);
+                                int projy = aoe.y + aoe.dy / 2 - DashResourceProvider.getImage(SPDefines_Fields.IMG_PROJECTILE_ARC).Height / 2;
+                                Projectile proj = null;
+                                proj = new Projectile(projx, projy, 100, true, 2, 0, true, true, this.facingRight, 500, false, 0, SPDefines_Fields.IMG_PROJECTILE_ARC, 0, false, 50, this.m_maingameState, 0, false);
+                                this.m_maingameState.addProjectile(proj);
+                            }
+                            int attackEndPoint = -1;
+                            bool flag56 = this.m_weapon.type == 0;
+                            if (flag56)
+                            {
+                                attackEndPoint = 12;
+                            }
+                            else
+                            {
+                                bool flag57 = this.m_weapon.type == 1;
+                                if (flag57)
+                                {
+                                    attackEndPoint = 19;
+                                }
+                            }
+                            bool flag58 = this.m_torsoAnim > attackEndPoint;
+                            if (flag58)
+                            {
+                                this.camOffset = 0;
+                                this.landedDuringAttack = false;
+                                bool flag59 = this.WeaponWType > 2;
+                                if (flag59)
+                                {
+                                    this.switchWeapon(this.m_currWhip);
+                                }
+                                this.m_torsoAnim = 28;
+                                bool flag60 = this.m_specialAnim == 0 && !this.m_onStairs;
+                                if (flag60)
+                                {
+                                    this.m_legAnim = 12;
+                                    this.m_kneelTimer = -1L;
+                                    bool walkAfterSubweapon = this.m_walkAfterSubweapon;
+                                    if (walkAfterSubweapon)
+                                    {
+                                        this.m_torsoAnim = 1;
+                                        this.m_legAnim = 1;
+                                        this.m_tAnimStart = DashResourceProvider.getTime(1);
+                                        this.velX = (int)this.m_walkSpeed * ((!this.facingRight) ? -1 : 1);
+                                    }
+                                }
+                            }
+                        }
+                        break;
+                    }
+                case 21:
+                case 22:
+                    {
+                        bool flag61 = animTimeDiff > this.m_animSpeed;
+                        if (flag61)
+                        {
+                            this.m_tAnimStart = DashResourceProvider.getTime(1);
+                            this.m_torsoAnim++;
+                            bool flag62 = this.m_torsoAnim == 23;
+                            if (flag62)
+                            {
+                                this.m_torsoAnim++;
+                            }
+                            bool flag63 = this.m_torsoAnim > 23;
+                            if (flag63)
+                            {
+                                this.m_torsoAnim = 28;
+                                bool flag64 = this.m_specialAnim == 0 && !this.m_onStairs;
+                                if (flag64)
+                                {
+                                    this.m_legAnim = 12;
+                                    bool walkAfterSubweapon = this.m_walkAfterSubweapon;
+                                    if (walkAfterSubweapon)
+                                    {
+                                        this.m_torsoAnim = 1;
+                                        this.m_legAnim = 1;
+                                        this.m_tAnimStart = DashResourceProvider.getTime(1);
+                                        this.velX = (int)this.m_walkSpeed * ((!this.facingRight) ? -1 : 1);
+                                    }
+                                }
+                            }
+                        }
+                        break;
+                    }
+                case 27:
+                    {
+                        bool flag65 = animTimeDiff > 500L;
+                        if (flag65)
+                        {
+                            this.m_torsoAnim = 28;
+                            bool flag66 = !this.m_onStairs;
+                            if (flag66)
+                            {
+                                this.m_legAnim = 12;
+                            }
+                            this.velX = 0;
+                            this.m_tAnimStart = DashResourceProvider.getTime(1);
+                        }
+                        break;
+                    }
+                case 30:
+                    {
+                        bool flag67 = this.facingRight;
+                        if (flag67)
+                        {
+                            this.velX = this.m_slideVel;
+                        }
+                        else
+                        {
+                            this.velX = -1 * this.m_slideVel;
+                        }
+                        this.m_slideVel -= (int)this.TILE_SIZE / 8;
+                        bool flag68 = this.m_slideVel <= 0 && DashResourceProvider.getTime(1) - this.m_slideTimer < 650L;
+                        if (flag68)
+                        {
+                            this.m_slideVel = (int)this.TILE_SIZE / 8;
+                        }
+                        bool flag69 = this.m_slideVel <= 0 || DashResourceProvider.getTime(1) - this.m_slideTimer > 650L;
+                        if (flag69)
+                        {
+                            this.m_slideVel = 0;
+                            this.velX = 0;
+                            this.m_torsoAnim = 28;
+                            this.m_legAnim = 12;
+                            this.pos.y -= (int)this.TILE_SIZE * 2;
+                            this.pos.dy += (int)this.TILE_SIZE * 2;
+                            this.pos.dx -= (int)this.TILE_SIZE * 2;
+                            bool facingRight = this.facingRight;
+                            if (facingRight)
+                            {
+                                this.pos.x += (int)this.TILE_SIZE * 2;
+                            }
+                            bool facingRight2 = this.facingRight;
+                            if (facingRight2)
+                            {
+                                this.m_camSlideExit = -(int)this.TILE_SIZE;
+                            }
+                            else
+                            {
+                                this.m_camSlideExit = (int)this.TILE_SIZE;
+                            }
+                        }
+                        break;
+                    }
+            }
+        }
+
+        public override void draw(GraphicsEngine g, int offsetX, int offsetY)
+        {
+            bool flag = this.m_invulnerableTime > 0L;
+            if (flag)
+            {
+                bool invulnerableDraw = this.m_invulnerableDraw;
+                if (!invulnerableDraw)
+                {
+                    this.m_invulnerableDraw = true;
+                    return;
+                }
+                else
+                {
+                    this.m_invulnerableDraw = false;
+                }
+            }
+            bool flag2 = this.m_stoneTimer > 0L;
+            if (flag2)
+            {
+                bool facingRight = this.facingRight;
+                if (facingRight)
+                {
+                    DashResourceProvider.getImage(SPDefines_Fields.IMG_AVATAR_STONE).draw(g, offsetX + this.pos.x, offsetY + this.pos.y, 0, 20);
+                }
+                else
+                {
+                    DashResourceProvider.getImage(SPDefines_Fields.IMG_AVATAR_STONE).drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y, 0, 20);
+                }
+                return;
+            }
+            else
+            {
+                bool flag3 = this.m_legAnim == 8;
+                if (flag3)
+                {
+                    offsetY += this.m_imgTorso.Height / 2;
+                }
+                else
+                {
+                    bool flag4 = this.m_legAnim <= 5 || this.m_legAnim == 12;
+                    if (flag4)
+                    {
+                        offsetY++;
+                    }
+                }
+                bool flag5 = this.m_specialAnim == 55;
+                if (flag5)
+                {
+                    int extra = this.m_doubleJump ? 2 : 0;
+                    bool facingRight2 = this.facingRight;
+                    if (facingRight2)
+                    {
+                        bool flag7 = !this.drawAttacking(g, offsetX, offsetY);
+                        if (flag7)
+                        {
+                            this.m_imgTorso.draw(g, offsetX + this.pos.x, offsetY + this.pos.y, (this.m_torsoAnim == 28) ? extra : this.m_torsoAnim, 20);
+                        }
+                        this.m_imgLegs.draw(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, (this.m_jumpFrameCounter == -1) ? 7 : 8, 20);
+                        int torsoAnim = this.m_torsoAnim;
+                        if (torsoAnim == 22)
+                        {
+                            this.m_imgTorso.draw(g, offsetX + this.pos.x + this.m_imgTorso.Width, offsetY + this.pos.y, this.m_torsoAnim + 1, 20);
+                        }
+                    }
+                    else
+                    {
+                        bool flag8 = !this.drawAttacking(g, offsetX, offsetY);
+                        if (flag8)
+                        {
+                            this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y, (this.m_torsoAnim == 28) ? extra : this.m_torsoAnim, 20);
+                        }
+                        this.m_imgLegs.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, (this.m_jumpFrameCounter == -1) ? 7 : 8, 20);
+                        int torsoAnim = this.m_torsoAnim;
+                        if (torsoAnim == 22)
+                        {
+                            this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x - this.m_imgTorso.Width, offsetY + this.pos.y, this.m_torsoAnim + 1, 20);
+                        }
+                    }
+                }
+                else
+                {
+                    switch (this.m_torsoAnim)
+                    {
+                        case 0:
+                        case 1:
+                        case 2:
+                        case 3:
+                        case 4:
+                        case 5:
+                        case 6:
+                            {
+                                bool facingRight3 = this.facingRight;
+                                if (facingRight3)
+                                {
+                                    this.m_imgTorso.draw(g, offsetX + this.pos.x, offsetY + this.pos.y, this.m_torsoAnim, 20);
+                                    this.m_imgLegs.draw(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, (this.m_legAnim == 12) ? 0 : this.m_legAnim, 20);
+                                }
+                                else
+                                {
+                                    this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y, this.m_torsoAnim, 20);
+                                    this.m_imgLegs.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, (this.m_legAnim == 12) ? 0 : this.m_legAnim, 20);
+                                }
+                                break;
+                            }
+                        case 28:
+                            {
+                                bool facingRight4 = this.facingRight;
+                                if (facingRight4)
+                                {
+                                    this.m_imgTorso.draw(g, offsetX + this.pos.x, offsetY + this.pos.y, 0, 20);
+                                    this.m_imgLegs.draw(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, (this.m_legAnim == 12) ? 0 : this.m_legAnim, 20);
+                                }
+                                else
+                                {
+                                    this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y, 0, 20);
+                                    this.m_imgLegs.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, (this.m_legAnim == 12) ? 0 : this.m_legAnim, 20);
+                                }
+                                break;
+                            }
+                        case 29:
+                            {
+                                bool facingRight5 = this.facingRight;
+                                if (facingRight5)
+                                {
+                                    this.m_imgTorso.draw(g, offsetX + this.pos.x, offsetY + this.pos.y, 0, 20);
+                                    this.m_imgLegs.draw(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, 8, 20);
+                                }
+                                else
+                                {
+                                    this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y, 0, 20);
+                                    this.m_imgLegs.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, 8, 20);
+                                }
+                                break;
+                            }
+                        case 7:
+                        case 8:
+                        case 9:
+                        case 11:
+                        case 12:
+                        case 13:
+                        case 14:
+                        case 15:
+                        case 17:
+                        case 19:
+                            {
+                                bool facingRight6 = this.facingRight;
+                                if (facingRight6)
+                                {
+                                    this.drawAttacking(g, offsetX, offsetY);
+                                    this.m_imgLegs.draw(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, (this.m_legAnim == 12) ? 0 : this.m_legAnim, 20);
+                                }
+                                else
+                                {
+                                    this.drawAttacking(g, offsetX, offsetY);
+                                    this.m_imgLegs.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, (this.m_legAnim == 12) ? 0 : this.m_legAnim, 20);
+                                }
+                                break;
+                            }
+                        case 21:
+                        case 22:
+                            {
+                                bool facingRight7 = this.facingRight;
+                                if (facingRight7)
+                                {
+                                    this.m_imgTorso.draw(g, offsetX + this.pos.x, offsetY + this.pos.y, this.m_torsoAnim, 20);
+                                    this.m_imgLegs.draw(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, (this.m_legAnim == 12) ? 0 : this.m_legAnim, 20);
+                                    bool flag15 = this.m_torsoAnim != 22;
+                                    if (!flag15)
+                                    {
+                                        this.m_imgTorso.draw(g, offsetX + this.pos.x + this.m_imgTorso.Width, offsetY + this.pos.y, this.m_torsoAnim + 1, 20);
+                                    }
+                                }
+                                else
+                                {
+                                    this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y, this.m_torsoAnim, 20);
+                                    this.m_imgLegs.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, (this.m_legAnim == 12) ? 0 : this.m_legAnim, 20);
+                                    bool flag16 = this.m_torsoAnim != 22;
+                                    if (!flag16)
+                                    {
+                                        this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x - this.m_imgTorso.Width, offsetY + this.pos.y, this.m_torsoAnim + 1, 20);
+                                    }
+                                }
+                                break;
+                            }
+                        case 24:
+                            {
+                                int xmod = -1 * this.m_imgTorso.Width;
+                                bool facingRight8 = this.facingRight;
+                                if (facingRight8)
+                                {
+                                    this.m_imgTorso.draw(g, offsetX + this.pos.x, offsetY + this.pos.y, this.m_torsoAnim, 20);
+                                    this.m_imgTorso.draw(g, offsetX + this.pos.x - xmod, offsetY + this.pos.y, this.m_torsoAnim + 1, 20);
+                                }
+                                else
+                                {
+                                    this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x + xmod, offsetY + this.pos.y, this.m_torsoAnim + 1, 20);
+                                    this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y, this.m_torsoAnim, 20);
+                                }
+                                break;
+                            }
+                        case 26:
+                            {
+                                bool facingRight9 = this.facingRight;
+                                if (facingRight9)
+                                {
+                                    this.m_imgTorso.draw(g, offsetX + this.pos.x, offsetY + this.pos.y, 26, 20);
+                                    this.m_imgLegs.draw(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, 9, 20);
+                                }
+                                else
+                                {
+                                    this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y, 26, 20);
+                                    this.m_imgLegs.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, 9, 20);
+                                }
+                                break;
+                            }
+                        case 27:
+                            {
+                                bool facingRight10 = this.facingRight;
+                                if (facingRight10)
+                                {
+                                    this.m_imgTorso.draw(g, offsetX + this.pos.x, offsetY + this.pos.y, this.m_torsoAnim, 20);
+                                    this.m_imgLegs.draw(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, (this.m_legAnim == 12) ? 0 : this.m_legAnim, 20);
+                                }
+                                else
+                                {
+                                    this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y, this.m_torsoAnim, 20);
+                                    this.m_imgLegs.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, (this.m_legAnim == 12) ? 0 : this.m_legAnim, 20);
+                                }
+                                break;
+                            }
+                        case 30:
+                            {
+                                bool facingRight11 = this.facingRight;
+                                if (facingRight11)
+                                {
+                                    this.m_imgLegs.draw(g, offsetX + this.pos.x, offsetY + this.pos.y, 10, 20);
+                                    this.m_imgLegs.draw(g, offsetX + this.pos.x + (int)this.TILE_SIZE * 2, offsetY + this.pos.y, 11, 20);
+                                }
+                                else
+                                {
+                                    this.m_imgLegs.drawFlipped(g, offsetX + this.pos.x + (int)this.TILE_SIZE * 2, offsetY + this.pos.y, 10, 20);
+                                    this.m_imgLegs.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y, 11, 20);
+                                }
+                                break;
+                            }
+                    }
+                }
+            }
+            bool flag17 = this.m_bubbleTimer > 0L;
+            if (flag17)
+            {
+                DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_BUBBLE).draw(g, this.pos.x + this.m_imgTorso.Width / 2 - DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_BUBBLE).Width / 2 + offsetX, this.pos.y + (this.m_imgTorso.Height + this.m_imgLegs.Height) / 2 - DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_BUBBLE).Height / 2 + offsetY, 0, 20);
+            }
+            bool flag18 = this.m_reflectTimer > 0L;
+            if (flag18)
+            {
+                bool facingRight12 = this.facingRight;
+                if (facingRight12)
+                {
+                    DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_REFLECT).draw(g, this.pos.x + this.pos.dx + offsetX, this.pos.y + offsetY, this.m_reflectFrame % 2, 20);
+                }
+                else
+                {
+                    DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_REFLECT).drawFlipped(g, this.pos.x - DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_REFLECT).Width + offsetX, this.pos.y + offsetY, this.m_reflectFrame % 2, 20);
+                }
+                this.m_reflectFrame++;
+            }
+            bool flag19 = this.m_healFrame > -1;
+            if (flag19)
+            {
+                DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_HEAL).draw(g, this.pos.x + this.pos.dx / 2 - DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_HEAL).Width / 2 + offsetX, this.pos.y + (this.m_imgTorso.Height + this.m_imgLegs.Height) / 2 - DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_HEAL).Height / 2 + offsetY, this.m_healFrame % 2, 20);
+                this.m_healFrame++;
+                bool flag20 = this.m_healFrame > 3;
+                if (flag20)
+                {
+                    this.m_healFrame = -1;
+                }
+            }
+            bool flag21 = this.m_gamblerFrame > -1;
+            if (flag21)
+            {
+                DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_GAMBLER).draw(g, this.pos.x + this.pos.dx / 2 - DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_GAMBLER).Width / 2 + offsetX, this.pos.y + (this.m_imgTorso.Height + this.m_imgLegs.Height) / 2 - DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_GAMBLER).Height / 2 + offsetY, this.m_gamblerFrame % 3, 20);
+                this.m_gamblerFrame++;
+                bool flag22 = this.m_gamblerFrame > 15;
+                if (flag22)
+                {
+                    bool flag23 = this.m_gamblerTimer < 0L;
+                    if (flag23)
+                    {
+                        this.m_gamblerTimer = DashResourceProvider.getTime(1);
+                    }
+                    bool gamblerAttackBuff = this.m_gamblerAttackBuff;
+                    if (gamblerAttackBuff)
+                    {
+                        while (true)
+                        {
+                            this.m_gamblerFrame++;
+                            bool flag24 = this.m_gamblerFrame % 3 == 2;
+                            if (flag24)
+                            {
+                                break;
+                            }
+                        }
+                    }
+                    else
+                    {
+                        while (true)
+                        {
+                            this.m_gamblerFrame++;
+                            bool flag25 = this.m_gamblerFrame % 3 == 0;
+                            if (flag25)
+                            {
+                                break;
+                            }
+                        }
+                    }
+                }
+                bool flag26 = this.m_gamblerFrame > 60;
+                if (flag26)
+                {
+                    this.m_gamblerFrame = -1;
+                }
+            }
+        }
+
+        public override void eventHitWall()
+        {
+        }
+
+        public override void eventHitGround()
+        {
+            bool flag = !this.onGround && !this.Dead;
+            if (flag)
+            {
+                bool flag2 = this.m_torsoAnim >= 7 && this.m_torsoAnim <= 12;
+                if (flag2)
+                {
+                    this.landedDuringAttack = true;
+                }
+                bool flag3 = this.m_torsoAnim == 30;
+                if (flag3)
+                {
+                    this.pos.y -= (int)this.TILE_SIZE * 2;
+                    this.pos.dy += (int)this.TILE_SIZE * 2;
+                    this.pos.dx -= (int)this.TILE_SIZE * 2;
+                    bool facingRight = this.facingRight;
+                    if (facingRight)
+                    {
+                        this.pos.x += (int)this.TILE_SIZE * 2;
+                    }
+                    this.m_slideVel = 0;
+                }
+                bool flag4 = this.m_specialAnim == 55 && this.pos.dy < this.m_imgTorso.Height + this.m_imgLegs.Height;
+                if (flag4)
+                {
+                    this.pos.y -= this.m_imgLegs.Height / 2;
+                    this.pos.dy += this.m_imgLegs.Height / 2;
+                }
+                this.m_specialAnim = 0;
+                this.onGround = true;
+                this.m_doubleJump = false;
+                this.m_jumpFrameCounter = 0;
+                bool flag5 = this.m_torsoAnim < 7 || this.m_torsoAnim > 9;
+                if (flag5)
+                {
+                    this.m_torsoAnim = 29;
+                    this.m_legAnim = 8;
+                    this.m_tAnimStart = DashResourceProvider.getTime(1);
+                }
+                this.velX = 0;
+                DashResourceProvider.playSound(SPDefines_Fields.SE_4, 1, true);
+            }
+        }
+
+        public override void eventCanUseStairs(bool yesorno, AEERect stairBottom, int dir)
+        {
+            bool flag = !yesorno;
+            if (flag)
+            {
+                this.m_canUseStairs = yesorno;
+            }
+            else
+            {
+                this.m_canUseStairs = yesorno;
+                this.m_stairBottom = new AEERect(stairBottom);
+                this.m_stairEventDir = dir;
+            }
+        }
+
+        public override void eventCanContinueClimbing(bool yesorno, AEERect stairBottom, int dir)
+        {
+            bool flag = !yesorno;
+            if (flag)
+            {
+                this.m_canContinueClimbing = yesorno;
+            }
+            else
+            {
+                this.m_canContinueClimbing = yesorno;
+                this.m_stairBottom = new AEERect(stairBottom);
+                this.m_stairEventDir = dir;
+            }
+        }
+
+        public virtual Projectile castMagix()
+        {
+            playerStats pStats = this.m_pStats;
+            bool flag = pStats.currMP < this.m_magix[this.m_projectile].cost;
+            Projectile result;
+            if (flag)
+            {
+                result = null;
+            }
+            else
+            {
+                pStats.currMP -= this.m_magix[this.m_projectile].cost;
+                bool flag2 = pStats.currMP < 0;
+                if (flag2)
+                {
+                    pStats.currMP = 0;
+                }
+                DashResourceProvider.playSound(SPDefines_Fields.SE_10, 1, true);
+                bool flag3 = this.m_magix[this.m_projectile].type != 4;
+                if (flag3)
+                {
+                    bool flag4 = this.m_kneelTimer > 0L;
+                    if (flag4)
+                    {
+                        this.m_kneelTimer = -1L;
+                    }
+                    result = this.throwProjectile();
+                }
+                else
+                {
+                    bool flag5 = this.m_projectile == 3;
+                    if (flag5)
+                    {
+                        this.m_bubbleTimer = DashResourceProvider.getTime(1);
+                        this.m_reflectTimer = -1L;
+                    }
+                    else
+                    {
+                        bool flag6 = this.m_projectile == 4;
+                        if (flag6)
+                        {
+                            this.m_reflectTimer = DashResourceProvider.getTime(1);
+                            this.m_reflectFrame = 0;
+                            this.m_bubbleTimer = -1L;
+                        }
+                        else
+                        {
+                            bool flag7 = this.m_projectile == 6;
+                            if (flag7)
+                            {
+                                int fireBaseX = this.pos.x + this.pos.dx / 2 - DashResourceProvider.getImage(SPDefines_Fields.IMG_BOSS_SPOTFIRE).Width * 5;
+                                Projectile proj = null;
+                                try
+                                {
+                                    Monitor.Enter(gs_SideScrolling.LockProjectile);
+                                    try
+                                    {
+                                        int width = DashResourceProvider.getImage(SPDefines_Fields.IMG_BOSS_SPOTFIRE).Width;
+                                        bool flag10 = this.m_maingameState.m_world.m_projectiles.Count < 90;
+                                        if (flag10)
+                                        {
+                                            for (int i = 0; i < 10; i++)
+                                            {
+                                                int x = DashResourceProvider.getRand(0, -3);
+                                                proj = new Projectile(fireBaseX + i * width + DashResourceProvider.getRand(-(width / 2), width / 2), this.pos.y - this.pos.dy * 3 / 2, 100, true, 0, x, false, true, this.facingRight, 5500, false, 0, SPDefines_Fields.IMG_BOSS_SPOTFIRE, 0, true, (int)this.m_magix[this.m_projectile].damage, this.m_maingameState, 0, false);
+                                                this.m_maingameState.addProjectile(proj);
+                                                x--;
+                                                proj = new Projectile(fireBaseX + i * width + DashResourceProvider.getRand(-(width / 2), width / 2), this.pos.y - this.pos.dy * 3 / 2, 100, true, 0, x, false, true, this.facingRight, 5500, false, 0, SPDefines_Fields.IMG_BOSS_SPOTFIRE, 0, true, (int)this.m_magix[this.m_projectile].damage, this.m_maingameState, 0, false);
+                                                this.m_maingameState.addProjectile(proj);
+                                                x--;
+                                                proj = new Projectile(fireBaseX + i * width + DashResourceProvider.getRand(-(width / 2), width / 2), this.pos.y - this.pos.dy * 3 / 2, 100, true, 0, x, false, true, this.facingRight, 5500, false, 0, SPDefines_Fields.IMG_BOSS_SPOTFIRE, 0, true, (int)this.m_magix[this.m_projectile].damage, this.m_maingameState, 0, false);
+                                                this.m_maingameState.addProjectile(proj);
+                                            }
+                                        }
+                                    }
+                                    finally
+                                    {
+                                        Monitor.Exit(gs_SideScrolling.LockProjectile);
+                                    }
+                                }
+                                catch (Exception)
+                                {
+                                }
+                            }
+                            else
+                            {
+                                bool flag11 = this.m_projectile == 8;
+                                if (flag11)
+                                {
+                                    pStats.currHP += (short)this.m_magix[this.m_projectile].damage;
+                                    bool flag12 = pStats.currHP > pStats.maxHP;
+                                    if (flag12)
+                                    {
+                                        pStats.currHP = pStats.maxHP;
+                                    }
+                                    this.m_healFrame = 0;
+                                }
+                                else
+                                {
+                                    bool flag13 = this.m_projectile == 9;
+                                    if (flag13)
+                                    {
+                                        Projectile proj2 = null;
+                                        AEERect worldCoord = this.m_maingameState.m_world.VisibleWorldCoords;
+                                        int attack;
+                                        bool facingRight = this.facingRight;
+                                        if (facingRight)
+                                        {
+                                            attack = worldCoord.x - DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_METEOR).Width;
+                                        }
+                                        else
+                                        {
+                                            attack = worldCoord.x + worldCoord.dx + DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_METEOR).Width;
+                                        }
+                                        int yRand = worldCoord.y - DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_METEOR).Height;
+                                        proj2 = new Projectile(attack, yRand, this.m_magix[this.m_projectile].animSpeed, false, (int)this.TILE_SIZE / 5, (int)this.TILE_SIZE / 3, true, true, this.facingRight, this.m_magix[this.m_projectile].lifetime, false, 0, SPDefines_Fields.IMG_MAGIC_METEOR, 7, true, (int)this.m_magix[this.m_projectile].damage, this.m_maingameState, 0, false);
+                                        Monitor.Enter(gs_SideScrolling.LockProjectile);
+                                        try
+                                        {
+                                            this.m_maingameState.addProjectile(proj2);
+                                        }
+                                        finally
+                                        {
+                                            Monitor.Exit(gs_SideScrolling.LockProjectile);
+                                        }
+                                    }
+                                    else
+                                    {
+                                        bool flag14 = this.m_projectile == 12;
+                                        if (flag14)
+                                        {
+                                            this.m_gamblerFrame = 0;
+                                            this.m_gamblerAttackBuff = DashResourceProvider.getRand(0, 1) == 1;
+                                            bool flag15 = this.m_gamblerTimer > 0L;
+                                            if (flag15)
+                                            {
+                                                this.m_gamblerTimer = -1L;
+                                            }
+                                        }
+                                        else
+                                        {
+                                            bool flag16 = this.m_projectile == 13;
+                                            if (flag16)
+                                            {
+                                                Monitor.Enter(gs_SideScrolling.LockProjectile);
+                                                try
+                                                {
+                                                    bool flag18 = this.m_maingameState.m_world.m_projectiles.Count < 90;
+                                                    if (flag18)
+                                                    {
+                                                        Projectile proj3 = null;
+                                                        proj3 = new Projectile(this.pos.x + (this.facingRight ? this.pos.dx : (-DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_FIREBALL).Width)), this.pos.y, 100, true, (int)this.TILE_SIZE / 4, 0, true, true, this.facingRight, 6000, false, 0, SPDefines_Fields.IMG_MAGIC_FIREBALL, 0, false, 45, this.m_maingameState, 0, false);
+                                                        this.m_maingameState.addProjectile(proj3);
+                                                        proj3 = new Projectile(this.pos.x + (this.facingRight ? this.pos.dx : (-DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_FIREBALL).Width)), this.pos.y + this.pos.dy / 2 - DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_FIREBALL).Height / 2, 100, true, (int)this.TILE_SIZE / 4, 0, true, true, this.facingRight, 6000, false, 0, SPDefines_Fields.IMG_MAGIC_FIREBALL, 0, false, 45, this.m_maingameState, 0, false);
+                                                        this.m_maingameState.addProjectile(proj3);
+                                                        proj3 = new Projectile(this.pos.x + (this.facingRight ? this.pos.dx : (-DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_FIREBALL).Width)), this.pos.y + this.pos.dy - DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_FIREBALL).Height, 100, true, (int)this.TILE_SIZE / 4, 0, true, true, this.facingRight, 6000, false, 0, SPDefines_Fields.IMG_MAGIC_FIREBALL, 0, false, 45, this.m_maingameState, 0, false);
+                                                        this.m_maingameState.addProjectile(proj3);
+                                                    }
+                                                }
+                                                finally
+                                                {
+                                                    Monitor.Exit(gs_SideScrolling.LockProjectile);
+                                                }
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                    result = null;
+                }
+            }
+            return result;
+        }
+
+        public virtual Projectile useOffhand()
+        {
+            bool flag = this.m_offhand == -1;
+            Projectile result;
+            if (flag)
+            {
+                result = null;
+            }
+            else
+            {
+                bool flag2 = this.m_offhand < 21;
+                if (flag2)
+                {
+                    bool flag3 = !this.doItemUsed(this.m_offhand);
+                    if (flag3)
+                    {
+                        return null;
+                    }
+                    bool flag4 = this.m_inventory[this.m_offhand] != 999;
+                    if (flag4)
+                    {
+                        int[] inventory = this.m_inventory;
+                        int offhand = this.m_offhand;
+                        int num = offhand;
+                        inventory[num]--;
+                    }
+                    DashResourceProvider.playSound(SPDefines_Fields.SE_10, 1, true);
+                }
+                else
+                {
+                    bool flag5 = this.m_offhand < 32;
+                    if (flag5)
+                    {
+                        int[] subToMag = new int[]
+                        {
+                            1,
+                            7,
+                            8,
+                            9,
+                            6,
+                            2,
+                            4,
+                            3,
+                            5,
+                            0
+                        };
+                        this.m_subweapon = subToMag[this.m_offhand - 22];
+                        result = this.useSubWeapon();
+                        return result;
+                    }
+                }
+                result = null;
+            }
+            return result;
+        }
+
+        public virtual Projectile useSubWeapon()
+        {
+            int[] subToWeapon = new int[]
+            {
+                3,
+                4,
+                5,
+                6,
+                7,
+                8,
+                0,
+                7,
+                10,
+                11
+            };
+            int[] subToMana = new int[]
+            {
+                6,
+                12,
+                20,
+                10,
+                13,
+                15,
+                0,
+                0,
+                0,
+                0
+            };
+            playerStats pStats = this.m_pStats;
+            int cost = subToMana[this.m_subweapon];
+            bool flag = this.m_subweapon < 6;
+            Projectile result;
+            if (flag)
+            {
+                bool flag2 = this.m_torsoAnim > 5 && this.m_torsoAnim != 28 && this.m_torsoAnim != 29 || this.m_specialAnim != 0;
+                if (flag2 && this.m_specialAnim == 0)
+                {
+                    result = null;
+                    return result;
+                }
+                bool flag5 = this.m_torsoAnim >= 7 && this.m_torsoAnim <= 20;
+                if (flag5)
+                {
+                    result = null;
+                }
+                else
+                {
+                    bool flag6 = pStats.currMP <= cost;
+                    if (flag6)
+                    {
+                        result = null;
+                    }
+                    else
+                    {
+                        bool flag7 = this.m_kneelTimer > 0L;
+                        if (flag7)
+                        {
+                            this.m_kneelTimer = -1L;
+                        }
+                        bool flag8 = this.m_weapon.wtype <= 2;
+                        if (flag8)
+                        {
+                            this.m_currWhip = this.m_weapon.wtype;
+                        }
+                        this.switchWeapon(subToWeapon[this.m_subweapon]);
+                        pStats.currMP -= (short)cost;
+                        bool flag9 = pStats.currMP < 0;
+                        if (flag9)
+                        {
+                            pStats.currMP = 0;
+                        }
+                        bool flag10 = this.m_weapon.type == 0;
+                        if (flag10)
+                        {
+                            this.m_torsoAnim = 7;
+                        }
+                        else
+                        {
+                            bool flag11 = this.m_weapon.type == 1;
+                            if (flag11)
+                            {
+                                this.m_torsoAnim = 13;
+                            }
+                        }
+                        this.m_tAnimStart = DashResourceProvider.getTime(1);
+                        bool flag12 = this.m_specialAnim == 0;
+                        if (flag12)
+                        {
+                            this.velX = 0;
+                        }
+                        DashResourceProvider.playSound(SPDefines_Fields.SE_11, 1, true);
+                        result = null;
+                    }
+                }
+            }
+            else
+            {
+                this.m_projectile = subToWeapon[this.m_subweapon];
+                result = this.castMagix();
+            }
+            return result;
+        }
+
+        public virtual Projectile throwProjectile()
+        {
+            Projectile proj = null;
+            bool flag = this.m_torsoAnim > 5 && this.m_torsoAnim != 28 && this.m_torsoAnim != 29 || this.m_specialAnim != 0;
+            bool flag2 = !flag || this.m_specialAnim != 0;
+            bool flag3 = this.m_torsoAnim < 21 || this.m_torsoAnim > 23;
+            bool flag4 = this.m_torsoAnim != 27;
+            if (flag2 && flag3 && flag4)
+            {
+                int yOffset = 0;
+                int xOffset = 0;
+                bool flag5 = this.m_legAnim == 8;
+                if (flag5)
+                {
+                    yOffset += (int)this.TILE_SIZE;
+                }
+                bool flag6 = this.m_projectile == 5;
+                if (flag6)
+                {
+                    xOffset += (this.facingRight ? ((int)this.TILE_SIZE) : (-(int)this.TILE_SIZE));
+                    yOffset -= DashResourceProvider.getImage(this.m_magix[this.m_projectile].imgID).Height;
+                }
+                proj = new Projectile((this.facingRight ? (this.pos.x + this.pos.dx) : (this.pos.x - DashResourceProvider.getImage(this.m_magix[this.m_projectile].imgID).Width)) + xOffset, this.pos.y + this.pos.dy / 2 - DashResourceProvider.getImage(this.m_magix[this.m_projectile].imgID).Height / 2 + yOffset, this.m_magix[this.m_projectile].animSpeed, this.m_magix[this.m_projectile].loopingAnimation, (int)this.m_magix[this.m_projectile].initXVel, (int)this.m_magix[this.m_projectile].initYVel, this.m_magix[this.m_projectile].constantVel, true, this.facingRight, this.m_magix[this.m_projectile].lifetime, this.m_magix[this.m_projectile].tail, (int)this.m_magix[this.m_projectile].tailColor, (int)this.m_magix[this.m_projectile].imgID, (int)this.m_magix[this.m_projectile].type, this.m_magix[this.m_projectile].collideWithWorld, (int)this.m_magix[this.m_projectile].damage, this.m_maingameState, 0, false);
+                this.m_torsoAnim = 21;
+                this.m_tAnimStart = DashResourceProvider.getTime(1);
+                bool flag7 = this.m_specialAnim == 0;
+                if (flag7)
+                {
+                    this.velX = 0;
+                }
+            }
+            return proj;
+        }
+
+        public virtual AEERect getPos()
+        {
+            AEERect result = new AEERect(this.pos);
+            bool flag = this.m_legAnim == 8 && this.m_torsoAnim != 24 && this.onGround;
+            if (flag)
+            {
+                result.y += this.m_imgLegs.Height / 2;
+                result.dy -= this.m_imgLegs.Height / 2;
+            }
+            return result;
+        }
+
+        public virtual void calculateStats()
+        {
+            playerStats pStats = this.m_pStats;
+            pStats.maxHP = (short)(9 * (int)pStats.stamina);
+            pStats.maxMP = (short)(3 * (int)pStats.intelligence);
+            this.calculateEquipStats();
+        }
+
+        public virtual void calculateEquipStats()
+        {
+            playerStats pStats = this.m_pStats;
+            pStats.attackPower = (short)((int)pStats.strength + this.m_weapon.damage);
+            bool flag = pStats.attackPower < 1;
+            if (flag)
+            {
+                pStats.attackPower = 1;
+            }
+            pStats.damageReduction = (short)((int)pStats.defense / 2);
+        }
+
+        public virtual void hit(int damage)
+        {
+            bool flag = this.m_torsoAnim != 6 && !this.Invulnerable && this.m_bubbleTimer < 0L;
+            if (flag)
+            {
+                int damageU = damage;
+                bool flag2 = this.m_gamblerTimer > 0L && !this.GamblorAttackBuff;
+                if (flag2)
+                {
+                    damageU = damageU * 2 / 3;
+                }
+                playerStats pStats = this.m_pStats;
+                int reducedDamage = damageU * (int)pStats.damageReduction / 100;
+                damageU -= reducedDamage;
+                bool flag3 = damageU < 1;
+                if (flag3)
+                {
+                    damageU = 1;
+                }
+                pStats.currHP -= damageU;
+                bool flag5 = this.m_torsoAnim == 30;
+                if (flag5)
+                {
+                    this.pos.y -= (int)this.TILE_SIZE * 2;
+                    this.pos.dy += (int)this.TILE_SIZE * 2;
+                    this.pos.dx -= (int)this.TILE_SIZE * 2;
+                    bool facingRight = this.facingRight;
+                    if (facingRight)
+                    {
+                        this.pos.x += (int)this.TILE_SIZE * 2;
+                    }
+                    this.m_slideVel = 0;
+                }
+                bool flag6 = this.m_backdashVel != 0;
+                if (flag6)
+                {
+                    this.m_backdashVel = 0;
+                }
+                bool flag7 = (int)pStats.currHP <= 0;
+                if (flag7)
+                {
+                    pStats.currHP = 0;
+                    this.m_stoneTimer = -1L;
+                    int expLoss = 0;
+                    int levelXPNeed = this.m_toLevel[(int)this.m_pStats.level] - ((this.m_pStats.level == 0) ? 0 : this.m_toLevel[(int)(this.m_pStats.level - 1)]);
+                    bool flag8 = this.m_pStats.level < 4;
+                    int percentage;
+                    if (flag8)
+                    {
+                        percentage = 20;
+                    }
+                    else
+                    {
+                        bool flag9 = this.m_pStats.level >= 4 && this.m_pStats.level < 8;
+                        if (flag9)
+                        {
+                            percentage = 15;
+                        }
+                        else
+                        {
+                            percentage = 10;
+                        }
+                    }
+                    expLoss = levelXPNeed * percentage / 100;
+                    playerStats pStats2 = this.m_pStats;
+                    pStats2.currXP -= (short)expLoss;
+                    bool flag10 = (int)pStats2.currXP <= ((this.m_pStats.level == 0) ? 0 : this.m_toLevel[(int)(this.m_pStats.level - 1)]);
+                    if (flag10)
+                    {
+                        pStats2.currXP = (short)((this.m_pStats.level == 0) ? 0 : this.m_toLevel[(int)(this.m_pStats.level - 1)]);
+                    }
+                    this.m_torsoAnim = 24;
+                    this.m_legAnim = 12;
+                    this.m_kneelTimer = -1L;
+                    this.m_specialAnim = 0;
+                    this.velX = 0;
+                    bool flag11 = this.pos.dx < this.m_imgTorso.Width * 2;
+                    if (flag11)
+                    {
+                        int offset = this.m_imgTorso.Width * 2 - this.pos.dx;
+                        this.pos.dx += offset;
+                        this.pos.x -= offset / 2;
+                    }
+                    bool flag12 = this.pos.dy > this.m_imgTorso.Height;
+                    if (flag12)
+                    {
+                        int offset2 = this.pos.dy - this.m_imgTorso.Height;
+                        this.pos.y += offset2;
+                        this.pos.dy -= offset2;
+                    }
+                }
+                else
+                {
+                    bool flag13 = this.m_torsoAnim >= 7 && this.m_torsoAnim <= 20;
+                    if (flag13)
+                    {
+                        bool flag14 = !this.bUnderAnimation;
+                        if (flag14)
+                        {
+                            this.m_animSpeed = 1L;
+                        }
+                        else
+                        {
+                            this.m_animSpeed = 100L;
+                        }
+                    }
+                    this.m_torsoAnim = 6;
+                    bool walkingOnStairs = this.m_walkingOnStairs;
+                    if (walkingOnStairs)
+                    {
+                        this.m_stopOnStairs = true;
+                    }
+                    this.m_tAnimStart = DashResourceProvider.getTime(1);
+                    this.m_kneelTimer = -1L;
+                    bool flag15 = this.m_maingameState.m_boss != null;
+                    if (flag15)
+                    {
+                        DashResourceProvider.playSound(SPDefines_Fields.SE_13, 1, true);
+                    }
+                    else
+                    {
+                        DashResourceProvider.playSound(SPDefines_Fields.SE_8, 1, true);
+                    }
+                    bool flag16 = !this.m_onStairs;
+                    if (flag16)
+                    {
+                        this.m_legAnim = 12;
+                        bool facingRight2 = this.facingRight;
+                        if (facingRight2)
+                        {
+                            this.velX = -((int)this.TILE_SIZE / 8);
+                        }
+                        else
+                        {
+                            this.velX = (int)this.TILE_SIZE / 8;
+                        }
+                        this.camOffset = 0;
+                    }
+                }
+            }
+        }
+
+        public virtual void stamPlus()
+        {
+            playerStats pStats = this.m_pStats;
+            pStats.stamina = (sbyte)((int)pStats.stamina + 5);
+            this.calculateStats();
+            this.m_pStats.currHP = this.m_pStats.maxHP;
+        }
+
+        public virtual void intPlus()
+        {
+            playerStats pStats = this.m_pStats;
+            pStats.intelligence = (sbyte)((int)pStats.intelligence + 5);
+            this.calculateStats();
+            this.m_pStats.currMP = this.m_pStats.maxMP;
+        }
+
+        public virtual void switchWeapon(int weaponID)
+        {
+            bool flag = weaponID >= 9;
+            if (!flag)
+            {
+                int[][] weapons = new int[][]
+                {
+                    new int[] { 50, 23, -20, -20, 48, 31, 26, 15, 11, 17, 15, 10, 21, 35, 50, 45, 11, 23, 14, 4, 15, 20, 0, 90, 0, 26 },
+                    new int[] { 59, 30, -21, -21, 48, 31, 25, 15, 6, 14, 8, 9, 22, 39, 53, 59, 38, 30, 30, 10, 17, 20, 0, 90, 0, 58 },
+                    new int[] { 61, 32, -25, -25, 48, 31, 24, 15, 9, 17, 11, 5, 26, 42, 60, 61, 33, 32, 23, 5, 17, 23, 0, 80, 0, 83 },
+                    new int[] { 72, 22, -18, -14, 37, 31, 24, 12, 15, 15, 10, 7, 19, 29, 44, 72, 22, 19, 14, 18, 22, 22, 0, 30, 0, 24 },
+                    new int[] { 49, 51, -36, 24, 40, 45, 42, -34, -51, -29, 12, 29, 37, 14, 37, 48, 49, 37, 51, 37, 14, 22, 0, 110, 1, 63 },
+                    new int[] { 42, 30, -29, 15, 37, 43, 41, -26, -30, -22, 8, 26, 32, 25, 31, 42, 39, 30, 30, 30, 20, 25, 0, 120, 1, 77 },
+                    new int[] { 33, 30, -12, 3, 46, 31, 24, 31, 29, 19, 12, 5, 15, 15, 26, 33, 13, 24, 24, 30, 15, 24, 0, 70, 0, 31 },
+                    new int[] { 49, 21, -17, -12, 47, 31, 24, 11, 12, 11, 12, 8, 19, 27, 47, 49, 32, 19, 17, 16, 17, 21, 0, 80, 0, 43 },
+                    new int[] { 34, 30, -23, 17, 38, 43, 42, -18, -30, -19, 1, 19, 25, 16, 24, 34, 33, 23, 30, 29, 24, 27, 0, 30, 1, 47 }
+                };
+                string[] weaponNames = new string[]
+                {
+                    "LEATHER WHIP",
+                    "FLAME WHIP",
+                    "VAMPIRE KILLER",
+                    "PLATINUM BLADE",
+                    "DEMON SWORD",
+                    "LIGHTNING HAMMER",
+                    "MURAMASA",
+                    "VJAYA",
+                    "CRISSAEGRIM"
+                };
+                weapons[0][(int)22] = SPDefines_Fields.IMG_WEAPON_LEATHERWHIP;
+                weapons[1][(int)22] = SPDefines_Fields.IMG_WEAPON_FLAMEWHIP;
+                weapons[2][(int)22] = SPDefines_Fields.IMG_WEAPON_HOLYWHIP;
+                weapons[3][(int)22] = SPDefines_Fields.IMG_WEAPON_PLATINUMBLADE;
+                weapons[4][(int)22] = SPDefines_Fields.IMG_WEAPON_DEMONSWORD;
+                weapons[5][(int)22] = SPDefines_Fields.IMG_WEAPON_LIGHTNINGHAMMER;
+                weapons[6][(int)22] = SPDefines_Fields.IMG_WEAPON_MURAMASA;
+                weapons[7][(int)22] = SPDefines_Fields.IMG_WEAPON_VJAYA;
+                weapons[8][(int)22] = SPDefines_Fields.IMG_WEAPON_CRISSAEGRIM;
+                int[] wep = weapons[(int)weaponID];
+                int cIdx = 0;
+                this.m_weapon.frameWidth = wep[cIdx++];
+                this.m_weapon.frameHeight = wep[cIdx++];
+                for (int i = 0; i < 5; i++)
+                {
+                    this.m_weapon.frameOffsetsX[i] = wep[cIdx++];
+                }
+                for (int i = 0; i < 5; i++)
+                {
+                    this.m_weapon.frameOffsetsY[i] = wep[cIdx++];
+                }
+                for (int i = 0; i < 5; i++)
+                {
+                    this.m_weapon.frameCollisionX[i] = wep[cIdx++];
+                }
+                for (int i = 0; i < 5; i++)
+                {
+                    this.m_weapon.frameCollisionY[i] = wep[cIdx++];
+                }
+                this.m_weapon.imgID = wep[cIdx++];
+                this.m_weapon.speed = wep[cIdx++];
+                this.m_weapon.type = wep[cIdx++];
+                this.m_weapon.damage = wep[cIdx++];
+                this.m_weapon.name = weaponNames[(int)weaponID];
+                bool flag2 = (int)this.TILE_SIZE == 8;
+                if (flag2)
+                {
+                    this.m_weapon.frameWidth /= 2;
+                    this.m_weapon.frameHeight /= 2;
+                    for (int i = 0; i < 5; i++)
+                    {
+                        this.m_weapon.frameOffsetsX[i] /= 2;
+                        this.m_weapon.frameOffsetsY[i] /= 2;
+                        this.m_weapon.frameCollisionX[i] /= 2;
+                        this.m_weapon.frameCollisionY[i] /= 2;
+                    }
+                }
+                this.m_weapon.wtype = weaponID;
+                this.calculateEquipStats();
+            }
+        }
+
+        public virtual bool doItemUsed(int itemID)
+        {
+            bool flag = itemID < 0 || itemID >= this.m_inventory.Length;
+            bool result;
+            if (flag)
+            {
+                result = false;
+            }
+            else
+            {
+                bool flag2 = this.m_inventory[itemID] <= 0;
+                if (flag2)
+                {
+                    result = false;
+                }
+                else
+                {
+                    bool flag3 = this.Silenced && itemID >= 12 && itemID <= 20;
+                    if (flag3)
+                    {
+                        result = false;
+                    }
+                    else
+                    {
+                        switch (itemID)
+                        {
+                            case 0:
+                                this.m_pStats.currHP += (short)(this.MaxHealth / 5);
+                                break;
+                            case 1:
+                                this.m_pStats.currHP += (short)(this.MaxHealth / 4);
+                                break;
+                            case 2:
+                                this.m_pStats.currHP += (short)(this.MaxHealth / 8);
+                                break;
+                            case 3:
+                                this.m_pStats.currHP += (short)(this.MaxHealth / 20);
+                                break;
+                            case 4:
+                                this.m_pStats.currHP += (short)(this.MaxHealth / 10);
+                                break;
+                            case 5:
+                                this.m_pStats.currHP += (short)(this.MaxHealth / 2);
+                                break;
+                            case 6:
+                                this.m_pStats.currHP += (short)(this.MaxHealth / 3);
+                                break;
+                            case 7:
+                                this.m_pStats.currHP += (short)((sbyte)50);
+                                break;
+                            case 8:
+                                this.m_pStats.currMP += (short)((sbyte)25);
+                                break;
+                            case 9:
+                                this.m_pStats.currHP += (short)this.MaxHealth;
+                                break;
+                            case 10:
+                                this.m_pStats.currMP += (short)this.MaxMana;
+                                break;
+                            case 11:
+                                this.m_pStats.currHP += (short)this.MaxHealth;
+                                this.m_pStats.currMP += (short)this.MaxMana;
+                                break;
+                            case 12:
+                                this.m_projectile = 1;
+                                break;
+                            case 13:
+                                this.m_projectile = 3;
+                                break;
+                            case 14:
+                                this.m_projectile = 4;
+                                break;
+                            case 15:
+                                this.m_projectile = 5;
+                                break;
+                            case 16:
+                                this.m_projectile = 6;
+                                break;
+                            case 17:
+                                this.m_projectile = 8;
+                                break;
+                            case 18:
+                                this.m_projectile = 9;
+                                break;
+                            case 19:
+                                this.m_projectile = 12;
+                                break;
+                            case 20:
+                                this.m_projectile = 13;
+                                break;
+
+                        }
+                        bool flag4 = this.Health > this.MaxHealth;
+                        if (flag4)
+                        {
+                            this.m_pStats.currHP = (short)this.MaxHealth;
+                        }
+                        bool flag5 = this.Mana > this.MaxMana;
+                        if (flag5)
+                        {
+                            this.m_pStats.currMP = (short)this.MaxMana;
+                        }
+                        bool flag6 = itemID > 11;
+                        if (flag6)
+                        {
+                            bool flag7 = (int)this.m_pStats.currMP < this.m_magix[this.m_projectile].cost;
+                            if (flag7)
+                            {
+                                result = false;
+                                return result;
+                            }
+                            this.m_maingameState.addProjectile(this.castMagix());
+                        }
+                        result = true;
+                    }
+                }
+            }
+            return result;
+        }
+
+        public virtual void useItem()
+        {
+            bool flag = this.m_offhand > 11;
+            if (flag)
+            {
+                this.m_maingameState.addProjectile(this.useOffhand());
+            }
+        }
+
+        public virtual void startPetrified()
+        {
+            this.m_stoneTimer = DashResourceProvider.getTime(1);
+            this.velX = 0;
+        }
+
+        public virtual void startSilence()
+        {
+            this.m_silenceTimer = DashResourceProvider.getTime(1);
+        }
+
+        protected internal virtual bool drawAttacking(GraphicsEngine g, int offsetX, int offsetY)
+        {
+            bool flag = this.m_torsoAnim < 7 || this.m_torsoAnim > 20;
+            bool result;
+            if (flag)
+            {
+                result = false;
+            }
+            else
+            {
+                int attackEndPoint = 0;
+                bool flag2 = this.m_weapon.type == 0;
+                if (flag2)
+                {
+                    attackEndPoint = 7;
+                }
+                else
+                {
+                    bool flag3 = this.m_weapon.type == 1;
+                    if (flag3)
+                    {
+                        attackEndPoint = 13;
+                    }
+                }
+                int arrowAnim = this.m_torsoAnim - attackEndPoint;
+                bool flag4 = this.m_weapon.type == 0;
+                if (flag4)
+                {
+                    bool flag5 = this.m_torsoAnim > 9;
+                    if (flag5)
+                    {
+                        arrowAnim--;
+                    }
+                }
+                else
+                {
+                    bool flag6 = this.m_weapon.type == 1;
+                    if (flag6)
+                    {
+                        bool flag7 = this.m_torsoAnim > 15;
+                        if (flag7)
+                        {
+                            arrowAnim--;
+                        }
+                        bool flag8 = this.m_torsoAnim > 17;
+                        if (flag8)
+                        {
+                            arrowAnim--;
+                        }
+                        bool flag9 = this.m_torsoAnim > 19;
+                        if (flag9)
+                        {
+                            arrowAnim--;
+                        }
+                    }
+                }
+                bool facingRight = this.facingRight;
+                if (facingRight)
+                {
+                    this.m_imgTorso.draw(g, offsetX + this.pos.x, offsetY + this.pos.y, this.m_torsoAnim, 20);
+                    DashResourceProvider.getImage((int)this.m_weapon.imgID).draw(g, offsetX + this.pos.x + (int)this.m_weapon.frameOffsetsX[arrowAnim], offsetY + this.pos.y + (int)this.m_weapon.frameOffsetsY[arrowAnim], arrowAnim, 20);
+                    bool flag10 = this.m_torsoAnim == 9 || this.m_torsoAnim == 15 || this.m_torsoAnim == 17 || this.m_torsoAnim == 19;
+                    if (flag10)
+                    {
+                        this.m_imgTorso.draw(g, offsetX + this.pos.x + this.m_imgTorso.Width, offsetY + this.pos.y, this.m_torsoAnim + 1, 20);
+                    }
+                }
+                else
+                {
+                    this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y, this.m_torsoAnim, 20);
+                    DashResourceProvider.getImage((int)this.m_weapon.imgID).drawFlipped(g, offsetX + this.pos.x + this.pos.dx - (int)this.m_weapon.frameOffsetsX[arrowAnim], offsetY + this.pos.y + (int)this.m_weapon.frameOffsetsY[arrowAnim], arrowAnim, 24);
+                    bool flag11 = this.m_torsoAnim == 9 || this.m_torsoAnim == 15 || this.m_torsoAnim == 17 || this.m_torsoAnim == 19;
+                    if (flag11)
+                    {
+                        this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x - this.m_imgTorso.Width, offsetY + this.pos.y, this.m_torsoAnim + 1, 20);
+                    }
+                }
+                result = true;
+            }
+            return result;
+        }
+
+        protected internal virtual void setupMagic()
+        {
+            for (int i = 0; i < this.m_magix.Length; i++)
+            {
+                this.m_magix[i] = new Magic();
+            }
+            this.m_magix[0].imgID = SPDefines_Fields.IMG_WEAPON_AXEOFPWNAGE;
+            this.m_magix[0].animSpeed = 100;
+            this.m_magix[0].loopingAnimation = true;
+            this.m_magix[0].initXVel = (int)this.TILE_SIZE * 2 / 4;
+            this.m_magix[0].initYVel = -(int)this.TILE_SIZE / 2;
+            this.m_magix[0].constantVel = false;
+            this.m_magix[0].lifetime = 2000;
+            this.m_magix[0].tail = false;
+            this.m_magix[0].tailColor = 0;
+            this.m_magix[0].type = 3;
+            this.m_magix[0].collideWithWorld = false;
+            this.m_magix[0].cost = 5;
+            this.m_magix[0].damage = 11;
+            this.m_magix[0].name = "THROWING AXE";
+            this.m_magix[1].imgID = SPDefines_Fields.IMG_MAGIC_ICEBOLT;
+            this.m_magix[1].animSpeed = 100;
+            this.m_magix[1].loopingAnimation = true;
+            this.m_magix[1].initXVel = (int)this.TILE_SIZE * 3 / 4;
+            this.m_magix[1].initYVel = 0;
+            this.m_magix[1].constantVel = true;
+            this.m_magix[1].lifetime = 2000;
+            this.m_magix[1].tail = true;
+            this.m_magix[1].tailColor = 65485;
+            this.m_magix[1].type = 0;
+            this.m_magix[1].collideWithWorld = false;
+            this.m_magix[1].cost = 0;
+            this.m_magix[1].damage = 28;
+            this.m_magix[1].name = "ICEBOLT";
+            this.m_magix[2].imgID = SPDefines_Fields.IMG_MAGIC_FIREBALL;
+            this.m_magix[2].animSpeed = 100;
+            this.m_magix[2].loopingAnimation = true;
+            this.m_magix[2].initXVel = (int)this.TILE_SIZE * 3 / 4;
+            this.m_magix[2].initYVel = 0;
+            this.m_magix[2].constantVel = true;
+            this.m_magix[2].lifetime = 2000;
+            this.m_magix[2].tail = true;
+            this.m_magix[2].tailColor = 16711680;
+            this.m_magix[2].type = 1;
+            this.m_magix[2].collideWithWorld = false;
+            this.m_magix[2].cost = 5;
+            this.m_magix[2].damage = 8;
+            this.m_magix[2].name = "FIREBALL";
+            this.m_magix[3].imgID = SPDefines_Fields.IMG_MAGIC_BUBBLE;
+            this.m_magix[3].animSpeed = 100;
+            this.m_magix[3].loopingAnimation = true;
+            this.m_magix[3].initXVel = 0;
+            this.m_magix[3].initYVel = 0;
+            this.m_magix[3].constantVel = true;
+            this.m_magix[3].lifetime = 5000;
+            this.m_magix[3].tail = false;
+            this.m_magix[3].tailColor = 0;
+            this.m_magix[3].type = 4;
+            this.m_magix[3].collideWithWorld = false;
+            this.m_magix[3].cost = 0;
+            this.m_magix[3].damage = 0;
+            this.m_magix[3].name = "BUBBLE";
+            this.m_magix[4].imgID = SPDefines_Fields.IMG_MAGIC_REFLECT;
+            this.m_magix[4].animSpeed = 100;
+            this.m_magix[4].loopingAnimation = true;
+            this.m_magix[4].initXVel = 0;
+            this.m_magix[4].initYVel = 0;
+            this.m_magix[4].constantVel = true;
+            this.m_magix[4].lifetime = 3500;
+            this.m_magix[4].tail = false;
+            this.m_magix[4].tailColor = 0;
+            this.m_magix[4].type = 4;
+            this.m_magix[4].collideWithWorld = false;
+            this.m_magix[4].cost = 0;
+            this.m_magix[4].damage = 0;
+            this.m_magix[4].name = "REFLECT";
+            this.m_magix[5].imgID = SPDefines_Fields.IMG_MAGIC_LIGHTNING;
+            this.m_magix[5].animSpeed = (int)((short)150);
+            this.m_magix[5].loopingAnimation = false;
+            this.m_magix[5].initXVel = 0;
+            this.m_magix[5].initYVel = 0;
+            this.m_magix[5].constantVel = true;
+            this.m_magix[5].lifetime = (int)((short)300);
+            this.m_magix[5].tail = true;
+            this.m_magix[5].tailColor = 9894655;
+            this.m_magix[5].type = 0;
+            this.m_magix[5].collideWithWorld = false;
+            this.m_magix[5].cost = 0;
+            this.m_magix[5].damage = (int)((sbyte)35);
+            this.m_magix[5].name = "LIGHTNING";
+            this.m_magix[6].imgID = SPDefines_Fields.IMG_BOSS_SPOTFIRE;
+            this.m_magix[6].animSpeed = (int)((short)50);
+            this.m_magix[6].loopingAnimation = true;
+            this.m_magix[6].initXVel = 0;
+            this.m_magix[6].initYVel = 0;
+            this.m_magix[6].constantVel = false;
+            this.m_magix[6].lifetime = (int)((short)300);
+            this.m_magix[6].tail = false;
+            this.m_magix[6].tailColor = 0;
+            this.m_magix[6].type = 4;
+            this.m_magix[6].collideWithWorld = false;
+            this.m_magix[6].cost = 0;
+            this.m_magix[6].damage = (int)((sbyte)30);
+            this.m_magix[6].name = "FIRE STORM";
+            this.m_magix[7].imgID = SPDefines_Fields.IMG_MAGIC_CROSS;
+            this.m_magix[7].animSpeed = (int)((short)100);
+            this.m_magix[7].loopingAnimation = true;
+            this.m_magix[7].initXVel = (int)this.TILE_SIZE * 2 / 4;
+            this.m_magix[7].initYVel = 0;
+            this.m_magix[7].constantVel = true;
+            this.m_magix[7].lifetime = (int)((short)4000);
+            this.m_magix[7].tail = false;
+            this.m_magix[7].tailColor = 0;
+            this.m_magix[7].type = 5;
+            this.m_magix[7].collideWithWorld = false;
+            this.m_magix[7].cost = 5;
+            this.m_magix[7].damage = 10;
+            this.m_magix[7].name = "CROSS";
+            this.m_magix[8].imgID = SPDefines_Fields.IMG_MAGIC_HEAL;
+            this.m_magix[8].animSpeed = (int)((short)100);
+            this.m_magix[8].loopingAnimation = false;
+            this.m_magix[8].initXVel = 0;
+            this.m_magix[8].initYVel = 0;
+            this.m_magix[8].constantVel = true;
+            this.m_magix[8].lifetime = (int)((short)2000);
+            this.m_magix[8].tail = false;
+            this.m_magix[8].tailColor = 0;
+            this.m_magix[8].type = 4;
+            this.m_magix[8].collideWithWorld = false;
+            this.m_magix[8].cost = 0;
+            this.m_magix[8].damage = (int)((sbyte)80);
+            this.m_magix[8].name = "HEAL";
+            this.m_magix[9].imgID = SPDefines_Fields.IMG_MAGIC_METEOR;
+            this.m_magix[9].animSpeed = (int)((short)100);
+            this.m_magix[9].loopingAnimation = false;
+            this.m_magix[9].initXVel = 0;
+            this.m_magix[9].initYVel = 0;
+            this.m_magix[9].constantVel = true;
+            this.m_magix[9].lifetime = (int)((short)20000);
+            this.m_magix[9].tail = false;
+            this.m_magix[9].tailColor = 0;
+            this.m_magix[9].type = 4;
+            this.m_magix[9].collideWithWorld = true;
+            this.m_magix[9].cost = 0;
+            this.m_magix[9].damage = (int)((sbyte)80);
+            this.m_magix[9].name = "METEOR";
+            this.m_magix[10].imgID = SPDefines_Fields.IMG_MAGIC_DOVES;
+            this.m_magix[10].animSpeed = (int)((short)50);
+            this.m_magix[10].loopingAnimation = true;
+            this.m_magix[10].initXVel = (int)this.TILE_SIZE * 2 / 4;
+            this.m_magix[10].initYVel = 0;
+            this.m_magix[10].constantVel = true;
+            this.m_magix[10].lifetime = (int)((short)4000);
+            this.m_magix[10].tail = false;
+            this.m_magix[10].tailColor = 0;
+            this.m_magix[10].type = 8;
+            this.m_magix[10].collideWithWorld = false;
+            this.m_magix[10].cost = 12;
+            this.m_magix[10].damage = (int)((sbyte)22);
+            this.m_magix[10].name = "DOVES";
+            this.m_magix[11].imgID = SPDefines_Fields.IMG_MAGIC_SACREDCROSS;
+            this.m_magix[11].animSpeed = (int)((short)100);
+            this.m_magix[11].loopingAnimation = true;
+            this.m_magix[11].initXVel = (int)this.TILE_SIZE * 2 / 4;
+            this.m_magix[11].initYVel = -(int)this.TILE_SIZE / 8;
+            this.m_magix[11].constantVel = true;
+            this.m_magix[11].lifetime = (int)((short)4000);
+            this.m_magix[11].tail = false;
+            this.m_magix[11].tailColor = 0;
+            this.m_magix[11].type = 10;
+            this.m_magix[11].collideWithWorld = false;
+            this.m_magix[11].cost = 7;
+            this.m_magix[11].damage = (int)((sbyte)20);
+            this.m_magix[11].name = "SACRED CROSS";
+            this.m_magix[12].imgID = SPDefines_Fields.IMG_MAGIC_GAMBLER;
+            this.m_magix[12].animSpeed = (int)((short)75);
+            this.m_magix[12].loopingAnimation = true;
+            this.m_magix[12].initXVel = 0;
+            this.m_magix[12].initYVel = 0;
+            this.m_magix[12].constantVel = true;
+            this.m_magix[12].lifetime = (int)((short)2000);
+            this.m_magix[12].tail = false;
+            this.m_magix[12].tailColor = 0;
+            this.m_magix[12].type = 4;
+            this.m_magix[12].collideWithWorld = false;
+            this.m_magix[12].cost = 0;
+            this.m_magix[12].damage = (int)((sbyte)1);
+            this.m_magix[12].name = "GAMBLER";
+            this.m_magix[13].imgID = SPDefines_Fields.IMG_MAGIC_FIREBALL;
+            this.m_magix[13].animSpeed = (int)((short)100);
+            this.m_magix[13].loopingAnimation = false;
+            this.m_magix[13].initXVel = (int)this.TILE_SIZE / 8;
+            this.m_magix[13].initYVel = 0;
+            this.m_magix[13].constantVel = true;
+            this.m_magix[13].lifetime = (int)((short)5000);
+            this.m_magix[13].tail = false;
+            this.m_magix[13].tailColor = 0;
+            this.m_magix[13].type = 4;
+            this.m_magix[13].collideWithWorld = false;
+            this.m_magix[13].cost = 0;
+            this.m_magix[13].damage = 45;
+            this.m_magix[13].name = "HELLFIRE";
+        }
+
+        protected internal virtual void doSlide()
+        {
+            bool flag = this.m_specialAnim == 0 && this.m_torsoAnim <= 5;
+            if (flag)
+            {
+                this.m_torsoAnim = 28;
+                this.m_legAnim = 12;
+                this.m_tAnimStart = DashResourceProvider.getTime(1);
+                this.velX = 0;
+            }
+            AEERect slideCheck = new AEERect(this.pos);
+            slideCheck.y += (int)this.TILE_SIZE * 2;
+            slideCheck.dy -= (int)this.TILE_SIZE * 2 + 1;
+            slideCheck.dx += (int)this.TILE_SIZE * 2 - 1;
+            bool flag2 = !this.facingRight;
+            if (flag2)
+            {
+                slideCheck.x -= (int)this.TILE_SIZE * 2;
+            }
+            bool flag3 = this.m_maingameState.m_world.QueryStaticCollision(slideCheck, 19);
+            if (!flag3)
+            {
+                this.m_slideVel = (int)this.TILE_SIZE + (int)this.TILE_SIZE / 4;
+                this.m_slideTimer = DashResourceProvider.getTime(1);
+                this.m_torsoAnim = 30;
+                this.m_legAnim = 10;
+                this.pos.y += (int)this.TILE_SIZE * 2;
+                this.pos.dy -= (int)this.TILE_SIZE * 2;
+                this.pos.dx += (int)this.TILE_SIZE * 2;
+                this.m_kneelTimer = -1L;
+                bool flag4 = !this.facingRight;
+                if (flag4)
+                {
+                    this.pos.x -= (int)this.TILE_SIZE * 2;
+                }
+            }
+        }
+    }
+}

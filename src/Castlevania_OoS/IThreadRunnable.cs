@@ -1,0 +1,7 @@
+namespace Castlevania_OoS
+{
+	public interface IThreadRunnable
+	{
+		void  Run();
+	}
+}
