@@ -58,6 +58,9 @@ namespace Castlevania_OoS
         public const int KEY_0 = 17;
         public const int KEY_STAR = 18;
         public const int KEY_POUND = 19;
+        public const int SK_UP = KEY_UP, SK_DOWN = KEY_DOWN, SK_LEFT = KEY_LEFT, SK_RIGHT = KEY_RIGHT, SK_OK = KEY_SELECT;
+        public const int SK_SOFT1 = KEY_SOFTLEFT, SK_SOFT2 = KEY_SOFTRIGHT, SK_CLEAR = KEY_CLR;
+        public const int OK_2 = KEY_2, OK_4 = KEY_4, OK_ENTER = KEY_5, OK_6 = KEY_6, OK_8 = KEY_8;
         //*****************************************************
 
         //***********************VARIABLES*********************
@@ -178,7 +181,7 @@ public DashEngine dashEngine;
             {
                 try
                 {
-                    m_pProvider = new DashResourceProvider((AppStateHandler)this, "\\metainfo.bin");
+                    m_pProvider = new DashResourceProvider(this, "/metainfo.bin");
                 }
                 catch (System.IO.IOException) { }
             }
@@ -430,15 +433,6 @@ public DashEngine dashEngine;
             allowKeyEvent = true;
             if (e.KeyCode == Keys.F1)
             {
-                keyPressed(KEY_SOFTLEFT);
-            }
-            if (e.KeyCode == Keys.F2)
-            {
-                keyPressed(KEY_SOFTRIGHT);
-            }
-
-            if (e.KeyCode == Keys.F1)
-            {
                 keyReleased(KEY_SOFTLEFT);
             }
             if (e.KeyCode == Keys.F2)
@@ -673,7 +667,7 @@ public DashEngine dashEngine;
                 {
                     while (!systemPause && !finished)
                     {
-                        GraphicsEngine.CurrentTimeMillis();
+                        int frameStart = GraphicsEngine.CurrentTimeMillis();
 
                         if (paintActionDone && m_gameState != null)
                         {
@@ -723,9 +717,14 @@ public DashEngine dashEngine;
                         }
                         if (closeApplication)
                             break;
+                        // fixed pace: about 30 game frames a second
+                        int frameLeft = 33 - (GraphicsEngine.CurrentTimeMillis() - frameStart);
+                        if (frameLeft > 0)
+                            Thread.Sleep(frameLeft);
                     }
                     if (closeApplication)
                         break;
+                    Thread.Sleep(33);
                 }
                 DashResourceProvider.stopSound(true);
                 if (DeviceisV6)

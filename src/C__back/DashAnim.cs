@@ -1,5 +1,8 @@
 namespace Castlevania_OoS
 {
+	interface ORDERKNIGHT_Header
+	{
+	}
 	internal struct ORDERKNIGHT_Header_Fields
 	{
 		public static readonly int ANIM_EVT_ORDERKNIGHT_END = 0;

@@ -523,7 +523,7 @@ namespace Castlevania_OoS
                 string sFile = fileID.ToString();
 				sFile += ".mp3";
                 
-                string sFilePath = GraphicsEngine.APP_PATH + "\\res\\" + sFile;
+                string sFilePath = GraphicsEngine.APP_PATH + "/res/" + sFile;
 
 
 				m_currSound = fileID;

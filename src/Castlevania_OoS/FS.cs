@@ -163,11 +163,11 @@ namespace Castlevania_OoS
 				{
 					if (fileID == 228 || fileID == 89 || (0 <= fileID && fileID <= 29) || (35 <= fileID && fileID <= 92) || (231 <= fileID && fileID <= 234))
 					{
-						file.rawObject = new System.Drawing.Bitmap(GraphicsEngine.APP_PATH + GraphicsEngine.RES_PATH + "\\" + fileID);
+						file.rawObject = new System.Drawing.Bitmap(GraphicsEngine.APP_PATH + GraphicsEngine.RES_PATH + "/" + fileID);
 						return (Image) file.rawObject;
 					}
         	
-					file.data = getFile("\\" + fileID);
+					file.data = getFile("/" + fileID);
 				}
 				catch(System.Exception e) 
 				{}

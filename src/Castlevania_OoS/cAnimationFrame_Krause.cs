@@ -6,6 +6,9 @@ namespace Castlevania_OoS
     /// each state has animations (i.e. idle)
     /// each animation has some number of frames
     /// </summary>
+    interface KRAUSE_Header
+    {
+    }
     internal struct KRAUSE_Header_Fields
     {
         public static readonly int ANIM_EVT_KRAUSE_END = 0;

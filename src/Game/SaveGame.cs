@@ -103,7 +103,7 @@ namespace Castlevania_OoS
         {
             try
             {
-                using (FileStream bufoutf = new FileStream(GraphicsEngine.APP_PATH + @"\savedata.txt", FileMode.OpenOrCreate))
+                using (FileStream bufoutf = new FileStream(GraphicsEngine.APP_PATH + "/savedata.txt", FileMode.OpenOrCreate))
                 {
                     BinaryWriter bufout = new BinaryWriter(bufoutf);
                     bufout.Write(unlimitedItems);
@@ -173,7 +173,7 @@ namespace Castlevania_OoS
         {
             try
             {
-                using (FileStream bufOutF = new FileStream(GraphicsEngine.APP_PATH + @"\savedata.txt", FileMode.Open))
+                using (FileStream bufOutF = new FileStream(GraphicsEngine.APP_PATH + "/savedata.txt", FileMode.Open))
                 {
                     BinaryReader bufIn = new BinaryReader(bufOutF);
                     unlimitedItems = bufIn.ReadBoolean();

@@ -5,6 +5,11 @@ namespace Castlevania_OoS
 
     public class BossBattle : Game_Defines, SPDefines, BATBOSS_Header, DRACULA_Header, ORDERKNIGHT_Header, KRAUSE_Header, MEDUSA_Header
     {
+        public const int DRACULA = 0;
+        public const int ORDER_KNIGHT = 1;
+        public const int TWIN_BATS = 2;
+        public const int KRAUSE = 3;
+        public const int MEDUSA = 4;
         protected internal const int BBS_PREBATTLE = 0;
         protected internal const int BBS_ENTERBATTLE = 1;
         protected internal const int BBS_IDLE = 2;

@@ -16,9 +16,9 @@ namespace Castlevania_OoS
 			SaveGame curSave = m_handler.m_savedGame;
 			SavePrefs curPrefs = m_handler.m_savedPrefs;
 
-			if (File.Exists(GraphicsEngine.APP_PATH + "\\savedata.txt"))
+			if (File.Exists(GraphicsEngine.APP_PATH + "/savedata.txt"))
 			{
-				FileInfo newInfo = new FileInfo(GraphicsEngine.APP_PATH + "\\savedata.txt");
+				FileInfo newInfo = new FileInfo(GraphicsEngine.APP_PATH + "/savedata.txt");
 
 				try
 				{
@@ -34,14 +34,14 @@ namespace Castlevania_OoS
 			{
 				try
 				{
-					File.Create(GraphicsEngine.APP_PATH + "\\savedata.txt");
+					File.Create(GraphicsEngine.APP_PATH + "/savedata.txt").Close();
 				}
 				catch (Exception e) { }
 			}
 
-			if (File.Exists(GraphicsEngine.APP_PATH + "\\saveprefs.txt"))
+			if (File.Exists(GraphicsEngine.APP_PATH + "/saveprefs.txt"))
 			{
-				FileInfo newPrefsInfo = new FileInfo(GraphicsEngine.APP_PATH + "\\saveprefs.txt");
+				FileInfo newPrefsInfo = new FileInfo(GraphicsEngine.APP_PATH + "/saveprefs.txt");
 				
 				try 
 				{
@@ -57,7 +57,7 @@ namespace Castlevania_OoS
 			{
 				try
 				{
-					File.Create(GraphicsEngine.APP_PATH + "\\saveprefs.txt");
+					File.Create(GraphicsEngine.APP_PATH + "/saveprefs.txt").Close();
 				}
 				catch (Exception e) { }
 			}

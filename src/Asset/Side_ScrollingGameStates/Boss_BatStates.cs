@@ -1,5 +1,8 @@
 namespace Castlevania_OoS
 {
+	interface BATBOSS_Header
+	{
+	}
 	struct BATBOSS_Header_Fields
 	{
 		public static readonly int ANIM_EVT_BATBOSS_END = 0;

@@ -1,5 +1,8 @@
 namespace Castlevania_OoS
 {
+	interface MEDUSA_Header
+	{
+	}
 	struct MEDUSA_Header_Fields
 	{
 		public static readonly int ANIM_EVT_MEDUSA_END = 0;

@@ -2,6 +2,9 @@ using System;
 
 namespace Castlevania_OoS
 {
+    interface DRACULA_Header
+    {
+    }
     struct DRACULA_Header_Fields
     {
         public readonly static int ANIM_EVT_DRACULA_END = 0;

@@ -1,9 +1,6 @@
 using System;
 using System.Windows.Forms;
 using System.Collections;
-using Core.Graphics;
-using Core.Xml;
-using Core.Geom;
 using System.Drawing;
 
 namespace Castlevania_OoS
@@ -292,7 +289,7 @@ namespace Castlevania_OoS
 
             if (m_world.m_bossBattle != null)
             {
-                m_boss = new BossBattle(m_world.m_bossBattle.Value1, testNinja, m_world, (Game_Defines)this, m_world.m_bossBattle.pos);
+                m_boss = new BossBattle(m_world.m_bossBattle.Value1, testNinja, m_world, this, m_world.m_bossBattle.pos);
                 int whichBoss = m_boss.WhichBoss;
                 //no longer fight a boss you've slain
                 if (m_pSG.bossFights[whichBoss])

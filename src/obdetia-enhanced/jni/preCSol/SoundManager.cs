@@ -39,9 +39,10 @@ namespace Castlevania_OoS
         public static IntPtr GetStream(string filename)
         {
             byte[] bytes = Encoding.Default.GetBytes(filename + "\0");
+            if (hfile.IsAllocated)
+                hfile.Free();
             hfile = GCHandle.Alloc(bytes, GCHandleType.Pinned);
-            IntPtr ptr = new IntPtr(hfile.AddrOfPinnedObject().ToInt32() + 4);
-            hfile.Free();
+            IntPtr ptr = hfile.AddrOfPinnedObject();
             return ptr;
         }
 
@@ -147,7 +148,7 @@ namespace Castlevania_OoS
                         Init(44100, 16, 0);
                         SoundSystemClosed = false;
                     }
-                    string fileName = GraphicsEngine.APP_PATH + "\\res\\" + fileNO.ToString();
+                    string fileName = GraphicsEngine.APP_PATH + "/res/" + fileNO.ToString();
                     soundStream = GetStream(fileName);
                     arrSoundHandle[i] = Open(soundStream, 256, 0, 0);
                 }

@@ -10,7 +10,7 @@ namespace Castlevania_OoS
 
     public class GraphicsEngine
     {
-        public static string APP_PATH = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+        public static string APP_PATH = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
         public const int IGNORE = -1;
         public const int NONE = 0;
         public const int HCENTER = 1;
@@ -19,8 +19,8 @@ namespace Castlevania_OoS
         public const int RIGHT = 8;
         public const int TOP = 0x10;
         public const int BOTTOM = 0x20;
-        public static string LOGFILE_PATH = (APP_PATH + @"\LogFile.txt");
-        public static string RES_PATH = @"\res";
+        public static string LOGFILE_PATH = (APP_PATH + "/LogFile.txt");
+        public static string RES_PATH = "/res";
         public Graphics g;
         public static int SCREEN_HEIGHT;
         public static int SCREEN_WIDTH;
@@ -76,17 +76,22 @@ namespace Castlevania_OoS
             this.Alignment(ref x_dest, ref y_dest, width, height, anchor);
             if (transform == TRANS_MIRROR)
             {
+                // mirror through the transform: libgdiplus does not draw a source rect with a negative width
+                System.Drawing.Drawing2D.GraphicsState unmirrored = this.g.Save();
+                this.g.TranslateTransform((float) (2 * x_dest + width), 0f);
+                this.g.ScaleTransform(-1f, 1f);
                 Color pixel = ((Bitmap) src).GetPixel(0, 0);
                 int stransperent = pixel.ToArgb();
                 if ((stransperent == -1) || (stransperent == -65281))
                 {
                     this.imageTransperent.SetColorKey(System.Drawing.Color.FromArgb(stransperent), System.Drawing.Color.FromArgb(stransperent));
-                    this.g.DrawImage(src, new System.Drawing.Rectangle(x_dest, y_dest, width, height), x_src + width, y_src, -width, height, GraphicsUnit.Pixel, this.imageTransperent);
+                    this.g.DrawImage(src, new System.Drawing.Rectangle(x_dest, y_dest, width, height), x_src, y_src, width, height, GraphicsUnit.Pixel, this.imageTransperent);
                 }
                 else
                 {
-                    this.g.DrawImage(src, new System.Drawing.Rectangle(x_dest, y_dest, width, height), new System.Drawing.Rectangle(x_src + width, y_src, -width, height), GraphicsUnit.Pixel);
+                    this.g.DrawImage(src, new System.Drawing.Rectangle(x_dest, y_dest, width, height), new System.Drawing.Rectangle(x_src, y_src, width, height), GraphicsUnit.Pixel);
                 }
+                this.g.Restore(unmirrored);
             }
             else
             {
@@ -188,7 +193,7 @@ namespace Castlevania_OoS
 
         public void setColor(int rgb)
         {
-            currentColor = Color.FromArgb(rgb);
+            currentColor = Color.FromArgb(255, Color.FromArgb(rgb));
         }
 
         public void setColor(int red, int green, int blue)

@@ -3,6 +3,9 @@ using System.Windows.Forms;
 
 namespace Castlevania_OoS
 {
+interface SPDefines
+{
+}
 struct SPDefines_Fields
 {
 		public static readonly int FNT_LARGE = 0;

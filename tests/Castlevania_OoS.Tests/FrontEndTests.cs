@@ -1,0 +1,182 @@
+using System.Drawing;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using Castlevania_OoS;
+using Xunit;
+
+namespace Castlevania_OoS.Tests
+{
+    public class FrontEndTests
+    {
+        static TestEngine E { get { return TestGame.Engine; } }
+
+        [Fact]
+        public void StartGoesFromTheLogoThroughPrologueAndTitleToTheMenu()
+        {
+            Switcher hub = TestGame.Start();
+            Assert.IsType<gs_FTI>(hub.m_gameState);
+            Assert.True(File.Exists(TestGame.SavePath));
+            Assert.True(File.Exists(TestGame.PrefsPath));
+            hub.Update();
+            Assert.Equal(gs_MultiState.GSMS_Intro, TestGame.Screen(hub));
+            Thread.Sleep(3100);
+            TestGame.Step(hub, 2);
+            Assert.Equal(gs_MultiState.GSMS_Prologue, TestGame.Screen(hub));
+            E.Press(Keys.Return);
+            Assert.Equal(gs_MultiState.GSMS_Splash, TestGame.Screen(hub));
+            E.Press(Keys.Return);
+            Assert.Equal(gs_MultiState.GSMS_Menu, TestGame.Screen(hub));
+        }
+
+        [Fact]
+        public void MenuCyclesItsOptionsAndSkipsLoadAndHardModeWhenLocked()
+        {
+            Switcher hub = TestGame.Start("gs_Menu");
+            E.Press(Keys.Right);
+            E.Press(Keys.Return);
+            Assert.Equal(gs_MultiState.GSMS_Options, TestGame.Screen(hub));
+
+            TestGame.Go(hub, "gs_Menu");
+            E.Press(Keys.Left);
+            E.Press(Keys.Left);
+            E.Press(Keys.Return);
+            Assert.Equal(gs_MultiState.GSMS_Highscores, TestGame.Screen(hub));
+        }
+
+        [Fact]
+        public void MenuOffersLoadAndHardModeOnceProgressionAllows()
+        {
+            Switcher hub = TestGame.Start();
+            hub.m_savedPrefs.progression = 2;
+            TestGame.Go(hub, "gs_Menu");
+            E.Press(Keys.Left);
+            E.Press(Keys.Return);
+            Assert.Equal("gs_SideScrolling", hub.m_gameState.GetType().Name);
+
+            TestGame.Go(hub, "gs_Menu");
+            E.Press(Keys.Right);
+            E.Press(Keys.Right);
+            E.Press(Keys.Return);
+            Assert.Equal(gs_MultiState.GSMS_NewGame, TestGame.Screen(hub));
+            Assert.Equal(1, hub.tmpMode);
+        }
+
+        [Fact]
+        public void ExitAsksFirstAndYesEndsTheProgram()
+        {
+            Switcher hub = TestGame.Start("gs_Menu");
+            E.Press(Keys.F2);
+            Assert.Equal(gs_MultiState.GSMS_QuitConfirm, TestGame.Screen(hub));
+            E.Press(Keys.Left);
+            E.Press(Keys.Return);
+            Assert.Equal(gs_MultiState.GSMS_Menu, TestGame.Screen(hub));
+            Assert.False(DashEngine.closeApplication);
+
+            TestGame.Go(hub, "gs_Intro");
+            E.Press(Keys.F2);
+            Assert.True(DashEngine.closeApplication);
+        }
+
+        [Fact]
+        public void OptionsCycleTheSoundAndKeepItAfterARestart()
+        {
+            Switcher hub = TestGame.Start("gs_Options");
+            Assert.True((bool)hub.getAsset("dushEngineSuxx0rz"));
+            E.Press(Keys.Right);
+            Assert.Equal(DashResourceProvider.SOUND_SE, hub.m_savedPrefs.prefSoundOn);
+            E.Press(Keys.Right);
+            Assert.Equal(DashResourceProvider.SOUND_OFF, hub.m_savedPrefs.prefSoundOn);
+            E.Press(Keys.F2);
+            Assert.Equal(gs_MultiState.GSMS_Menu, TestGame.Screen(hub));
+
+            hub = TestGame.Restart();
+            Assert.Equal(DashResourceProvider.SOUND_OFF, hub.m_savedPrefs.prefSoundOn);
+        }
+
+        [Theory]
+        [InlineData("gs_Help")]
+        [InlineData("gs_About")]
+        [InlineData("gs_Credits")]
+        public void TextScreensScrollAndGoBack(string screen)
+        {
+            Switcher hub = TestGame.Start(screen);
+            Bitmap top = TestGame.Render(hub);
+            E.Press(Keys.Down);
+            E.Press(Keys.Down);
+            Assert.False(TestGame.SameImage(top, TestGame.Render(hub)));
+            E.Press(Keys.Up);
+            E.Press(Keys.Up);
+            Assert.True(TestGame.SameImage(top, TestGame.Render(hub)));
+            E.Press(Keys.F2);
+            Assert.Equal(gs_MultiState.GSMS_Menu, TestGame.Screen(hub));
+        }
+
+        [Fact]
+        public void HighScoresSwitchBetweenEasyAndHard()
+        {
+            Switcher hub = TestGame.Start();
+            hub.m_savedPrefs.highScores[5].score = 777;
+            TestGame.Go(hub, "gs_Highscores");
+            Bitmap easy = TestGame.Render(hub);
+            E.Press(Keys.Right);
+            Bitmap hard = TestGame.Render(hub);
+            Assert.False(TestGame.SameImage(easy, hard));
+            E.Press(Keys.Left);
+            Assert.True(TestGame.SameImage(easy, TestGame.Render(hub)));
+        }
+
+        [Fact]
+        public void NewGameTakesInitialsThenAsksForTheLevel()
+        {
+            Switcher hub = TestGame.Start("gs_Menu");
+            E.Press(Keys.Return);
+            Assert.Equal(gs_MultiState.GSMS_InputName, TestGame.Screen(hub));
+            E.Press(Keys.Up);
+            E.Press(Keys.Right);
+            E.Press(Keys.Right);
+            E.Press(Keys.Left);
+            E.Press(Keys.Return);
+            Assert.Equal("BA", hub.m_savedGame.initials);
+            Assert.Equal("gs_SideScrolling", hub.m_gameState.GetType().Name);
+        }
+
+        [Fact]
+        public void BackOnAShortInitialsBoxReturnsToTheMenu()
+        {
+            Switcher hub = TestGame.Start("gs_InputName");
+            E.Press(Keys.F2);
+            Assert.Equal(gs_MultiState.GSMS_Menu, TestGame.Screen(hub));
+        }
+
+        [Fact]
+        public void NewGameOverASaveAsksToOverwrite()
+        {
+            Switcher hub = TestGame.Start();
+            hub.m_savedPrefs.progression = 1;
+            TestGame.Go(hub, "gs_Menu");
+            E.Press(Keys.Right);
+            E.Press(Keys.Return);
+            Assert.Equal(gs_MultiState.GSMS_NewGame, TestGame.Screen(hub));
+            E.Press(Keys.Right);
+            E.Press(Keys.Return);
+            Assert.Equal(gs_MultiState.GSMS_Menu, TestGame.Screen(hub));
+            E.Press(Keys.Right);
+            E.Press(Keys.Return);
+            E.Press(Keys.Return);
+            Assert.Equal(gs_MultiState.GSMS_InputName, TestGame.Screen(hub));
+        }
+
+        [Fact]
+        public void TapsOnTheMenuArrowsAndEntryActLikeKeys()
+        {
+            Switcher hub = TestGame.Start("gs_Menu");
+            TestGame.Render(hub);
+            Point right = TestGame.StylusBox(1);
+            Point entry = TestGame.StylusBox(2);
+            E.Tap(right.X, right.Y);
+            E.Tap(entry.X, entry.Y);
+            Assert.Equal(gs_MultiState.GSMS_Options, TestGame.Screen(hub));
+        }
+    }
+}

@@ -1,0 +1,110 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using Castlevania_OoS;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Castlevania_OoS.Tests
+{
+    // the program as DashEngine joins it: keys go through its key handlers, states through its Switcher
+    public class TestEngine : DashEngine
+    {
+        public Switcher Hub
+        {
+            get { return (Switcher)m_gameState; }
+        }
+
+        public void Press(Keys key)
+        {
+            OnKeyDown(new KeyEventArgs(key));
+            OnKeyUp(new KeyEventArgs(key));
+            Hub.Update();
+        }
+
+        public void Tap(int x, int y)
+        {
+            OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
+            Hub.Update();
+        }
+    }
+
+    public static class TestGame
+    {
+        public static readonly TestEngine Engine = new TestEngine();
+        public static readonly string SavePath = GraphicsEngine.APP_PATH + "/savedata.txt";
+        public static readonly string PrefsPath = GraphicsEngine.APP_PATH + "/saveprefs.txt";
+
+        // the program's start with no save files; returns the hub at the state asked for
+        public static Switcher Start(string state = null)
+        {
+            File.Delete(SavePath);
+            File.Delete(PrefsPath);
+            return Restart(state);
+        }
+
+        // the program's start with the save files left as they are
+        public static Switcher Restart(string state = null)
+        {
+            Engine.RequestStateChange("Switcher");
+            Switcher hub = Engine.Hub;
+            if (state != null)
+                Go(hub, state);
+            return hub;
+        }
+
+        public static void Go(Switcher hub, string state)
+        {
+            hub.RequestStateChange(state);
+            hub.Update();
+        }
+
+        public static void Step(Switcher hub, int frames)
+        {
+            for (int i = 0; i < frames; i++)
+                hub.Update();
+        }
+
+        public static int Screen(Switcher hub)
+        {
+            gs_MultiState s = hub.m_gameState as gs_MultiState;
+            return s == null ? -1 : s.m_whichState;
+        }
+
+        public static Bitmap Render(Switcher hub)
+        {
+            Bitmap bmp = new Bitmap(GraphicsEngine.SCREEN_WIDTH, GraphicsEngine.SCREEN_HEIGHT);
+            using (Graphics g = Graphics.FromImage(bmp))
+            {
+                GraphicsEngine ge = new GraphicsEngine();
+                ge.SetGraphics(g);
+                ge.setColor(Color.Black);
+                ge.fillRect(0, 0, bmp.Width, bmp.Height);
+                hub.Render(ge);
+            }
+            return bmp;
+        }
+
+        public static bool SameImage(Bitmap a, Bitmap b)
+        {
+            for (int y = 0; y < a.Height; y++)
+                for (int x = 0; x < a.Width; x++)
+                    if (a.GetPixel(x, y) != b.GetPixel(x, y))
+                        return false;
+            return true;
+        }
+
+        // the centre of the stylus box with this index, as the last Render registered it
+        public static Point StylusBox(int index)
+        {
+            for (int y = 0; y < GraphicsEngine.SCREEN_HEIGHT; y += 2)
+                for (int x = 0; x < GraphicsEngine.SCREEN_WIDTH; x += 2)
+                    if (DashStylus.IsOnMenu(x, y) == index)
+                        return new Point(x + 2, y + 2);
+            throw new InvalidOperationException("no stylus box " + index);
+        }
+    }
+}
