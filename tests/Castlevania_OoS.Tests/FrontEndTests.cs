@@ -18,7 +18,7 @@ namespace Castlevania_OoS.Tests
             Assert.IsType<gs_FTI>(hub.m_gameState);
             Assert.True(File.Exists(TestGame.SavePath));
             Assert.True(File.Exists(TestGame.PrefsPath));
-            hub.Update();
+            TestGame.Step(hub, 2);
             Assert.Equal(gs_MultiState.GSMS_Intro, TestGame.Screen(hub));
             Thread.Sleep(3100);
             TestGame.Step(hub, 2);
@@ -50,7 +50,6 @@ namespace Castlevania_OoS.Tests
             Switcher hub = TestGame.Start();
             hub.m_savedPrefs.progression = 2;
             TestGame.Go(hub, "gs_Menu");
-            E.Press(Keys.Left);
             E.Press(Keys.Return);
             Assert.Equal("gs_SideScrolling", hub.m_gameState.GetType().Name);
 
@@ -83,15 +82,20 @@ namespace Castlevania_OoS.Tests
         {
             Switcher hub = TestGame.Start("gs_Options");
             Assert.True((bool)hub.getAsset("dushEngineSuxx0rz"));
+            int mode = DashResourceProvider.getSoundOn();
             E.Press(Keys.Right);
-            Assert.Equal(DashResourceProvider.SOUND_SE, hub.m_savedPrefs.prefSoundOn);
+            Assert.Equal((mode + 1) % 3, hub.m_savedPrefs.prefSoundOn);
             E.Press(Keys.Right);
-            Assert.Equal(DashResourceProvider.SOUND_OFF, hub.m_savedPrefs.prefSoundOn);
+            E.Press(Keys.Right);
+            E.Press(Keys.Left);
+            Assert.Equal((mode + 2) % 3, hub.m_savedPrefs.prefSoundOn);
             E.Press(Keys.F2);
             Assert.Equal(gs_MultiState.GSMS_Menu, TestGame.Screen(hub));
 
+            DashResourceProvider.setSound(mode);
             hub = TestGame.Restart();
-            Assert.Equal(DashResourceProvider.SOUND_OFF, hub.m_savedPrefs.prefSoundOn);
+            Assert.Equal((mode + 2) % 3, hub.m_savedPrefs.prefSoundOn);
+            Assert.Equal((mode + 2) % 3, DashResourceProvider.getSoundOn());
         }
 
         [Theory]

@@ -18,6 +18,8 @@ namespace Castlevania_OoS
 		protected internal DashEngine m_handler;
 		// requests come from the game thread and the UI thread: the swap happens at the start of Update
 		private string m_nextState;
+		// the level, also while a scene it started (the reaper) stands in its place
+		private gs_SideScrolling m_level;
 
 		public Switcher()
 		{
@@ -65,8 +67,11 @@ namespace Castlevania_OoS
 			m_gameState = null;
 			if (old != null)
 				old.Destroy();
+			if (m_level != null && m_level != old)
+				m_level.Destroy();
+			m_level = null;
 			if (which == -1)
-				m_gameState = new gs_SideScrolling(this, m_savedGame.warpLevel, m_savedGame.warpPortal);
+				m_gameState = m_level = new gs_SideScrolling(this, m_savedGame.warpLevel, m_savedGame.warpPortal);
 			else
 				m_gameState = new gs_MultiState(this, which, 0);
 		}
