@@ -25,6 +25,15 @@ namespace Castlevania_OoS.Tests
             Hub.Update();
         }
 
+        // holds a key down for some frames, then lets it go
+        public void Hold(Keys key, int frames)
+        {
+            OnKeyDown(new KeyEventArgs(key));
+            TestGame.Step(Hub, frames);
+            OnKeyUp(new KeyEventArgs(key));
+            Hub.Update();
+        }
+
         public void Tap(int x, int y)
         {
             OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
@@ -59,6 +68,26 @@ namespace Castlevania_OoS.Tests
         public static void Go(Switcher hub, string state)
         {
             hub.RequestStateChange(state);
+            hub.Update();
+        }
+
+        // a fresh game entered at this level (counted from 1) and portal, its fade-in skipped
+        public static gs_SideScrolling StartLevel(int level, int portal)
+        {
+            Switcher hub = Start();
+            hub.m_savedGame.warpLevel = level;
+            hub.m_savedGame.warpPortal = portal;
+            Go(hub, "level");
+            Skip(hub, 3100);
+            return (gs_SideScrolling)hub.m_gameState;
+        }
+
+        // lets this many milliseconds of game time (timer 1) pass at once, then draws and steps a frame
+        // (the camera fade moves on when it is drawn)
+        public static void Skip(Switcher hub, int ms)
+        {
+            DashResourceProvider.m_timers[1] -= ms;
+            Render(hub);
             hub.Update();
         }
 
