@@ -25,11 +25,26 @@ namespace Castlevania_OoS.Tests
             Hub.Update();
         }
 
+        public void EndLoop()
+        {
+            finished = true;
+        }
+
         // holds a key down for some frames, then lets it go
         public void Hold(Keys key, int frames)
         {
             OnKeyDown(new KeyEventArgs(key));
             TestGame.Step(Hub, frames);
+            OnKeyUp(new KeyEventArgs(key));
+            Hub.Update();
+        }
+
+        // holds a key down for some frames of game time (100 ms each: the player steps stairs by time)
+        public void HoldTimed(Keys key, int frames)
+        {
+            OnKeyDown(new KeyEventArgs(key));
+            for (int i = 0; i < frames; i++)
+                TestGame.Skip(Hub, 100);
             OnKeyUp(new KeyEventArgs(key));
             Hub.Update();
         }
@@ -43,9 +58,20 @@ namespace Castlevania_OoS.Tests
 
     public static class TestGame
     {
-        public static readonly TestEngine Engine = new TestEngine();
+        public static readonly TestEngine Engine = MakeEngine();
         public static readonly string SavePath = GraphicsEngine.APP_PATH + "/savedata.txt";
         public static readonly string PrefsPath = GraphicsEngine.APP_PATH + "/saveprefs.txt";
+
+        // the tests step the game themselves: the engine's own loop is ended before the window handle
+        // (which gs_SideScrolling's Invoke needs) is made
+        static TestEngine MakeEngine()
+        {
+            TestEngine engine = new TestEngine();
+            engine.EndLoop();
+            Thread.Sleep(300);
+            IntPtr handle = engine.Handle;
+            return engine;
+        }
 
         // the program's start with no save files; returns the hub at the state asked for
         public static Switcher Start(string state = null)
@@ -58,6 +84,8 @@ namespace Castlevania_OoS.Tests
         // the program's start with the save files left as they are
         public static Switcher Restart(string state = null)
         {
+            if (Engine.Hub != null)
+                Engine.Hub.Destroy();
             Engine.RequestStateChange("Switcher");
             Switcher hub = Engine.Hub;
             if (state != null)
@@ -71,7 +99,7 @@ namespace Castlevania_OoS.Tests
             hub.Update();
         }
 
-        // a fresh game entered at this level (counted from 1) and portal, its fade-in skipped
+        // a fresh game entered at this level (counted from 1) and portal, its fade-in and the player's landing over
         public static gs_SideScrolling StartLevel(int level, int portal)
         {
             Switcher hub = Start();
@@ -79,6 +107,8 @@ namespace Castlevania_OoS.Tests
             hub.m_savedGame.warpPortal = portal;
             Go(hub, "level");
             Skip(hub, 3100);
+            Step(hub, 5);
+            Skip(hub, 1000);
             return (gs_SideScrolling)hub.m_gameState;
         }
 
@@ -89,6 +119,13 @@ namespace Castlevania_OoS.Tests
             DashResourceProvider.m_timers[1] -= ms;
             Render(hub);
             hub.Update();
+        }
+
+        // frames at the game's pace (about 30 a second of game time)
+        public static void Play(Switcher hub, int frames)
+        {
+            for (int i = 0; i < frames; i++)
+                Skip(hub, 33);
         }
 
         public static void Step(Switcher hub, int frames)
