@@ -187,7 +187,7 @@ namespace Castlevania_OoS
 					ppcResizeEquipMenu();
 					if (m_selected != ES_MAGIC)
 					{
-						m_txt.Text = DashResourceProvider.getStringArray(SPDefines_Fields.TXT_ITEMNAMES)[32 + whips[m_listSelected]] + "\n\n" + DashResourceProvider.getStringArray(SPDefines_Fields.TXT_ITEMDESCRIPTIONS)[32 + m_listSelected].Replace('^', '\n');
+						m_txt.Text = DashResourceProvider.getStringArray(SPDefines_Fields.TXT_ITEMNAMES)[32 + whips[m_listSelected]] + "\n\n" + DashResourceProvider.getStringArray(SPDefines_Fields.TXT_ITEMDESCRIPTIONS)[32 + whips[m_listSelected]].Replace('^', '\n');
 					}
 					FillBuffer();
 					if (m_inTransit != EP_GOING && _buffX != 0 || m_inTransit == EP_COMING)
@@ -200,7 +200,7 @@ namespace Castlevania_OoS
 					ppcResizeDetailTale(g);
 					if (m_selected != ES_MAGIC)
 					{
-						m_txt.Text = DashResourceProvider.getStringArray(SPDefines_Fields.TXT_ITEMNAMES)[32 + whips[m_listSelected]] + "\n\n" + DashResourceProvider.getStringArray(SPDefines_Fields.TXT_ITEMDESCRIPTIONS)[32 + m_listSelected].Replace('^', '\n');
+						m_txt.Text = DashResourceProvider.getStringArray(SPDefines_Fields.TXT_ITEMNAMES)[32 + whips[m_listSelected]] + "\n\n" + DashResourceProvider.getStringArray(SPDefines_Fields.TXT_ITEMDESCRIPTIONS)[32 + whips[m_listSelected]].Replace('^', '\n');
 					}
 				}
 			}
@@ -1026,7 +1026,7 @@ namespace Castlevania_OoS
 							}
 							else
 							{
-								m_txt.Text = DashResourceProvider.getStringArray(SPDefines_Fields.TXT_ITEMNAMES)[32 + whips[m_listSelected]] + "\n\n" + DashResourceProvider.getStringArray(SPDefines_Fields.TXT_ITEMDESCRIPTIONS)[32 + m_listSelected].Replace('^', '\n');
+								m_txt.Text = DashResourceProvider.getStringArray(SPDefines_Fields.TXT_ITEMNAMES)[32 + whips[m_listSelected]] + "\n\n" + DashResourceProvider.getStringArray(SPDefines_Fields.TXT_ITEMDESCRIPTIONS)[32 + whips[m_listSelected]].Replace('^', '\n');
 							}
 							m_txt.resetScrollbar();
 							FillBuffer();
@@ -1259,6 +1259,7 @@ namespace Castlevania_OoS
 							for (; m_itemOffset + m_visibleBoxes < m_itemStart + 1; m_itemOffset++)
 							{
 							}
+							m_listSelected = m_itemStart;
 						}
 						else
 						{
@@ -1276,10 +1277,10 @@ namespace Castlevania_OoS
 					else
 					{
 						m_itemOffset = 0;
-						for (; m_itemOffset + m_visibleBoxes < m_player.m_currWhip + 1; m_itemOffset++)
+						m_listSelected = System.Array.IndexOf(whips, m_player.m_currWhip, 0, whipsSize);
+						for (; m_itemOffset + m_visibleBoxes < m_listSelected + 1; m_itemOffset++)
 						{
 						}
-						m_listSelected = m_player.m_currWhip;
 					}
 				}
 				else
