@@ -1,0 +1,200 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using Castlevania_OoS;
+using Xunit;
+
+namespace Castlevania_OoS.Tests
+{
+    public class PauseMenuTests
+    {
+        static TestEngine E { get { return TestGame.Engine; } }
+
+        // the level's own state on top of play (pause menu and its screens), null in play
+        static AppState Sub(gs_SideScrolling level)
+        {
+            return (AppState)typeof(gs_SideScrolling).GetField("m_gameState", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(level);
+        }
+
+        static T Field<T>(object o, string name)
+        {
+            return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+        }
+
+        static int Scroll(DashScrollableText t)
+        {
+            return Field<int>(t, "scrollPosition");
+        }
+
+        // a level entered and paused, the pause menu moved down this many entries
+        static gs_SideScrolling Paused(gs_SideScrolling level, int downs)
+        {
+            E.Press(Keys.F2);
+            for (int i = 0; i < downs; i++)
+                E.Press(Keys.Down);
+            return level;
+        }
+
+        [Fact]
+        public void PauseMovesWithTheSoundResumesWhereItWasAndTakesTaps()
+        {
+            gs_SideScrolling level = TestGame.StartLevel(1, 1);
+            Switcher hub = E.Hub;
+            int x = level.Ninja.pos.x;
+            int sound = DashResourceProvider.getSoundOn();
+            DashResourceProvider.setSound(DashResourceProvider.SOUND_SE);
+            try
+            {
+                Paused(level, 1);
+                Assert.Equal(SPDefines_Fields.SE_12, DashResourceProvider.m_currSound);
+            }
+            finally
+            {
+                DashResourceProvider.setSound(sound);
+            }
+            ss_PauseMenu menu = Assert.IsType<ss_PauseMenu>(Sub(level));
+            Assert.Equal(1, menu.m_options.m_selected);
+            E.Hold(Keys.Right, 10);
+            Assert.Equal(x, level.Ninja.pos.x);
+            E.Press(Keys.Up);
+            E.Press(Keys.Return);
+            Assert.Null(Sub(level));
+
+            Paused(level, 0);
+            E.Press(Keys.F2);
+            Assert.Null(Sub(level));
+
+            Paused(level, 0);
+            TestGame.Render(hub);
+            Point help = TestGame.StylusBox(4);
+            E.Tap(help.X, help.Y);
+            Assert.Equal(4, ((ss_PauseMenu)Sub(level)).m_options.m_selected);
+            TestGame.Render(hub);
+            Assert.Equal(4, DashStylus.currMenu);
+            E.Tap(help.X, help.Y);
+            Assert.Equal(1, ((gs_MultiState)Sub(level)).m_whichState);
+        }
+
+        [Fact]
+        public void StatsShowThePlayersNumbersAndGoBack()
+        {
+            gs_SideScrolling level = Paused(TestGame.StartLevel(1, 1), 1);
+            Switcher hub = E.Hub;
+            playerStats ps = hub.m_savedGame.ps;
+            ps.currHP = 77;
+            E.Press(Keys.Return);
+            ss_StatsMenu stats = Assert.IsType<ss_StatsMenu>(Sub(level));
+            TestGame.Render(hub);
+            string text = string.Join("\n", stats.m_options.m_text);
+            foreach (string s in new[] { "HP 77/" + ps.maxHP, "MP " + ps.currMP, "LEVEL " + (ps.level + 1), "XP " + ps.currXP, "NEXT AT 50",
+                                         "ATTACK POWER " + ps.attackPower, "DAMAGE ABSORB " + ps.damageReduction, "STAMINA " + ps.stamina,
+                                         "INTELLECT " + ps.intelligence, "STRENGTH " + ps.strength, "DEFENSE " + ps.defense })
+                Assert.Contains(s, text);
+            E.Press(Keys.F2);
+            Assert.IsType<ss_PauseMenu>(Sub(level));
+        }
+    
+        [Fact]
+        public void InventoryUsesAPotionThenAnAlchemyItemThatReturnsToPlay()
+        {
+            gs_SideScrolling level = TestGame.StartLevel(1, 1);
+            AvatarSimon p = level.Ninja;
+            p.m_inventory[0] = 3;
+            p.m_inventory[12] = 1;
+            p.m_pStats.currHP = 20;
+            Paused(level, 3);
+            E.Press(Keys.Return);
+            ss_InventoryMenu inv = Assert.IsType<ss_InventoryMenu>(Sub(level));
+            E.Press(Keys.Return);
+            Assert.Equal(20 + p.MaxHealth / 5, p.m_pStats.currHP);
+            Assert.Equal(2, p.m_inventory[0]);
+            E.Press(Keys.Right);
+            Assert.Equal(12, inv.m_itemSelected);
+            Assert.StartsWith("ICE TOME", inv.m_txt.m_text[0]);
+            E.Press(Keys.Return);
+            Assert.Equal(0, p.m_inventory[12]);
+            Assert.Equal(1, p.m_projectile);
+            Assert.Null(Sub(level));
+        }
+
+        [Theory]
+        [InlineData(0, 5, 999, 999, 0)]   // unlimited items are not used up
+        [InlineData(0, 5, 1, 0, 5)]       // the last one used: the next item held is chosen
+        [InlineData(0, -1, 1, 0, -1)]     // nothing left: nothing is chosen
+        public void UsingAnItemCountsItDown(int item, int other, int count, int left, int selected)
+        {
+            gs_SideScrolling level = TestGame.StartLevel(1, 1);
+            level.Ninja.m_inventory[item] = count;
+            if (other >= 0)
+                level.Ninja.m_inventory[other] = 1;
+            level.Ninja.m_pStats.currHP = 10;
+            Paused(level, 3);
+            E.Press(Keys.Return);
+            E.Press(Keys.Return);
+            Assert.Equal(left, level.Ninja.m_inventory[item]);
+            Assert.Equal(selected, ((ss_InventoryMenu)Sub(level)).m_itemSelected);
+        }
+
+        [Fact]
+        public void InventoryWithNothingHeldSaysSo()
+        {
+            gs_SideScrolling level = Paused(TestGame.StartLevel(1, 1), 3);
+            E.Press(Keys.Return);
+            Bitmap before = TestGame.Render(E.Hub);
+            Assert.Equal(-1, ((ss_InventoryMenu)Sub(level)).m_itemSelected);
+            E.Press(Keys.Return);
+            E.Press(Keys.Right);
+            Assert.True(TestGame.SameImage(before, TestGame.Render(E.Hub)));
+        }
+
+        // the whips unlocked are leather (0) and vampire killer (2): list index 1 is whip 2
+        [Fact]
+        public void EquipChoosesAWhipAndAnOffhandThatPlayUsesAndTheSaveKeeps()
+        {
+            Switcher hub = TestGame.Start();
+            hub.m_savedGame.weaponsUnlocked[2] = true;
+            hub.m_savedGame.sInventory[5] = 2;
+            TestGame.Go(hub, "level");
+            TestGame.Skip(hub, 3100);
+            gs_SideScrolling level = (gs_SideScrolling)hub.m_gameState;
+            level.Ninja.m_pStats.currHP = 10;
+            Paused(level, 2);
+            E.Press(Keys.Return);
+            ss_dushEquipMenu equip = Assert.IsType<ss_dushEquipMenu>(Sub(level));
+            E.Press(Keys.Return);
+            E.Press(Keys.Down);
+            E.Press(Keys.Right);
+            string[] descriptions = DashResourceProvider.getStringArray(SPDefines_Fields.TXT_ITEMDESCRIPTIONS);
+            Assert.Contains(descriptions[34].Split('^')[0], string.Join(" ", equip.m_txt.m_text));
+            E.Press(Keys.Left);
+            for (int i = 0; i < 20; i++)
+                TestGame.Render(hub); // the page slides back as it is drawn
+            E.Press(Keys.Return);
+            Assert.Equal(2, level.Ninja.m_currWhip);
+            Assert.Equal(2, level.Ninja.m_weapon.wtype);
+            E.Press(Keys.Return);
+            Assert.Equal(1, equip.m_listSelected);
+            E.Press(Keys.Return);
+            E.Press(Keys.Down);
+            E.Press(Keys.Return);
+            Assert.Equal(5, equip.actualList[equip.m_listSelected]);
+            E.Press(Keys.Return);
+            Assert.Equal(5, level.Ninja.m_offhand);
+            E.Press(Keys.F2);
+            E.Press(Keys.F2);
+            Assert.Null(Sub(level));
+            E.Press(Keys.D9);
+            Assert.Equal(10 + level.Ninja.MaxHealth / 2, level.Ninja.m_pStats.currHP);
+
+            hub.m_savedGame.warpLevel = 2;
+            TestGame.Go(hub, "level");
+            SaveGame read = new SaveGame();
+            read.unserialize();
+            Assert.Equal(2, read.selectedWeapon);
+            Assert.Equal(5, read.selectedOffhand);
+            Assert.Equal(1, read.sInventory[5]);
+        }
+    }
+}
