@@ -196,5 +196,111 @@ namespace Castlevania_OoS.Tests
             Assert.Equal(5, read.selectedOffhand);
             Assert.Equal(1, read.sInventory[5]);
         }
+    
+        [Fact]
+        public void HelpAndOptionsReturnToThePauseMenuAndOptionsRestartTheTrack()
+        {
+            gs_SideScrolling level = Paused(TestGame.StartLevel(2, 1), 4);
+            E.Press(Keys.Return);
+            Assert.Equal(gs_MultiState.GSMS_Help, ((gs_MultiState)Sub(level)).m_whichState);
+            E.Press(Keys.F2);
+            Assert.IsType<ss_PauseMenu>(Sub(level));
+            for (int i = 0; i < 5; i++)
+                E.Press(Keys.Down);
+            E.Press(Keys.Return);
+            Assert.Equal(gs_MultiState.GSMS_Options, ((gs_MultiState)Sub(level)).m_whichState);
+            int sound = DashResourceProvider.getSoundOn();
+            DashResourceProvider.setSound(DashResourceProvider.SOUND_SE);
+            try
+            {
+                DashResourceProvider.m_currSound = -1;
+                E.Press(Keys.Right);
+                Assert.Equal(DashResourceProvider.SOUND_OFF, DashResourceProvider.getSoundOn());
+                E.Press(Keys.Right);
+                Assert.Equal(DashResourceProvider.SOUND_MUSIC, DashResourceProvider.getSoundOn());
+                Assert.Equal(SPDefines_Fields.SND_1, DashResourceProvider.m_currSound);
+            }
+            finally
+            {
+                DashResourceProvider.setSound(sound);
+            }
+            E.Press(Keys.F2);
+            Assert.IsType<ss_PauseMenu>(Sub(level));
+        }
+
+        [Fact]
+        public void QuitAsksThenGoesToTheTitleAndLoadContinuesTheLastLevel()
+        {
+            gs_SideScrolling level = Paused(TestGame.StartLevel(3, 1), 6);
+            Switcher hub = E.Hub;
+            E.Press(Keys.Return);
+            Assert.Equal(gs_MultiState.GSMS_QuitConfirm, ((gs_MultiState)Sub(level)).m_whichState);
+            Assert.Contains("QUIT TO MENU?", string.Join(" ", Field<DashScrollableText>(Sub(level), "m_stext").m_text));
+            E.Press(Keys.Left);
+            E.Press(Keys.Return);
+            Assert.IsType<ss_PauseMenu>(Sub(level));
+            for (int i = 0; i < 6; i++)
+                E.Press(Keys.Down);
+            E.Press(Keys.Return);
+            E.Press(Keys.Return);
+            Assert.Equal(gs_MultiState.GSMS_Splash, TestGame.Screen(hub));
+            E.Press(Keys.Return);
+            Assert.Equal(gs_MultiState.GSMS_Menu, TestGame.Screen(hub));
+            E.Press(Keys.Return);
+            TestGame.Skip(hub, 3100);
+            Assert.Equal(2, ((gs_SideScrolling)hub.m_gameState).Level);
+        }
+
+        [Fact]
+        public void EquipAndInventoryAreUnavailableWhileDead()
+        {
+            gs_SideScrolling level = TestGame.StartLevel(1, 1);
+            level.Ninja.m_pStats.currHP = 0;
+            Paused(level, 2);
+            E.Press(Keys.Return);
+            E.Press(Keys.Down);
+            E.Press(Keys.Return);
+            ss_PauseMenu menu = Assert.IsType<ss_PauseMenu>(Sub(level));
+            Assert.Equal(3, menu.m_options.m_selected);
+            Assert.Equal(-1, menu.m_options.HandleAction(4));
+        }
+
+        [Fact]
+        public void LosingFocusPausesAndRegainingItComesBackThroughThePauseMenu()
+        {
+            gs_SideScrolling level = TestGame.StartLevel(1, 1);
+            MethodInfo on = typeof(Form).GetMethod("OnDeactivate", BindingFlags.NonPublic | BindingFlags.Instance);
+            on.Invoke(E, new object[] { EventArgs.Empty });
+            Assert.True(DashEngine.systemPause);
+            Assert.NotEqual(0, DashResourceProvider.m_timerPauses[1]);
+            Assert.Null(Sub(level));
+            typeof(Form).GetMethod("OnActivated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(E, new object[] { EventArgs.Empty });
+            Assert.IsType<ss_PauseMenu>(Sub(level));
+            Assert.NotEqual(0, DashResourceProvider.m_timerPauses[1]);
+            Assert.False(DashEngine.SystemInterrupted);
+            E.Press(Keys.Return);
+            Assert.Null(Sub(level));
+            Assert.False(DashEngine.systemPause);
+            Assert.Equal(0, DashResourceProvider.m_timerPauses[1]);
+        }
+
+        [Theory]
+        [InlineData(new[] { Keys.Down, Keys.Down }, 2)]
+        [InlineData(new[] { Keys.D8, Keys.D8, Keys.D2 }, 1)]
+        [InlineData(new[] { Keys.Up }, 0)]                 // no wrap at the top
+        [InlineData(new[] { Keys.Down, Keys.Down, Keys.Down, Keys.Down, Keys.Down, Keys.Down, Keys.Down }, 6)] // nor at the bottom
+        public void PauseMenuMovesOneEntryAKeyAndReturnsItsId(Keys[] keys, int id)
+        {
+            gs_SideScrolling level = Paused(TestGame.StartLevel(1, 1), 0);
+            foreach (Keys k in keys)
+                E.Press(k);
+            DashMenu menu = ((ss_PauseMenu)Sub(level)).m_options;
+            TestGame.Render(E.Hub);
+            Assert.Equal(id, DashStylus.currMenu);
+            Assert.Equal(id, menu.HandleAction(12));
+            Assert.Equal(id, menu.HandleAction(4));
+            Assert.Equal(-1, menu.HandleAction(7));
+            Assert.Equal(id, DashStylus.IsOnMenu(TestGame.StylusBox(id).X, TestGame.StylusBox(id).Y));
+        }
     }
 }
