@@ -2502,7 +2502,7 @@ namespace Castlevania_OoS
                     pStats.currHP = 0;
                     this.m_stoneTimer = -1L;
                     int expLoss = 0;
-                    int levelXPNeed = this.m_toLevel[(int)this.m_pStats.level] - ((this.m_pStats.level == 0) ? 0 : this.m_toLevel[(int)(this.m_pStats.level - 1)]);
+                    int levelXPNeed = this.m_toLevel[System.Math.Min((int)this.m_pStats.level, 8)] - ((this.m_pStats.level == 0) ? 0 : this.m_toLevel[(int)(this.m_pStats.level - 1)]);
                     bool flag8 = this.m_pStats.level < 4;
                     int percentage;
                     if (flag8)

@@ -1656,7 +1656,7 @@ namespace Castlevania_OoS
 							int c;
 							for (c = 0;c<4; c++)
 							{
-								if (m_watcherTail[c] != null)
+								if (m_watcherTail != null && m_watcherTail[c] != null)
 								{
 									m_watcherTail[c].kill();
 								}
