@@ -325,7 +325,7 @@ namespace Castlevania_OoS.Tests
             archer.setDead();
             // held in the whip's reach
             arrow.velX = 0;
-            arrow.setPos(7 * T, 10 * T);
+            arrow.setPos(7 * T, 9 * T);
             Assert.True(arrow.Breakable);
             E.Press(Keys.Return);
             Play(15);

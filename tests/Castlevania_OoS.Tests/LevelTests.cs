@@ -19,6 +19,14 @@ namespace Castlevania_OoS.Tests
             return null;
         }
 
+        // a level without its enemies: these jobs are the player's own
+        static gs_SideScrolling Enter(int level, int portal)
+        {
+            gs_SideScrolling entered = TestGame.StartLevel(level, portal);
+            entered.m_world.m_enemies.Clear();
+            return entered;
+        }
+
         static gs_SideScrolling Current
         {
             get { return (gs_SideScrolling)E.Hub.m_gameState; }
@@ -41,7 +49,7 @@ namespace Castlevania_OoS.Tests
         [Fact]
         public void PlayerWalksFacingItsWayJumpsKneelsAndWhipsWhileTheCameraFollows()
         {
-            gs_SideScrolling level = TestGame.StartLevel(1, 1);
+            gs_SideScrolling level = Enter(1, 1);
             AvatarSimon p = level.Ninja;
             int x = p.pos.x, y = p.pos.y;
             E.Hold(Keys.Right, 12);
@@ -64,7 +72,7 @@ namespace Castlevania_OoS.Tests
         [Fact]
         public void StairsAreClimbedUpToTheLandingAndDownAgain()
         {
-            gs_SideScrolling level = TestGame.StartLevel(1, 1);
+            gs_SideScrolling level = Enter(1, 1);
             AvatarSimon p = level.Ninja;
             E.Hold(Keys.Right, 12);
             int floorY = p.pos.y;
@@ -81,7 +89,7 @@ namespace Castlevania_OoS.Tests
         [Fact]
         public void AWhippedCandleDropsAPowerUpThatIsPickedUp()
         {
-            gs_SideScrolling level = TestGame.StartLevel(1, 1);
+            gs_SideScrolling level = Enter(1, 1);
             SideScrollingWorld world = level.m_world;
             int candles = world.m_containers.Count;
             long points = E.Hub.m_savedGame.ps.points;
@@ -100,7 +108,7 @@ namespace Castlevania_OoS.Tests
         [Fact]
         public void ADoorNeedsUpAndLeadsToTheNextLevelAtItsPortal()
         {
-            gs_SideScrolling level = TestGame.StartLevel(1, 1);
+            gs_SideScrolling level = Enter(1, 1);
             EntityContainer door = Portal(level, 2);
             Assert.True(door.Door);
             level.Ninja.setPos(door.pos.x, door.pos.y);
@@ -119,7 +127,7 @@ namespace Castlevania_OoS.Tests
         {
             for (int k = 1; k <= 31; k++)
             {
-                gs_SideScrolling level = TestGame.StartLevel(k, Portal(TestGame.StartLevel(k, 1), 1) != null ? 1 : 2);
+                gs_SideScrolling level = Enter(k, Portal(TestGame.StartLevel(k, 1), 1) != null ? 1 : 2);
                 foreach (EntityContainer warp in level.m_world.m_levelWarps)
                 {
                     if (warp.Value2 <= 0)
@@ -133,7 +141,7 @@ namespace Castlevania_OoS.Tests
         [Fact]
         public void BreakingTheSpecialCandleRemovesTheWall()
         {
-            gs_SideScrolling level = TestGame.StartLevel(3, 1);
+            gs_SideScrolling level = Enter(3, 1);
             SideScrollingWorld world = level.m_world;
             EntityContainer key = null;
             foreach (EntityContainer c in world.m_containers)
@@ -152,7 +160,7 @@ namespace Castlevania_OoS.Tests
         [Fact]
         public void FallingBelowTheLevelKills()
         {
-            gs_SideScrolling level = TestGame.StartLevel(2, 1);
+            gs_SideScrolling level = Enter(2, 1);
             AvatarSimon p = level.Ninja;
             p.setPos(p.pos.x, level.m_world.Height * T + T);
             TestGame.Step(E.Hub, 3);
@@ -162,7 +170,7 @@ namespace Castlevania_OoS.Tests
         [Fact]
         public void EnteringALevelSavesAndLoadResumesThere()
         {
-            gs_SideScrolling level = TestGame.StartLevel(4, 1);
+            gs_SideScrolling level = Enter(4, 1);
             level.Ninja.m_inventory[3] = 5;
             level.Ninja.setPos(10 * T, level.Ninja.pos.y);
             TestGame.Step(E.Hub, 3);
