@@ -15,6 +15,13 @@ namespace Castlevania_OoS.Tests
                 System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(level);
         }
 
+        static string ScreenText(Switcher hub)
+        {
+            object text = typeof(gs_MultiState).GetField("m_stext",
+                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(hub.m_gameState);
+            return string.Join(" ", ((DashScrollableText)text).m_text);
+        }
+
         // lets game time (timer 1) and the scenes' time (timer 0) pass at once
         static void SkipAll(Switcher hub, int ms)
         {
@@ -107,6 +114,75 @@ namespace Castlevania_OoS.Tests
             level = (gs_SideScrolling)hub.m_gameState;
             level.Ninja.pos.x = column * 16;
             Assert.Null(WalkIntoScene(hub, level));
+        }
+
+        // the epilogue run to its end: the text, the picture, the credits
+        static void RunEpilogue(Switcher hub)
+        {
+            TestGame.Go(hub, "gs_Epilogue");
+            for (int i = 0; i < 20000 && TestGame.Screen(hub) == gs_MultiState.GSMS_Epilogue; i++)
+                hub.Update();
+        }
+
+        [Fact]
+        public void BeatingDraculaRunsTheEndingThenTheTitleAndUnlocksHardModeAndClassicMusic()
+        {
+            Switcher hub = TestGame.Start();
+            hub.m_savedPrefs.progression = 2;       // where gs_SideScrolling leaves it when Dracula first falls
+            RunEpilogue(hub);
+            Assert.Equal(gs_MultiState.GSMS_Newfeature, TestGame.Screen(hub));
+            Assert.Equal("HARD MODE UNLOCKED!", ScreenText(hub));
+            E.Press(Keys.Return);
+            Assert.Equal(gs_MultiState.GSMS_Splash, TestGame.Screen(hub));
+
+            TestGame.Go(hub, "gs_Options");
+            E.Press(Keys.Down);
+            E.Press(Keys.Right);
+            Assert.Equal(1, hub.m_savedPrefs.useOldSounds);
+        }
+
+        [Theory]
+        [InlineData(1, gs_MultiState.GSMS_Splash)]
+        [InlineData(3, gs_MultiState.GSMS_Newfeature)]
+        public void TheEpilogueShowsAnUnlockOnlyForHardModeAndUnlimitedItems(int progression, int next)
+        {
+            Switcher hub = TestGame.Start();
+            hub.m_savedPrefs.progression = progression;
+            RunEpilogue(hub);
+            Assert.Equal(next, TestGame.Screen(hub));
+        }
+
+        [Fact]
+        public void ClassicMusicIsNotOfferedBeforeHardModeIsUnlocked()
+        {
+            Switcher hub = TestGame.Start();
+            hub.m_savedPrefs.progression = 1;
+            TestGame.Go(hub, "gs_Options");
+            E.Press(Keys.Down);
+            E.Press(Keys.Right);
+            Assert.Equal(0, hub.m_savedPrefs.useOldSounds);
+        }
+
+        [Fact]
+        public void AfterHardModeANewGameOffersUnlimitedItems()
+        {
+            Switcher hub = TestGame.Start();
+            hub.m_savedPrefs.progression = 3;       // hard mode beaten
+            hub.m_savedGame.serialize();
+            TestGame.Go(hub, "gs_Menu");
+            E.Press(Keys.Right);
+            E.Press(Keys.Return);
+            E.Press(Keys.Return);                    // overwrite the save
+            Assert.Equal(gs_MultiState.GSMS_Unlockitems, TestGame.Screen(hub));
+            E.Press(Keys.Return);                    // YES
+            E.Press(Keys.Return);                    // initials
+            TestGame.Skip(hub, 3100);
+            gs_SideScrolling level = (gs_SideScrolling)hub.m_gameState;
+            for (int i = 0; i < 9; i++)
+                Assert.True(hub.m_savedGame.weaponsUnlocked[i]);
+            for (int i = 0; i < 10; i++)
+                Assert.True(hub.m_savedGame.subweaponsUnlocked[i]);
+            Assert.Equal(999, level.Ninja.m_inventory[0]);
         }
     }
 }
