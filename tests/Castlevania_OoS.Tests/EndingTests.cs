@@ -87,12 +87,11 @@ namespace Castlevania_OoS.Tests
         }
 
         [Theory]
-        [InlineData(1, 1, 1)]
-        [InlineData(18, 3, 14)]
-        public void ALevelSceneStartsAtItsPlaceAndPlaysOncePerSave(int levelNumber, int sceneID, int column)
+        [InlineData(1, 1)]
+        [InlineData(18, 3)]
+        public void ALevelSceneStartsAtItsPlaceAndPlaysOncePerSave(int levelNumber, int sceneID)
         {
             gs_SideScrolling level = TestGame.StartLevel(levelNumber, 1);
-            level.Ninja.pos.x = column * 16;     // past the block in level 18
             Switcher hub = level.m_handler;
             gs_AnimatedScene scene = WalkIntoScene(hub, level);
             Assert.NotNull(scene);
@@ -112,7 +111,6 @@ namespace Castlevania_OoS.Tests
             TestGame.Go(hub, "level");
             TestGame.Skip(hub, 3100);
             level = (gs_SideScrolling)hub.m_gameState;
-            level.Ninja.pos.x = column * 16;
             Assert.Null(WalkIntoScene(hub, level));
         }
 
