@@ -37,6 +37,7 @@ namespace Castlevania_OoS.Tests
             TestGame.Go(hub, "level");
             TestGame.Skip(hub, 3100);
             gs_SideScrolling level = (gs_SideScrolling)hub.m_gameState;
+            level.Ninja.pos.x = 10 * 16;
             level.Ninja.hit(999999);
             TestGame.Step(hub, 1);
             TestGame.Skip(hub, 3100);
@@ -69,20 +70,20 @@ namespace Castlevania_OoS.Tests
             TestGame.Skip(hub, 3100);
             gs_SideScrolling level = (gs_SideScrolling)hub.m_gameState;
             Assert.Equal(1, level.Level);
+            Assert.Equal(16, level.Ninja.pos.x);   // at the entry portal (column 1)
             Assert.False(level.Ninja.Dead);
             Assert.Equal(hub.m_savedGame.ps.maxHP, level.Ninja.Health);
         }
 
         [Theory]
-        [InlineData(Keys.Right, Keys.Return)]
-        [InlineData(Keys.F2, Keys.F2)]
-        public void NoOrBackOnTheDeathScreenGoesToTheTitle(Keys first, Keys second)
+        [InlineData(new[] { Keys.Right, Keys.Return })]
+        [InlineData(new[] { Keys.F2 })]
+        public void NoOrBackOnTheDeathScreenGoesToTheTitle(Keys[] keys)
         {
             Switcher hub = TestGame.Start();
             DieAndReap(hub);
-            E.Press(first);
-            if (first != second)
-                E.Press(second);
+            foreach (Keys key in keys)
+                E.Press(key);
             Assert.Equal(gs_MultiState.GSMS_Splash, TestGame.Screen(hub));
         }
 
