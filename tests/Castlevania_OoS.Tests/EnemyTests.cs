@@ -35,6 +35,7 @@ namespace Castlevania_OoS.Tests
             w.m_enemies.Clear();
             w.m_containers.Clear();
             w.m_levelWarps.Clear();
+            w.m_animScenes = null;
             w.parseTiles(Room(pillar), 0);
             w.parseObjects(string.Join("\n", objects), 0);
             level.Ninja.setPos(px * T, 8 * T);

@@ -19,11 +19,12 @@ namespace Castlevania_OoS.Tests
             return null;
         }
 
-        // a level without its enemies: these jobs are the player's own
+        // a level without its enemies and cut-scene: these jobs are the player's own
         static gs_SideScrolling Enter(int level, int portal)
         {
             gs_SideScrolling entered = TestGame.StartLevel(level, portal);
             entered.m_world.m_enemies.Clear();
+            entered.m_world.m_animScenes = null;
             return entered;
         }
 
