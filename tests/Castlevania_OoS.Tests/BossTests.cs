@@ -90,5 +90,71 @@ namespace Castlevania_OoS.Tests
             Assert.True(Rewarded(hub.m_savedGame, boss));
             Assert.Equal(next, hub.m_savedGame.warpLevel);
         }
+
+        [Theory]
+        [InlineData(30, 19)]
+        [InlineData(31, 20)]
+        [InlineData(32, 11)]
+        [InlineData(33, 21)]
+        [InlineData(34, 18)]
+        // DAC_ORDERKNIGHT 30, DAC_DRACULA 31, DAC_BATBOSS 32, DAC_KRAUSE 33, DAC_MEDUSA 34
+        public void EachDacFileParsesToTheStatesItsBossUses(int resId, int states)
+        {
+            TestGame.Start("gs_Menu");
+            DashAnimationController dac = new DashAnimationController();
+            Assert.True(dac.Load(resId));
+            Assert.Equal(states, dac.m_animStateTable.Length);
+            for (int s = 0; s < states; s++)
+                Assert.Equal(0, dac.m_transitionTables[dac.m_animStateTable[s].transitionTable].transitions[0].item1);
+        }
+
+        [Fact]
+        public void DacStatesTimeOutAndFollowEvents()
+        {
+            TestGame.Start("gs_Menu");
+            DashAnimationController dac = new DashAnimationController();
+            dac.Load(SPDefines_Fields.DAC_ORDERKNIGHT);
+            DAC_WorldObj knight = new DAC_WorldObj(dac);
+            Assert.True(knight.HandleEvent(ORDERKNIGHT_Header_Fields.ANIM_EVT_ORDERKNIGHT_WALK, 0));
+            dac.UpdateState(knight.CurrentState, 0, 100, knight);
+            Assert.Equal(ORDERKNIGHT_Header_Fields.ANIM_ST_ORDERKNIGHT_walk1, knight.CurrentState);
+            dac.UpdateState(knight.CurrentState, 0, 1000, knight);
+            Assert.Equal(ORDERKNIGHT_Header_Fields.ANIM_ST_ORDERKNIGHT_walk2, knight.CurrentState);
+            knight.m_state = ORDERKNIGHT_Header_Fields.ANIM_ST_ORDERKNIGHT_jump1;
+            dac.UpdateState(knight.CurrentState, 0, 100000, knight);
+            Assert.Equal(ORDERKNIGHT_Header_Fields.ANIM_ST_ORDERKNIGHT_jump1, knight.CurrentState);
+            Assert.True(knight.HandleEvent(ORDERKNIGHT_Header_Fields.ANIM_EVT_ORDERKNIGHT_GROUNDED, 0));
+            Assert.Equal(ORDERKNIGHT_Header_Fields.ANIM_ST_ORDERKNIGHT_landed, knight.CurrentState);
+            Assert.False(knight.HandleEvent(ORDERKNIGHT_Header_Fields.ANIM_EVT_ORDERKNIGHT_GROUNDED, 0));
+            dac.UpdateState(knight.CurrentState, 0, 1000, knight);
+            Assert.Equal(0, knight.CurrentState);
+        }
+
+        [Fact]
+        public void BossIsInvulnerableForAWhileAfterAHit()
+        {
+            gs_SideScrolling level = TestGame.StartLevel(9, 1);
+            BossBattle boss = level.m_boss;
+            boss.handleHit(10, true);
+            int hp = boss.m_hitpoints;
+            boss.handleHit(10, true);
+            Assert.Equal(hp, boss.m_hitpoints);
+            DashResourceProvider.m_timers[1] -= 2100;
+            boss.handleHit(10, true);
+            Assert.True(boss.m_hitpoints < hp);
+        }
+
+        [Theory]
+        [InlineData(0, 200)]
+        [InlineData(1, 400)]
+        public void HardModeDoublesBossHitPoints(int mode, int hp)
+        {
+            Switcher hub = TestGame.Start("gs_Menu");
+            hub.m_savedGame.mode = (sbyte)mode;
+            hub.m_savedGame.warpLevel = 9;
+            hub.m_savedGame.warpPortal = 1;
+            TestGame.Go(hub, "level");
+            Assert.Equal(hp, ((gs_SideScrolling)hub.m_gameState).m_boss.m_hitpoints);
+        }
     }
 }
