@@ -173,7 +173,7 @@ namespace Castlevania_OoS
         //----------------------------------------------------------------------------------------------------------
         // level loading
         //
-        // Form (all of it in /work/tools/LEVEL_FORMAT.md): BIN and DAT are UTF-8 text.
+        // Form: BIN and DAT are UTF-8 text.
         // BIN: a line "W H", then H lines of W characters, one per tile:
         //      . air   # solid   = platform   / stair rising right   \ stair rising left   ^ stair landing
         // DAT: one object a line, numbers in tiles, blank lines and lines starting with # are skipped:
