@@ -14,7 +14,6 @@
 #include <pthread.h>
 #include <stdint.h>
 #include <string.h>
-#include <errno.h>
 #include <sys/stat.h>
 
 #define FSOUND_LOADMEMORY 0x8000   /* name_or_data points to memory */
@@ -46,28 +45,14 @@ static stream_t *lookup(void *handle)
     return s->in_use ? s : NULL;
 }
 
-/* Size of the file 'name', or -1 if it is not there or 'name' is unreadable.
- * stat() reads the name in the kernel, so a bad pointer gives EFAULT instead
- * of a crash; only once it has been read that way do we copy it ourselves to
- * try again with Windows '\' separators turned into '/'. */
+/* Size of the file 'name', or -1 if it is not there. */
 static long long file_size(const char *name)
 {
     struct stat st;
-    char path[4096];
-    size_t i;
 
-    if (name == NULL)
+    if (stat(name, &st) != 0 || !S_ISREG(st.st_mode))
         return -1;
-    if (stat(name, &st) == 0)
-        return S_ISREG(st.st_mode) ? (long long)st.st_size : -1;
-    if (errno == EFAULT || errno == ENAMETOOLONG)
-        return -1;
-    for (i = 0; i < sizeof(path) - 1 && name[i] != '\0'; i++)
-        path[i] = (name[i] == '\\') ? '/' : name[i];
-    path[i] = '\0';
-    if (stat(path, &st) == 0 && S_ISREG(st.st_mode))
-        return (long long)st.st_size;
-    return -1;
+    return (long long)st.st_size;
 }
 
 int FSOUND_Init(int mixrate, int maxsoftwarechannels, unsigned int flags)
