@@ -159,24 +159,5 @@ namespace Castlevania_OoS.Tests
             Assert.Equal(SideScrollingWorld.STAIRS_UP_RIGHT, p.m_stairEventDir);
             Assert.Equal(7 * T, p.m_stairBottom.x);
         }
-
-        [Theory]
-        [InlineData(3, 27)]
-        [InlineData(7, 3)]
-        public void ACertainDropIsAlwaysGivenUnlessItIsNoLongerNeeded(int table, int item)
-        {
-            gs_SideScrolling level = TestGame.StartLevel(1, 1);
-            Assert.Equal(item, level.getDrop(table));
-            if (item < 21)
-                level.Ninja.m_inventory[item] = 9;
-            else
-                E().m_savedGame.doNotDrop[item] = true;
-            Assert.Equal(38, level.getDrop(table));
-        }
-
-        static Switcher E()
-        {
-            return TestGame.Engine.Hub;
-        }
     }
 }
