@@ -47,15 +47,6 @@ namespace Castlevania_OoS
             m_lastAnimTime = DashResourceProvider.getTime(1);
         }
 
-        public virtual int Kind
-        {
-            get
-            {
-                return m_kind;
-            }
-
-        }
-
         public override void Update()
         {
             //candles flicker
