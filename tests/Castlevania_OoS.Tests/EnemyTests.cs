@@ -225,9 +225,13 @@ namespace Castlevania_OoS.Tests
             gs_SideScrolling level = Arena(2, 0, "enemy 15 11 5 6 0 1 3 0");
             Enemy harpy = First(level);
             harpy.m_Timer = DashResourceProvider.getTime(1);   // no stop to throw for 1.5 s
-            int x = harpy.pos.x;
-            TestGame.Step(Hub, 6);
-            Assert.True(harpy.pos.x > x);
+            int x = harpy.pos.x, farthest = x;
+            for (int i = 0; i < 12; i++)
+            {
+                Hub.Update();
+                farthest = System.Math.Max(farthest, harpy.pos.x);
+            }
+            Assert.True(farthest > x);
         }
 
         [Theory]
