@@ -22,8 +22,7 @@ namespace Castlevania_OoS.Tests
         // the cut-scene the level is playing, if any
         static bool InScene(gs_SideScrolling level)
         {
-            object state = typeof(gs_SideScrolling).GetField("m_gameState", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(level);
-            return state is gs_AnimatedScene;
+            return TestGame.Sub(level) is gs_AnimatedScene;
         }
 
         // plays on for up to this long, skipping cut-scenes with F2 (SKIP), until the level is left

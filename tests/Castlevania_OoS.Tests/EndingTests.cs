@@ -8,13 +8,6 @@ namespace Castlevania_OoS.Tests
     {
         static TestEngine E { get { return TestGame.Engine; } }
 
-        // the level's own sub-state (a scene or a menu over the level)
-        static AppState Sub(gs_SideScrolling level)
-        {
-            return (AppState)typeof(gs_SideScrolling).GetField("m_gameState",
-                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(level);
-        }
-
         static string ScreenText(Switcher hub)
         {
             object text = typeof(gs_MultiState).GetField("m_stext",
@@ -50,12 +43,12 @@ namespace Castlevania_OoS.Tests
         // walks right until the level starts a scene (or gives up)
         static gs_AnimatedScene WalkIntoScene(Switcher hub, gs_SideScrolling level)
         {
-            for (int i = 0; i < 40 && Sub(level) == null; i++)
+            for (int i = 0; i < 40 && TestGame.Sub(level) == null; i++)
             {
                 E.Hold(Keys.Right, 5);
                 SkipAll(hub, 50);
             }
-            return Sub(level) as gs_AnimatedScene;
+            return TestGame.Sub(level) as gs_AnimatedScene;
         }
 
         [Fact]
@@ -102,12 +95,12 @@ namespace Castlevania_OoS.Tests
 
             hub.Pause();
             hub.Resume();
-            Assert.IsType<ss_PauseMenu>(Sub(level));
+            Assert.IsType<ss_PauseMenu>(TestGame.Sub(level));
             E.Press(Keys.Return);
-            Assert.Same(scene, Sub(level));
+            Assert.Same(scene, TestGame.Sub(level));
 
             E.Press(Keys.F2);
-            Assert.Null(Sub(level));
+            Assert.Null(TestGame.Sub(level));
 
             TestGame.Go(hub, "level");
             TestGame.Skip(hub, 3100);

@@ -12,12 +12,6 @@ namespace Castlevania_OoS.Tests
     {
         static TestEngine E { get { return TestGame.Engine; } }
 
-        // the level's own state on top of play (pause menu and its screens), null in play
-        static AppState Sub(gs_SideScrolling level)
-        {
-            return (AppState)typeof(gs_SideScrolling).GetField("m_gameState", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(level);
-        }
-
         static T Field<T>(object o, string name)
         {
             return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
@@ -54,27 +48,27 @@ namespace Castlevania_OoS.Tests
             {
                 DashResourceProvider.setSound(sound);
             }
-            ss_PauseMenu menu = Assert.IsType<ss_PauseMenu>(Sub(level));
+            ss_PauseMenu menu = Assert.IsType<ss_PauseMenu>(TestGame.Sub(level));
             Assert.Equal(1, menu.m_options.m_selected);
             E.Hold(Keys.Right, 10);
             Assert.Equal(x, level.Ninja.pos.x);
             E.Press(Keys.Up);
             E.Press(Keys.Return);
-            Assert.Null(Sub(level));
+            Assert.Null(TestGame.Sub(level));
 
             Paused(level, 0);
             E.Press(Keys.F2);
-            Assert.Null(Sub(level));
+            Assert.Null(TestGame.Sub(level));
 
             Paused(level, 0);
             TestGame.Render(hub);
             Point help = TestGame.StylusBox(4);
             E.Tap(help.X, help.Y);
-            Assert.Equal(4, ((ss_PauseMenu)Sub(level)).m_options.m_selected);
+            Assert.Equal(4, ((ss_PauseMenu)TestGame.Sub(level)).m_options.m_selected);
             TestGame.Render(hub);
             Assert.Equal(4, DashStylus.currMenu);
             E.Tap(help.X, help.Y);
-            Assert.Equal(1, ((gs_MultiState)Sub(level)).m_whichState);
+            Assert.Equal(1, ((gs_MultiState)TestGame.Sub(level)).m_whichState);
         }
 
         [Fact]
@@ -85,7 +79,7 @@ namespace Castlevania_OoS.Tests
             playerStats ps = hub.m_savedGame.ps;
             ps.currHP = 77;
             E.Press(Keys.Return);
-            ss_StatsMenu stats = Assert.IsType<ss_StatsMenu>(Sub(level));
+            ss_StatsMenu stats = Assert.IsType<ss_StatsMenu>(TestGame.Sub(level));
             TestGame.Render(hub);
             string text = string.Join("\n", stats.m_options.m_text);
             foreach (string s in new[] { "HP 77/" + ps.maxHP, "MP " + ps.currMP, "LEVEL " + (ps.level + 1), "XP " + ps.currXP, "NEXT AT 50",
@@ -93,7 +87,7 @@ namespace Castlevania_OoS.Tests
                                          "INTELLECT " + ps.intelligence, "STRENGTH " + ps.strength, "DEFENSE " + ps.defense })
                 Assert.Contains(s, text);
             E.Press(Keys.F2);
-            Assert.IsType<ss_PauseMenu>(Sub(level));
+            Assert.IsType<ss_PauseMenu>(TestGame.Sub(level));
         }
     
         [Fact]
@@ -106,7 +100,7 @@ namespace Castlevania_OoS.Tests
             p.m_pStats.currHP = 20;
             Paused(level, 3);
             E.Press(Keys.Return);
-            ss_InventoryMenu inv = Assert.IsType<ss_InventoryMenu>(Sub(level));
+            ss_InventoryMenu inv = Assert.IsType<ss_InventoryMenu>(TestGame.Sub(level));
             E.Press(Keys.Return);
             Assert.Equal(20 + p.MaxHealth / 5, p.m_pStats.currHP);
             Assert.Equal(2, p.m_inventory[0]);
@@ -116,7 +110,7 @@ namespace Castlevania_OoS.Tests
             E.Press(Keys.Return);
             Assert.Equal(0, p.m_inventory[12]);
             Assert.Equal(1, p.m_projectile);
-            Assert.Null(Sub(level));
+            Assert.Null(TestGame.Sub(level));
         }
 
         [Theory]
@@ -134,7 +128,7 @@ namespace Castlevania_OoS.Tests
             E.Press(Keys.Return);
             E.Press(Keys.Return);
             Assert.Equal(left, level.Ninja.m_inventory[item]);
-            Assert.Equal(selected, ((ss_InventoryMenu)Sub(level)).m_itemSelected);
+            Assert.Equal(selected, ((ss_InventoryMenu)TestGame.Sub(level)).m_itemSelected);
         }
 
         [Fact]
@@ -143,7 +137,7 @@ namespace Castlevania_OoS.Tests
             gs_SideScrolling level = Paused(TestGame.StartLevel(1, 1), 3);
             E.Press(Keys.Return);
             Bitmap before = TestGame.Render(E.Hub);
-            Assert.Equal(-1, ((ss_InventoryMenu)Sub(level)).m_itemSelected);
+            Assert.Equal(-1, ((ss_InventoryMenu)TestGame.Sub(level)).m_itemSelected);
             E.Press(Keys.Return);
             E.Press(Keys.Right);
             Assert.True(TestGame.SameImage(before, TestGame.Render(E.Hub)));
@@ -162,7 +156,7 @@ namespace Castlevania_OoS.Tests
             level.Ninja.m_pStats.currHP = 10;
             Paused(level, 2);
             E.Press(Keys.Return);
-            ss_dushEquipMenu equip = Assert.IsType<ss_dushEquipMenu>(Sub(level));
+            ss_dushEquipMenu equip = Assert.IsType<ss_dushEquipMenu>(TestGame.Sub(level));
             E.Press(Keys.Return);
             E.Press(Keys.Down);
             E.Press(Keys.Right);
@@ -184,7 +178,7 @@ namespace Castlevania_OoS.Tests
             Assert.Equal(5, level.Ninja.m_offhand);
             E.Press(Keys.F2);
             E.Press(Keys.F2);
-            Assert.Null(Sub(level));
+            Assert.Null(TestGame.Sub(level));
             E.Press(Keys.D9);
             Assert.Equal(10 + level.Ninja.MaxHealth / 2, level.Ninja.m_pStats.currHP);
 
@@ -202,13 +196,13 @@ namespace Castlevania_OoS.Tests
         {
             gs_SideScrolling level = Paused(TestGame.StartLevel(2, 1), 4);
             E.Press(Keys.Return);
-            Assert.Equal(gs_MultiState.GSMS_Help, ((gs_MultiState)Sub(level)).m_whichState);
+            Assert.Equal(gs_MultiState.GSMS_Help, ((gs_MultiState)TestGame.Sub(level)).m_whichState);
             E.Press(Keys.F2);
-            Assert.IsType<ss_PauseMenu>(Sub(level));
+            Assert.IsType<ss_PauseMenu>(TestGame.Sub(level));
             for (int i = 0; i < 5; i++)
                 E.Press(Keys.Down);
             E.Press(Keys.Return);
-            Assert.Equal(gs_MultiState.GSMS_Options, ((gs_MultiState)Sub(level)).m_whichState);
+            Assert.Equal(gs_MultiState.GSMS_Options, ((gs_MultiState)TestGame.Sub(level)).m_whichState);
             int sound = DashResourceProvider.getSoundOn();
             DashResourceProvider.setSound(DashResourceProvider.SOUND_SE);
             try
@@ -225,7 +219,7 @@ namespace Castlevania_OoS.Tests
                 DashResourceProvider.setSound(sound);
             }
             E.Press(Keys.F2);
-            Assert.IsType<ss_PauseMenu>(Sub(level));
+            Assert.IsType<ss_PauseMenu>(TestGame.Sub(level));
         }
 
         [Fact]
@@ -234,11 +228,11 @@ namespace Castlevania_OoS.Tests
             gs_SideScrolling level = Paused(TestGame.StartLevel(3, 1), 6);
             Switcher hub = E.Hub;
             E.Press(Keys.Return);
-            Assert.Equal(gs_MultiState.GSMS_QuitConfirm, ((gs_MultiState)Sub(level)).m_whichState);
-            Assert.Contains("QUIT TO MENU?", string.Join(" ", Field<DashScrollableText>(Sub(level), "m_stext").m_text));
+            Assert.Equal(gs_MultiState.GSMS_QuitConfirm, ((gs_MultiState)TestGame.Sub(level)).m_whichState);
+            Assert.Contains("QUIT TO MENU?", string.Join(" ", Field<DashScrollableText>(TestGame.Sub(level), "m_stext").m_text));
             E.Press(Keys.Left);
             E.Press(Keys.Return);
-            Assert.IsType<ss_PauseMenu>(Sub(level));
+            Assert.IsType<ss_PauseMenu>(TestGame.Sub(level));
             for (int i = 0; i < 6; i++)
                 E.Press(Keys.Down);
             E.Press(Keys.Return);
@@ -260,7 +254,7 @@ namespace Castlevania_OoS.Tests
             E.Press(Keys.Return);
             E.Press(Keys.Down);
             E.Press(Keys.Return);
-            ss_PauseMenu menu = Assert.IsType<ss_PauseMenu>(Sub(level));
+            ss_PauseMenu menu = Assert.IsType<ss_PauseMenu>(TestGame.Sub(level));
             Assert.Equal(3, menu.m_options.m_selected);
             Assert.Equal(-1, menu.m_options.HandleAction(4));
         }
@@ -273,13 +267,13 @@ namespace Castlevania_OoS.Tests
             on.Invoke(E, new object[] { EventArgs.Empty });
             Assert.True(DashEngine.systemPause);
             Assert.NotEqual(0, DashResourceProvider.m_timerPauses[1]);
-            Assert.Null(Sub(level));
+            Assert.Null(TestGame.Sub(level));
             typeof(Form).GetMethod("OnActivated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(E, new object[] { EventArgs.Empty });
-            Assert.IsType<ss_PauseMenu>(Sub(level));
+            Assert.IsType<ss_PauseMenu>(TestGame.Sub(level));
             Assert.NotEqual(0, DashResourceProvider.m_timerPauses[1]);
             Assert.False(DashEngine.SystemInterrupted);
             E.Press(Keys.Return);
-            Assert.Null(Sub(level));
+            Assert.Null(TestGame.Sub(level));
             Assert.False(DashEngine.systemPause);
             Assert.Equal(0, DashResourceProvider.m_timerPauses[1]);
         }
@@ -294,7 +288,7 @@ namespace Castlevania_OoS.Tests
             gs_SideScrolling level = Paused(TestGame.StartLevel(1, 1), 0);
             foreach (Keys k in keys)
                 E.Press(k);
-            DashMenu menu = ((ss_PauseMenu)Sub(level)).m_options;
+            DashMenu menu = ((ss_PauseMenu)TestGame.Sub(level)).m_options;
             TestGame.Render(E.Hub);
             Assert.Equal(id, DashStylus.currMenu);
             Assert.Equal(id, menu.HandleAction(12));

@@ -134,6 +134,13 @@ namespace Castlevania_OoS.Tests
                 hub.Update();
         }
 
+        // the level's own state over play (a cut-scene, or the pause menu and its screens); null in play
+        public static AppState Sub(gs_SideScrolling level)
+        {
+            return (AppState)typeof(gs_SideScrolling).GetField("m_gameState",
+                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(level);
+        }
+
         public static int Screen(Switcher hub)
         {
             gs_MultiState s = hub.m_gameState as gs_MultiState;
