@@ -228,7 +228,7 @@ namespace Castlevania_OoS.Tests
             int x = harpy.pos.x, farthest = x;
             for (int i = 0; i < 12; i++)
             {
-                Hub.Update();
+                Play(1);
                 farthest = System.Math.Max(farthest, harpy.pos.x);
             }
             Assert.True(farthest > x);

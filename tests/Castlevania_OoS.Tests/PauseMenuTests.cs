@@ -22,9 +22,12 @@ namespace Castlevania_OoS.Tests
             return Field<int>(t, "scrollPosition");
         }
 
-        // a level entered and paused, the pause menu moved down this many entries
+        // a level entered and paused, the pause menu moved down this many entries; menus left behind reset
+        // DashStylus when they are finalized (~ss_PauseMenu), so that is done before the new one opens
         static gs_SideScrolling Paused(gs_SideScrolling level, int downs)
         {
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             E.Press(Keys.F2);
             for (int i = 0; i < downs; i++)
                 E.Press(Keys.Down);
@@ -48,8 +51,7 @@ namespace Castlevania_OoS.Tests
             {
                 DashResourceProvider.setSound(sound);
             }
-            ss_PauseMenu menu = Assert.IsType<ss_PauseMenu>(TestGame.Sub(level));
-            Assert.Equal(1, menu.m_options.m_selected);
+            Assert.Equal(1, Assert.IsType<ss_PauseMenu>(TestGame.Sub(level)).m_options.m_selected);
             E.Hold(Keys.Right, 10);
             Assert.Equal(x, level.Ninja.pos.x);
             E.Press(Keys.Up);
