@@ -40,17 +40,11 @@ namespace Castlevania_OoS.Tests
             gs_SideScrolling level = TestGame.StartLevel(1, 1);
             Switcher hub = E.Hub;
             int x = level.Ninja.pos.x;
-            int sound = DashResourceProvider.getSoundOn();
-            DashResourceProvider.setSound(DashResourceProvider.SOUND_SE);
-            try
+            TestGame.WithSound(DashResourceProvider.SOUND_SE, () =>
             {
                 Paused(level, 1);
                 Assert.Equal(SPDefines_Fields.SE_12, DashResourceProvider.m_currSound);
-            }
-            finally
-            {
-                DashResourceProvider.setSound(sound);
-            }
+            });
             Assert.Equal(1, Assert.IsType<ss_PauseMenu>(TestGame.Sub(level)).m_options.m_selected);
             E.Hold(Keys.Right, 10);
             Assert.Equal(x, level.Ninja.pos.x);
@@ -205,9 +199,7 @@ namespace Castlevania_OoS.Tests
                 E.Press(Keys.Down);
             E.Press(Keys.Return);
             Assert.Equal(gs_MultiState.GSMS_Options, ((gs_MultiState)TestGame.Sub(level)).m_whichState);
-            int sound = DashResourceProvider.getSoundOn();
-            DashResourceProvider.setSound(DashResourceProvider.SOUND_SE);
-            try
+            TestGame.WithSound(DashResourceProvider.SOUND_SE, () =>
             {
                 DashResourceProvider.m_currSound = -1;
                 E.Press(Keys.Right);
@@ -215,11 +207,7 @@ namespace Castlevania_OoS.Tests
                 E.Press(Keys.Right);
                 Assert.Equal(DashResourceProvider.SOUND_MUSIC, DashResourceProvider.getSoundOn());
                 Assert.Equal(SPDefines_Fields.SND_1, DashResourceProvider.m_currSound);
-            }
-            finally
-            {
-                DashResourceProvider.setSound(sound);
-            }
+            });
             E.Press(Keys.F2);
             Assert.IsType<ss_PauseMenu>(TestGame.Sub(level));
         }

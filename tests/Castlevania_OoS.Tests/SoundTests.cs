@@ -22,24 +22,10 @@ namespace Castlevania_OoS.Tests
             return new FileInfo(GraphicsEngine.APP_PATH + "/res/" + id + extension).Length;
         }
 
-        static void WithSound(int mode, Action job)
-        {
-            int sound = DashResourceProvider.getSoundOn();
-            DashResourceProvider.setSound(mode);
-            try
-            {
-                job();
-            }
-            finally
-            {
-                DashResourceProvider.setSound(sound);
-            }
-        }
-
         [Fact]
         public void ALevelOpensItsTrackTheClassicOneOnceChosenAndOffStopsIt()
         {
-            WithSound(DashResourceProvider.SOUND_MUSIC, () =>
+            TestGame.WithSound(DashResourceProvider.SOUND_MUSIC, () =>
             {
                 TestGame.StartLevel(2, 1);
                 Assert.Equal(SPDefines_Fields.SND_1, DashResourceProvider.m_currSound);
@@ -62,7 +48,7 @@ namespace Castlevania_OoS.Tests
         [Fact]
         public void InSfxModeTheWhipPlaysItsEffectAndNoTrackOpens()
         {
-            WithSound(DashResourceProvider.SOUND_SE, () =>
+            TestGame.WithSound(DashResourceProvider.SOUND_SE, () =>
             {
                 TestGame.StartLevel(2, 1);
                 Assert.Equal(0, TrackLength());

@@ -99,6 +99,21 @@ namespace Castlevania_OoS.Tests
             hub.Update();
         }
 
+        // runs the job in this sound mode (DashResourceProvider.SOUND_*), then puts the mode back
+        public static void WithSound(int mode, Action job)
+        {
+            int sound = DashResourceProvider.getSoundOn();
+            DashResourceProvider.setSound(mode);
+            try
+            {
+                job();
+            }
+            finally
+            {
+                DashResourceProvider.setSound(sound);
+            }
+        }
+
         // a fresh game entered at this level (counted from 1) and portal, its fade-in and the player's landing over
         public static gs_SideScrolling StartLevel(int level, int portal)
         {
