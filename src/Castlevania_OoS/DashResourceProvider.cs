@@ -147,7 +147,7 @@ namespace Castlevania_OoS
 		{
 			try
 			{
-				System.Threading.Thread.Sleep(1000000);
+				System.Threading.Thread.Sleep(100);
 			}
 			catch (System.Exception e)
             { } //ignore

@@ -29,6 +29,16 @@ namespace Castlevania_OoS.Tests
             Assert.Equal(gs_MultiState.GSMS_Menu, TestGame.Screen(hub));
         }
 
+        // a new window size is taken at once, not after a long wait
+        [Fact]
+        public void ASizeChangeReturnsAtOnce()
+        {
+            Thread t = new Thread(() => E.sizeChanged(176, 220));
+            t.IsBackground = true;
+            t.Start();
+            Assert.True(t.Join(5000));
+        }
+
         [Fact]
         public void MenuCyclesItsOptionsAndSkipsLoadAndHardModeWhenLocked()
         {
