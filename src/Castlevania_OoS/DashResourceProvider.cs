@@ -200,8 +200,9 @@ namespace Castlevania_OoS
 				catch (System.Exception e)
 				{
 					// unable to create permanent image
-					// out of memory? delete old files till we can allocate
-					FS.dumpOldest();
+					// out of memory? delete old files till we can allocate, and give up once none is left
+					if (FS.dumpOldest() <= 0)
+						throw;
 					FS.dumpOldest();
 					FS.dumpOldest();
 				}
