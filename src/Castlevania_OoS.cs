@@ -999,6 +999,7 @@ public DashEngine dashEngine;
             if (systemPause)
             {
                 resetKeys();
+                DashResourceProvider.resumeAllTimers();
                 if (m_gameState != null)
                     m_gameState.Resume();
                 systemPause = false;

@@ -455,6 +455,8 @@ namespace Castlevania_OoS
             
 			for (int i = 0; i < m_nNumTimers; i++)
 			{
+				if (m_timerPauses[i] == 0)
+					continue;
 				int ctime = m_timers[i];
 				int timerPause = (currentTime - m_timerPauses[i]);
 				m_timers[i] = ctime + timerPause;

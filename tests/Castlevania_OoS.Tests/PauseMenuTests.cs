@@ -253,19 +253,28 @@ namespace Castlevania_OoS.Tests
         public void LosingFocusPausesAndRegainingItComesBackThroughThePauseMenu()
         {
             gs_SideScrolling level = TestGame.StartLevel(1, 1);
+            int time = DashResourceProvider.AppTime;
             MethodInfo on = typeof(Form).GetMethod("OnDeactivate", BindingFlags.NonPublic | BindingFlags.Instance);
+            MethodInfo back = typeof(Form).GetMethod("OnActivated", BindingFlags.NonPublic | BindingFlags.Instance);
             on.Invoke(E, new object[] { EventArgs.Empty });
             Assert.True(DashEngine.systemPause);
             Assert.NotEqual(0, DashResourceProvider.m_timerPauses[1]);
             Assert.Null(TestGame.Sub(level));
-            typeof(Form).GetMethod("OnActivated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(E, new object[] { EventArgs.Empty });
+            back.Invoke(E, new object[] { EventArgs.Empty });
             Assert.IsType<ss_PauseMenu>(TestGame.Sub(level));
+            Assert.InRange(DashResourceProvider.AppTime, time, time + 1000);
             Assert.NotEqual(0, DashResourceProvider.m_timerPauses[1]);
             Assert.False(DashEngine.SystemInterrupted);
             E.Press(Keys.Return);
             Assert.Null(TestGame.Sub(level));
             Assert.False(DashEngine.systemPause);
             Assert.Equal(0, DashResourceProvider.m_timerPauses[1]);
+
+            // in the menus too the time runs again
+            TestGame.Start("gs_Menu");
+            on.Invoke(E, new object[] { EventArgs.Empty });
+            back.Invoke(E, new object[] { EventArgs.Empty });
+            Assert.Equal(0, DashResourceProvider.m_timerPauses[0]);
         }
 
         [Theory]
