@@ -28,6 +28,16 @@ namespace Castlevania_OoS.Tests
             Assert.Equal("ZQ", back.initials);
         }
 
+        // each way of opening the record store gives the store, also before the two-argument one was called
+        [Fact]
+        public void EveryOpenOfTheRecordStoreGivesTheStore()
+        {
+            NRecordStore._RecordStore = null;
+            Assert.NotNull(NRecordStore.openRecordStore("rms0", true, 0, true));
+            NRecordStore._RecordStore = null;
+            Assert.NotNull(NRecordStore.openRecordStore("rms0", "vendor", "suite"));
+        }
+
         [Fact]
         public void PrefsRoundTripAndFillInPlace()
         {

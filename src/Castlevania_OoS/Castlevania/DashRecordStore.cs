@@ -78,11 +78,11 @@ namespace Castlevania_OoS
         }
         public static NRecordStore openRecordStore(String recordStoreName, bool createIfNecessary, int authmode, bool writable)
         {
-            return _RecordStore;
+            return openRecordStore(recordStoreName, createIfNecessary);
         }
         public static NRecordStore openRecordStore(String recordStoreName, String vendorName, String suiteName)
         {
-            return _RecordStore;
+            return openRecordStore(recordStoreName, false);
         }
         public void setMode(int authmode,bool writable)
         {
