@@ -67,8 +67,8 @@ namespace Castlevania_OoS
         private static String strText = "";
 
         /// <summary>
-        /// this function buffers a message and writes the buffer to a
-        /// file set by the function caller once it grows large.
+        /// this function appends a message to a file set by the
+        /// function caller.
         /// </summary>
         public void WriteToFile(string str, string FileName)
         {
@@ -76,10 +76,10 @@ namespace Castlevania_OoS
             str += "\n";
             strText += str;
 
-            // write the buffered text once it grows large
-            if (strText.Length > 1000000)
+            // write the buffered text
+            if (strText.Length > 0)
             {
-                FileStream aFile = new FileStream(FileName, FileMode.Create);
+                FileStream aFile = new FileStream(FileName, FileMode.Append);
                 StreamWriter sw = new StreamWriter(aFile);
                 // Wrap in try/finally
                 try
