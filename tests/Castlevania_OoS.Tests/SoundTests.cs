@@ -43,6 +43,19 @@ namespace Castlevania_OoS.Tests
             });
         }
 
+        // a sound played from memory lets go of its data when it is stopped
+        [Fact]
+        public void ASoundPlayedFromMemoryAndStoppedLetsGoOfItsData()
+        {
+            long before = GC.GetTotalMemory(true);
+            for (int i = 0; i < 10; i++)
+            {
+                SoundManager.Play(new MemoryStream(new byte[4000000]));
+                SoundManager.Stop();
+            }
+            Assert.InRange(GC.GetTotalMemory(true) - before, long.MinValue, 8000000);
+        }
+
         // the effects play from handles kept per effect (the engine's own loop, ended by the tests, releases those opened
         // at start; a released one is opened again when played)
         [Fact]

@@ -34,6 +34,7 @@ namespace Castlevania_OoS
 
 
         private static GCHandle hfile;
+        private static GCHandle hstream;
 
 
         public static IntPtr GetStream(string filename)
@@ -50,12 +51,12 @@ namespace Castlevania_OoS
         {
             byte[] bytes = new byte[stream.Length];
             stream.Read(bytes, 0, (int)stream.Length);
-            GCHandle gCHandle = GCHandle.Alloc(bytes, GCHandleType.Pinned);
+            hstream = GCHandle.Alloc(bytes, GCHandleType.Pinned);
             if (Environment.Version.Major == 1)
             {
-                return new IntPtr(gCHandle.AddrOfPinnedObject().ToInt32() + 4);
+                return new IntPtr(hstream.AddrOfPinnedObject().ToInt32() + 4);
             }
-            return gCHandle.AddrOfPinnedObject();
+            return hstream.AddrOfPinnedObject();
         }
 
         public static void Play(Stream stream)
@@ -163,7 +164,7 @@ namespace Castlevania_OoS
                 Stop(soundHandle);
                 ReleaseResources();
                 Close();
-
+                SoundSystemClosed = true;
             }
             catch (Exception ex)
             {
@@ -219,6 +220,10 @@ namespace Castlevania_OoS
             if (hfile.IsAllocated)
             {
                 hfile.Free();
+            }
+            if (hstream.IsAllocated)
+            {
+                hstream.Free();
             }
         }
 
