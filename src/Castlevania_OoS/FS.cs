@@ -181,7 +181,7 @@ namespace Castlevania_OoS
 			{
 				return null;
 			}
-			catch (System.ApplicationException e)
+			catch (System.OutOfMemoryException e)
 			{
 				// probably out of memory - free some space and try again
 				if (dumpOldest() > 0)
@@ -455,11 +455,11 @@ namespace Castlevania_OoS
 			pageNum++; // adjust for 1-based record store
 			
 			NRecordStore rsFile = openRS(fileNum);
-			if (id >= rsFile.getNextRecordID()) {
-				writeEmpty(id, rsFile);
-			}
-			
 			try {
+				if (id >= rsFile.getNextRecordID()) {
+					writeEmpty(id, rsFile);
+				}
+				
 				rsFile.setRecord(id, data, offset, length);
 				
 				rsFile.closeRecordStore();
@@ -655,7 +655,7 @@ namespace Castlevania_OoS
 			
 			imageStream = new System.IO.MemoryStream();
 			
-			String path = GraphicsEngine.APP_PATH + GraphicsEngine.RES_PATH + filename;
+			String path = String.Intern(GraphicsEngine.APP_PATH + GraphicsEngine.RES_PATH + filename);
 			Monitor.Enter(path);
 			try
 			{
@@ -687,7 +687,7 @@ namespace Castlevania_OoS
 								try
 								{
 									reader.Close();
-									return ToByteArray(imageStream.ToArray());
+									return null;
 								}
 								catch (System.Exception e)
 								{
