@@ -103,7 +103,7 @@ namespace Castlevania_OoS
         {
             try
             {
-                using (FileStream bufoutf = new FileStream(GraphicsEngine.APP_PATH + "/savedata.txt", FileMode.OpenOrCreate))
+                using (FileStream bufoutf = new FileStream(GraphicsEngine.APP_PATH + "/savedata.txt", FileMode.Create))
                 {
                     BinaryWriter bufout = new BinaryWriter(bufoutf);
                     bufout.Write(unlimitedItems);
@@ -227,6 +227,7 @@ namespace Castlevania_OoS
             {
                 // if something happens, let's just assume that this is the first playthrough
                 // and nothing is saved...
+                Init();
             }
         }
     }
