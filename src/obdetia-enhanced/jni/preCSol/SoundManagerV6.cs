@@ -232,6 +232,8 @@ namespace Castlevania_OoS
                     }
                     else //Play Seuqnce sounds
                     {
+                        if (sndHandle != IntPtr.Zero)
+                            SndClose(sndHandle);
                         result = SndOpen(file, ref sndHandle);
                         result = SndPlayAsync(sndHandle, (uint)Flags.SND_ASYNC);
                     }
@@ -333,6 +335,7 @@ namespace Castlevania_OoS
                         resultSndClose = 0x80004005;
                         resultSndStop = 0x80004005;
                         resultSndClose = SndClose(sndHandle);
+                        sndHandle = IntPtr.Zero;
                         resultSndStop = SndStop(SND_SCOPE_PROCESS, IntPtr.Zero);
                     }
                 }
