@@ -160,6 +160,8 @@ namespace Castlevania_OoS
 			AppState state = m_gameState;
 			if (state != null)
 				state.Destroy();
+			if (m_level != null && m_level != state)
+				m_level.Destroy();
 		}
 	}
 }
