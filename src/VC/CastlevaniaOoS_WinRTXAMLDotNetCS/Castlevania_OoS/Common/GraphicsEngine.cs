@@ -288,8 +288,6 @@ namespace Castlevania_OoS
             {
                 case 0:
                 {
-                    x = 0;
-                    y = 0;
                     return;
                 }
                 case 1:
