@@ -216,12 +216,18 @@ namespace Castlevania_OoS
 
         public void drawString(string str, int x, int y, int anchor)
         {
-            this.g.DrawString(str, currentFont, new SolidBrush(currentColor), (float) x, (float) y);
+            SizeF size = this.g.MeasureString(str, currentFont);
+            this.Alignment(ref x, ref y, (int) size.Width, (int) size.Height, anchor);
+            using (SolidBrush brush = new SolidBrush(currentColor))
+                this.g.DrawString(str, currentFont, brush, (float) x, (float) y);
         }
 
         public void drawString(string s, int x, int y, int anchor, bool Transparent)
         {
-            this.g.DrawString(s, currentFont, new SolidBrush(currentColor), (float) x, (float) y);
+            SizeF size = this.g.MeasureString(s, currentFont);
+            this.Alignment(ref x, ref y, (int) size.Width, (int) size.Height, anchor);
+            using (SolidBrush brush = new SolidBrush(currentColor))
+                this.g.DrawString(s, currentFont, brush, (float) x, (float) y);
         }
 
         public void drawSubstring(string s, int offset, int len, int x, int y, int anchor, bool Transparent)
@@ -233,7 +239,8 @@ namespace Castlevania_OoS
         {
             if ((width > 0) && (height > 0))
             {
-                this.g.FillRectangle(new SolidBrush(currentColor), x, y, width, height);
+                using (SolidBrush brush = new SolidBrush(currentColor))
+                    this.g.FillRectangle(brush, x, y, width, height);
             }
         }
 
@@ -241,13 +248,15 @@ namespace Castlevania_OoS
         {
             if ((width > 0) && (height > 0))
             {
-                this.g.DrawRectangle(new Pen(currentColor), x, y, width + 1, height + 1);
+                using (Pen pen = new Pen(currentColor))
+                    this.g.DrawRectangle(pen, x, y, width + 1, height + 1);
             }
         }
 
         public void drawLine(int x1, int y1, int x2, int y2)
         {
-            this.g.DrawLine(new Pen(currentColor), x1, y1, x2, y2);
+            using (Pen pen = new Pen(currentColor))
+                this.g.DrawLine(pen, x1, y1, x2, y2);
         }
 
         private System.Drawing.Rectangle GetPreviousClipRegion()
