@@ -45,6 +45,7 @@ namespace Castlevania_OoS
 		public DashFont(Font font)
 		{
 			m_systemFont = font;
+			m_isSystemFont = true;
 		}
 
 		private void Init(int fileID, string format)
@@ -108,9 +109,9 @@ namespace Castlevania_OoS
 			{
 				if (m_isSystemFont)
 				{
-					Control control = new Control();
-					System.Drawing.Graphics g = control.CreateGraphics();
-					return (int)Math.Abs(g.MeasureString("W", m_systemFont).Width);
+					using (Control control = new Control())
+					using (System.Drawing.Graphics g = control.CreateGraphics())
+						return (int)Math.Abs(g.MeasureString("W", m_systemFont).Width);
 				}
 				return m_charWidth;
 			}
