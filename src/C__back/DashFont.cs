@@ -207,6 +207,7 @@ namespace Castlevania_OoS
 
 			int frameIndex;
 			Image img = FS.getImageRaw(m_img);
+			int clipX = g.getClipX(), clipY = g.getClipY(), clipW = g.getClipWidth(), clipH = g.getClipHeight();
 
 			for (int i = 0; i < str.Length; i++)
 			{
@@ -219,6 +220,7 @@ namespace Castlevania_OoS
 					g.drawImage(img, xx - frameIndex * m_charWidth, y, ALIGN_LEFT | ALIGN_TOP);
 				}
 			}
+			g.setClip(clipX, clipY, clipW, clipH);
 		}
 
 		public int getHeight()
