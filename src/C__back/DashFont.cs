@@ -344,13 +344,13 @@ namespace Castlevania_OoS
 					}
 				}
 				Bitmap changed = new Bitmap(width, height);
-				System.Drawing.Color color2 = System.Drawing.Color.FromArgb(this.Color);
+				System.Drawing.Color color2 = System.Drawing.Color.FromArgb(255, System.Drawing.Color.FromArgb(this.Color));
 				for (int counter3 = 0; counter3 < width; counter3++)
 				{
 					for (int counter4 = 0; counter4 < height; counter4++)
 					{
-						if (color[counter3, counter4] == System.Drawing.Color.White)
-							changed.SetPixel(counter3, counter4, System.Drawing.Color.Black);
+						if (color[counter3, counter4].ToArgb() == System.Drawing.Color.White.ToArgb())
+							changed.SetPixel(counter3, counter4, color2);
 						else
 							changed.SetPixel(counter3, counter4, System.Drawing.Color.White);
 					}
