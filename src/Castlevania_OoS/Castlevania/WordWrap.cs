@@ -39,7 +39,7 @@ namespace Castlevania_OoS
         ArrayList Lines = ArrayList.Synchronized(new ArrayList(10));      
 	
         int j = 0;
-        for(i = 0; i < InputString.Length ; ++i)
+        for(i = 0; i <= InputString.TrimEnd().Length ; ++i)
         {
 	        string t = InputString.Substring(j, i-j);
 	        int w = font.stringWidth(t);
@@ -49,12 +49,12 @@ namespace Castlevania_OoS
                 // but we try for stopping with a '.'or'@' first
 		        int m = InputString.LastIndexOf('.',i-1);
 		        int j1 = InputString.LastIndexOf('@',i-1);
-		        if (j1 >= j)
+		        if (j1 >= j && j1 < i-1)
 		        {
 	                Lines.Add(InputString.Substring(j,j1+1-j));
 			        j = j1 + 1;
 		        }
-		        else if (m >= j)
+		        else if (m >= j && m < i-1)
                 {
 			        Lines.Add(InputString.Substring(j, m+1-j));
 			        j = m + 1;
@@ -102,6 +102,12 @@ namespace Castlevania_OoS
 		        }
 		        curr = (string) Wraps[Wraps.Count- 1];
 		        tkCount = 1;
+		        if ((tk.Length > 0) && (tk[tk.Length - 1] == '\n'))
+		        {
+		            Lines.Add(curr.Trim());
+		            curr = "";
+		            tkCount = 0;
+		        }
 	        }
 	        else
 	        {
