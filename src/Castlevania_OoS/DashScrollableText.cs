@@ -329,7 +329,7 @@ namespace Castlevania_OoS
 				}
 
 				int voffset = 0;
-				if (m_vAlignCenter)
+				if (m_vAlignCenter && m_text != null)
 					voffset = ((m_viewableLines - m_text.Length)/2) * (m_font.Height + 2);
 
 				// Offset text by 2 pixels to fit in nicely with the other side panels
@@ -398,7 +398,7 @@ namespace Castlevania_OoS
 				}
 
 				int voffset = 0;
-				if (m_vAlignCenter)
+				if (m_vAlignCenter && m_text != null)
 					voffset = ((m_viewableLines - m_text.Length)/2) * (m_font.Height + 2);
 
 				// Offset text by 2 pixels to fit in nicely with the other side panels
@@ -469,7 +469,7 @@ namespace Castlevania_OoS
 				}
 
 				int voffset = 0;
-				if (m_vAlignCenter)
+				if (m_vAlignCenter && m_text != null)
 					voffset = ((m_viewableLines - m_text.Length)/2) * (m_font.Height + 2);
 
 				// Offset text by 2 pixels to fit in nicely with the other side panels
