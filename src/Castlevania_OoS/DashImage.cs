@@ -60,7 +60,7 @@ namespace Castlevania_OoS
 		
 		public DashImage(int fileID)
 		{
-			int newFrameSize = 0, newNumFrames = 1, tempVal;
+			int newFrameSize = 0, newNumFrames = 0, tempVal;
 			if (FS.getMeta(fileID, METADATA_IMAGE_FRAMESIZE) != null)
 			{
 				tempVal = System.Convert.ToInt32(((System.Int32) FS.getMeta(fileID, METADATA_IMAGE_FRAMESIZE)));
