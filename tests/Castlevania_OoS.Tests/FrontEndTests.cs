@@ -126,6 +126,44 @@ namespace Castlevania_OoS.Tests
             Assert.Equal(gs_MultiState.GSMS_Menu, TestGame.Screen(hub));
         }
 
+        // what the screens draw with: an image at anchor NONE stays at its point, a font made from a system font
+        // draws and measures, a recoloured glyph takes the font's colour, the faster string draw gives the clip back
+        [Fact]
+        public void ImagesAndFontsDrawWhereAndAsAsked()
+        {
+            TestGame.Start();
+            Bitmap screen = new Bitmap(GraphicsEngine.SCREEN_WIDTH, GraphicsEngine.SCREEN_HEIGHT);
+            Bitmap red = new Bitmap(4, 4);
+            using (Graphics g = Graphics.FromImage(red))
+                g.Clear(Color.Red);
+            using (Graphics g = Graphics.FromImage(screen))
+            {
+                GraphicsEngine ge = new GraphicsEngine();
+                ge.SetGraphics(g);
+                ge.drawRegion(red, 0, 0, 4, 4, GraphicsEngine.TRANS_NONE, 50, 60, GraphicsEngine.NONE);
+                Assert.Equal(Color.Red.ToArgb(), screen.GetPixel(51, 61).ToArgb());
+
+                DashFont system = new DashFont(new Font(FontFamily.GenericSansSerif, 10));
+                Assert.True(system.getHeight() > 0);
+                system.drawString(ge, "WWW", 10, 100, GraphicsEngine.LEFT | GraphicsEngine.TOP);
+                bool drawn = false;
+                for (int x = 10; x < 60; x++)
+                    for (int y = 100; y < 120; y++)
+                        drawn |= screen.GetPixel(x, y).R > 128;
+                Assert.True(drawn);
+
+                DashFont large = DashResourceProvider.getFont(SPDefines_Fields.FNT_LARGE);
+                int clipW = ge.getClipWidth();
+                large.drawString_faster(ge, "AB", 0, 0);
+                Assert.Equal(clipW, ge.getClipWidth());
+
+                Image glyphs = FS.getImageRaw(SPDefines_Fields.FNT_LARGE);
+                large.setColor(0xFF0000);
+                Bitmap red_glyphs = (Bitmap)large.changeFontColor(glyphs, glyphs.Width, glyphs.Height);
+                Assert.Equal(Color.Red.ToArgb(), red_glyphs.GetPixel(3, 0).ToArgb());
+            }
+        }
+
         [Fact]
         public void HighScoresSwitchBetweenEasyAndHard()
         {
