@@ -100,6 +100,11 @@ namespace Castlevania_OoS.Tests
             Assert.True(level.Ninja.Health < hp);
             Assert.Equal(6, level.Ninja.m_torsoAnim);
             Assert.True(level.Ninja.velX < 0);
+            // half a second hurt, then a second that no hit harms
+            Play(70);
+            Assert.True(level.Ninja.Invulnerable);
+            Play(15);
+            Assert.False(level.Ninja.Invulnerable);
         }
 
         [Fact]

@@ -87,6 +87,8 @@ namespace Castlevania_OoS
 
         protected internal long m_invulnerableTime;
 
+        protected internal long m_tLastUpdate;
+
         protected internal bool m_invulnerableDraw;
 
         protected internal long m_manaRegenTimer;
@@ -1037,8 +1039,9 @@ namespace Castlevania_OoS
             bool flag = this.m_invulnerableTime > 0L;
             if (flag)
             {
-                this.m_invulnerableTime -= animTimeDiff;
+                this.m_invulnerableTime -= DashResourceProvider.getTime(1) - this.m_tLastUpdate;
             }
+            this.m_tLastUpdate = DashResourceProvider.getTime(1);
             bool flag2 = this.m_stoneTimer > 0L && DashResourceProvider.getTime(1) - this.m_stoneTimer > 3000L;
             if (flag2)
             {
