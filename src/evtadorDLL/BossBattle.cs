@@ -906,12 +906,12 @@ namespace Castlevania_OoS
                                         m_avatar1.HandleEvent(DRACULA_Header_Fields.ANIM_EVT_DRACULA_ATTACKA, DashResourceProvider.getTime(1));
                                         break;
 
-                                    case 4:
+                                    case 3:
                                         m_bossState = BBS_ATTACK;
                                         m_avatar1.HandleEvent(DRACULA_Header_Fields.ANIM_EVT_DRACULA_ATTACKB, DashResourceProvider.getTime(1));
                                         break;
 
-                                    case 5:
+                                    case 4:
                                         m_bossState = BBS_CHARGEUP;
                                         m_avatar1.velX = (m_tileSize * 3) / 5 * (boolean8 ? 1 : -1);
                                         m_avatar1.HandleEvent(DRACULA_Header_Fields.ANIM_EVT_DRACULA_VAMP, DashResourceProvider.getTime(1));

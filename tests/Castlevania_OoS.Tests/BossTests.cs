@@ -143,6 +143,22 @@ namespace Castlevania_OoS.Tests
             Assert.True(boss.m_hitpoints < hp);
         }
 
+        [Fact]
+        public void DraculaLeavesIdleOnEveryRollAndSometimesCharges()
+        {
+            BossBattle boss = TestGame.StartLevel(27, 1).m_boss;
+            bool charged = false;
+            for (int i = 0; i < 40; i++)
+            {
+                boss.m_bossState = BossBattle.BBS_IDLE;
+                boss.m_stateStart = DashResourceProvider.getTime(1) - 500;
+                boss.Update();
+                Assert.NotEqual(BossBattle.BBS_IDLE, boss.m_bossState);
+                charged |= boss.m_bossState == BossBattle.BBS_CHARGEUP;
+            }
+            Assert.True(charged);
+        }
+
         [Theory]
         [InlineData(0, 200)]
         [InlineData(1, 400)]
