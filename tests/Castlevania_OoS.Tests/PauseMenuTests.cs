@@ -82,6 +82,11 @@ namespace Castlevania_OoS.Tests
                                          "ATTACK POWER " + ps.attackPower, "DAMAGE ABSORB " + ps.damageReduction, "STAMINA " + ps.stamina,
                                          "INTELLECT " + ps.intelligence, "STRENGTH " + ps.strength, "DEFENSE " + ps.defense })
                 Assert.Contains(s, text);
+            // the text (and where it is scrolled to) is kept from frame to frame
+            DashScrollableText shown = stats.m_options;
+            E.Press(Keys.Down);
+            TestGame.Render(hub);
+            Assert.Same(shown, stats.m_options);
             E.Press(Keys.F2);
             Assert.IsType<ss_PauseMenu>(TestGame.Sub(level));
         }

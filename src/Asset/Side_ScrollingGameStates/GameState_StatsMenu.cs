@@ -82,7 +82,11 @@ namespace Castlevania_OoS
 			g.setColor(0);
             g.fillRect(0, 0, DashResourceProvider.ScreenWidth, DashResourceProvider.ScreenHeight);
 
-            ppcResizeStatusMenu();
+            if (DashEngine.ReSizeMenuFlag)
+            {
+                DashEngine.ReSizeMenuFlag = false;
+                ppcResizeStatusMenu();
+            }
 
             m_window.Draw(g);
 
