@@ -1634,7 +1634,7 @@ namespace Castlevania_OoS
 				
 				// Rand 5
 				int rand = DashResourceProvider.getRand(95, 105);
-				dmg = dmg * rand / 100;
+				dmg = System.Math.Max(1, dmg * rand / 100);
 				
 				m_health -= dmg;
 				m_maingameState.ParticleSystem.createDamageNumbers(pos.x + pos.dx / 2, pos.y + pos.dy / 2, System.Convert.ToString(dmg));
