@@ -2339,7 +2339,7 @@ namespace Castlevania_OoS
                 }
                 else
                 {
-                    bool flag6 = pStats.currMP <= cost;
+                    bool flag6 = pStats.currMP < cost;
                     if (flag6)
                     {
                         result = null;
