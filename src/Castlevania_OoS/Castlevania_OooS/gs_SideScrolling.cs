@@ -1026,14 +1026,13 @@ namespace Castlevania_OoS
                             powerup.pos.y = c.pos.y;
                             m_world.m_powerUps.Add(powerup);
 
+                            playerStats pst = m_handler.m_savedGame.ps;
+                            pst.points += 1;
+
                             m_world.m_containers.RemoveAt(i);
                             if (m_world.m_containers.Count == 0)
                                 break;
                             --i;
-
-
-                            playerStats pst = m_handler.m_savedGame.ps;
-                            pst.points += 1;
                         }
                     }
 
@@ -1139,14 +1138,13 @@ namespace Castlevania_OoS
                                         powerup.pos.y = c.pos.y;
                                         m_world.m_powerUps.Add(powerup);
 
+                                        playerStats pst = m_handler.m_savedGame.ps;
+                                        pst.points += 1;
+
                                         m_world.m_containers.RemoveAt(i);
                                         if (m_world.m_containers.Count == 0)
                                             break;
                                         --i;
-
-
-                                        playerStats pst = m_handler.m_savedGame.ps;
-                                        pst.points += 1;
                                     }
                                 }
 
