@@ -576,6 +576,8 @@ namespace Castlevania_OoS
 			
 			if (t_buffer != null)
 			{
+				bg.GetGraphics().Dispose();
+				t_buffer.Dispose();
 				t_buffer = null;
 			}
 			t_buffer = new System.Drawing.Bitmap(DashResourceProvider.ScreenWidth * 2, DashResourceProvider.ScreenHeight);
@@ -833,12 +835,13 @@ namespace Castlevania_OoS
 					KeyPressed(4);
 					return true;
 				}
-				else
+				else if (DashStylus.pressedMenu != - 1)
 				{
 					
 					m_selected = DashStylus.pressedMenu;
 					return true;
 				}
+				return false;
 			}
 			else if (m_focus && m_inTransit == 0 && m_selected == ES_WEAPON)
 			{
@@ -1301,6 +1304,7 @@ namespace Castlevania_OoS
 					m_detail.setPos(DashResourceProvider.getImage(SPDefines_Fields.IMG_BDR_CVSML_CNR).Width + DashResourceProvider.ScreenWidth, m_detail.Area.y);
 					m_txt.setPos(DashResourceProvider.getImage(SPDefines_Fields.IMG_BDR_CVSML_CNR).Width + DashResourceProvider.ScreenWidth + TILE_SIZE, m_detail.Area.y);
 					m_inTransit = 0;
+					_buffX = 0;
 				}
 				return true;
 			}
