@@ -243,7 +243,7 @@ namespace Castlevania_OoS
         public virtual bool MouseDown(int x, int y)
         {
             DashStylus.pressedMenu = DashStylus.IsOnMenu(x, y);
-            if (DashStylus.pressedMenu != -1 && DashStylus.pressedMenu < inventoryIndex)
+            if (DashStylus.pressedMenu != -1 && DashStylus.pressedMenu <= inventoryIndex)
             {
                 if (DashStylus.pressedMenu == m_itemSelected)
                 {
