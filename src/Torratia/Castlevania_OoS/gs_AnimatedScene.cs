@@ -668,6 +668,7 @@ namespace Castlevania_OoS
         }
         catch (System.Exception ew)
         {
+            m_renderQue.Clear();
             int x1 = 9;
             x1++;
         }
@@ -741,7 +742,7 @@ namespace Castlevania_OoS
                         long elap = currTime - x.startTime;
                         if (elap > (x.endTime - x.startTime))
                             elap = x.endTime - x.startTime;
-                        long perc = (1000 * elap) / (x.endTime - x.startTime);
+                        long perc = (x.endTime == x.startTime) ? 1000 : (1000 * elap) / (x.endTime - x.startTime);
                         if (elap > (x.endTime - x.startTime))
                         {
                             perc = 1000;
