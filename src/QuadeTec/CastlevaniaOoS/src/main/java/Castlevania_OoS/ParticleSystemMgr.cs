@@ -116,7 +116,7 @@ public class ParticleSystemMgr:SPDefines
 							m_particles[i].y = m_particles[i].startY;
 						}
 						
-						m_particles[i].x = m_particles[i].startX + ((m_particles[i].velX * percentTimeGone2) / 100);
+						m_particles[i].x = m_particles[i].startX + ((m_particles[i].velX * (int) ((timeGone2 * 100) / m_particles[i].lifeSpan)) / 100);
 						
 						break;
 					}
