@@ -1050,6 +1050,7 @@ namespace Castlevania_OoS
                         divFramesEpi = 60;
                         if (t1_buffer != null)
                         {
+                            this.t1_buffer.Dispose();
                             this.t1_buffer = null;
                         }
                         epilogueFlag = 2;
