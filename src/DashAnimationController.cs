@@ -90,19 +90,19 @@ namespace Castlevania_OoS
                 int numAnimationStates = br.ReadInt32();
                 m_animStateTable = new DashAnimState[numAnimationStates];
 
-                int smID, transitionTable;
+                int period, transitionTable;
                 int x, y, w, h;
                 int numDrawInfos;
                 for (int ctr = 0; ctr < numAnimationStates; ctr++)
                 {
-                    smID = br.ReadInt32();
+                    period = br.ReadInt32();
                     transitionTable = br.ReadInt32();
                     x = br.ReadInt32(); y = br.ReadInt32(); w = br.ReadInt32(); h = br.ReadInt32();
                     AEERect physicalArea = new AEERect(x, y, w, h);
                     x = br.ReadInt32(); y = br.ReadInt32(); w = br.ReadInt32(); h = br.ReadInt32();
                     AEERect attackArea = new AEERect(x, y, w, h);
                     numDrawInfos = br.ReadInt32();
-                    AddAnimState(ctr, numDrawInfos, smID,transitionTable,physicalArea,attackArea);
+                    AddAnimState(ctr, numDrawInfos, period,transitionTable,physicalArea,attackArea);
                     int offx, offy, frame, resource;
                     for (int drawCtr = 0; drawCtr < numDrawInfos; drawCtr++)
                     {
@@ -167,8 +167,8 @@ namespace Castlevania_OoS
 
         public virtual bool HandleEvent(int state, long stateStart, int evt, long currTime, DAC_WorldObj obj)
         {
-            TransitionTable foo = m_transitionTables[(m_animStateTable[state].transitionTable)];
-            int newState = foo.getTransition(evt);
+            TransitionTable table = m_transitionTables[(m_animStateTable[state].transitionTable)];
+            int newState = table.getTransition(evt);
 
             if (newState == -1)
             {
@@ -189,18 +189,18 @@ namespace Castlevania_OoS
 
         public virtual AEERect getAttackArea(int state, bool facingRight)
         {
-            DashAnimState foo = m_animStateTable[state];
+            DashAnimState animState = m_animStateTable[state];
             if (facingRight)
             {
-                return foo.attackArea;
+                return animState.attackArea;
             }
             else
             {
                 AEERect tmp = new AEERect();
-                tmp.dx = foo.attackArea.dx;
-                tmp.dy = foo.attackArea.dy;
-                tmp.x = foo.physicalArea.dx - (foo.attackArea.x + foo.attackArea.dx);
-                tmp.y = foo.attackArea.y;
+                tmp.dx = animState.attackArea.dx;
+                tmp.dy = animState.attackArea.dy;
+                tmp.x = animState.physicalArea.dx - (animState.attackArea.x + animState.attackArea.dx);
+                tmp.y = animState.attackArea.y;
                 return tmp;
             }
         }
@@ -229,10 +229,10 @@ namespace Castlevania_OoS
         protected internal virtual void AddTransition(int TTID, int tid, int evt, int newStateID)
         {
             if (TTID >= m_transitionTables.Length) return;
-            TwoInt foo = new TwoInt();
-            foo.item1 = evt;
-            foo.item2 = newStateID;
-            m_transitionTables[TTID].transitions[tid] = foo;
+            TwoInt transition = new TwoInt();
+            transition.item1 = evt;
+            transition.item2 = newStateID;
+            m_transitionTables[TTID].transitions[tid] = transition;
         }
     }
 }

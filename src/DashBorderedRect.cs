@@ -68,28 +68,28 @@ namespace Castlevania_OoS
 			g.setClip(m_area.x, m_area.y - m_horiz.Height, m_area.dx, m_horiz.Height);
 			for (int i = 0; i < m_area.dx; i += m_horiz.Width)
 			{
-				m_horiz.draw(g, m_area.x + i, m_area.y - m_horiz.Height, 0, 0x0004 | 0x0010);
+				m_horiz.draw(g, m_area.x + i, m_area.y - m_horiz.Height, 0, GraphicsEngine.LEFT | GraphicsEngine.TOP);
 			}
             
 			// bottom lines
 			g.setClip(m_area.x, m_area.y + m_area.dy, m_area.dx, m_horiz.Height);
 			for (int i = 0; i < m_area.dx; i += m_horiz.Width)
 			{
-				m_horiz.draw(g, m_area.x + i, m_area.y + m_area.dy, 1, 0x0004 | 0x0010);
+				m_horiz.draw(g, m_area.x + i, m_area.y + m_area.dy, 1, GraphicsEngine.LEFT | GraphicsEngine.TOP);
 			}
             
 			// left lines
 			g.setClip(m_area.x - m_vert.Width, m_area.y, m_vert.Width, m_area.dy);
 			for (int i = 0; i < m_area.dy; i += m_vert.Height)
 			{
-				m_vert.draw(g, m_area.x - m_vert.Width, m_area.y + i, 0, 0x0004 | 0x0010);
+				m_vert.draw(g, m_area.x - m_vert.Width, m_area.y + i, 0, GraphicsEngine.LEFT | GraphicsEngine.TOP);
 			}
             
 			// right lines
 			g.setClip(m_area.x + m_area.dx, m_area.y, m_vert.Width, m_area.dy);
 			for (int i = 0; i < m_area.dy; i += m_vert.Height)
 			{
-				m_vert.draw(g, m_area.x + m_area.dx, m_area.y + i, 1, 0x0004 | 0x0010);
+				m_vert.draw(g, m_area.x + m_area.dx, m_area.y + i, 1, GraphicsEngine.LEFT | GraphicsEngine.TOP);
 			}
             
 			// CLIP FOR BG
@@ -98,7 +98,7 @@ namespace Castlevania_OoS
 			// DRAW BG
 			if (m_bg != null)
 			{
-				m_bg.draw(g, m_area.x, m_area.y, 0, 0x0004 | 0x0010);
+				m_bg.draw(g, m_area.x, m_area.y, 0, GraphicsEngine.LEFT | GraphicsEngine.TOP);
 			}
 			else
 			{
@@ -114,10 +114,10 @@ namespace Castlevania_OoS
 			}
             
 			// four corners last so they overlap main background
-			m_corners.draw(g, m_area.x, m_area.y, 0, 0x0020 | 0x0008);
-			m_corners.draw(g, m_area.x, m_area.y + m_area.dy, 2, 0x0010 | 0x0008);
-			m_corners.draw(g, m_area.x + m_area.dx, m_area.y, 1, 0x0020 | 0x0004);
-			m_corners.draw(g, m_area.x + m_area.dx, m_area.y + m_area.dy, 3, 0x0010 | 0x0004);
+			m_corners.draw(g, m_area.x, m_area.y, 0, GraphicsEngine.BOTTOM | GraphicsEngine.RIGHT);
+			m_corners.draw(g, m_area.x, m_area.y + m_area.dy, 2, GraphicsEngine.TOP | GraphicsEngine.RIGHT);
+			m_corners.draw(g, m_area.x + m_area.dx, m_area.y, 1, GraphicsEngine.BOTTOM | GraphicsEngine.LEFT);
+			m_corners.draw(g, m_area.x + m_area.dx, m_area.y + m_area.dy, 3, GraphicsEngine.TOP | GraphicsEngine.LEFT);
             
 			// restore clip
 			g.setClip(oldClip.x, oldClip.y, oldClip.dx, oldClip.dy);
@@ -137,7 +137,7 @@ namespace Castlevania_OoS
 			g.setClip(m_area.x, m_area.y - m_horiz.Height, m_area.dx, m_horiz.Height);
 			for (int i = 0; i < m_area.dx; i += m_horiz.Width)
 			{
-				m_horiz.draw(g, m_area.x + i, m_area.y - m_horiz.Height, 0, 0x0004 | 0x0010);
+				m_horiz.draw(g, m_area.x + i, m_area.y - m_horiz.Height, 0, GraphicsEngine.LEFT | GraphicsEngine.TOP);
 			}
             
 			// bottom lines with black
@@ -146,7 +146,7 @@ namespace Castlevania_OoS
 			g.setClip(m_area.x, m_area.y + m_area.dy, m_area.dx, m_horiz.Height);
 			for (int i = 0; i < m_area.dx; i += m_horiz.Width)
 			{
-				m_horiz.draw(g, m_area.x + i, m_area.y + m_area.dy, 1, 0x0004 | 0x0010);
+				m_horiz.draw(g, m_area.x + i, m_area.y + m_area.dy, 1, GraphicsEngine.LEFT | GraphicsEngine.TOP);
 			}
             
 			// CLIP FOR BG
@@ -155,7 +155,7 @@ namespace Castlevania_OoS
 			// DRAW BG
 			if (m_bg != null)
 			{
-				m_bg.draw(g, m_area.x, m_area.y, 0, 0x0004 | 0x0010);
+				m_bg.draw(g, m_area.x, m_area.y, 0, GraphicsEngine.LEFT | GraphicsEngine.TOP);
 			}
 			else
 			{
@@ -170,10 +170,10 @@ namespace Castlevania_OoS
 			}
             
 			// four corners last so they overlap main background
-			m_corners.draw(g, m_area.x, m_area.y, 0, 0x0020 | 0x0008);
-			m_corners.draw(g, m_area.x, m_area.y + m_area.dy, 2, 0x0010 | 0x0008);
-			m_corners.draw(g, m_area.x + m_area.dx, m_area.y, 1, 0x0020 | 0x0004);
-			m_corners.draw(g, m_area.x + m_area.dx, m_area.y + m_area.dy, 3, 0x0010 | 0x0004);
+			m_corners.draw(g, m_area.x, m_area.y, 0, GraphicsEngine.BOTTOM | GraphicsEngine.RIGHT);
+			m_corners.draw(g, m_area.x, m_area.y + m_area.dy, 2, GraphicsEngine.TOP | GraphicsEngine.RIGHT);
+			m_corners.draw(g, m_area.x + m_area.dx, m_area.y, 1, GraphicsEngine.BOTTOM | GraphicsEngine.LEFT);
+			m_corners.draw(g, m_area.x + m_area.dx, m_area.y + m_area.dy, 3, GraphicsEngine.TOP | GraphicsEngine.LEFT);
             
 			// restore clip
 			g.setClip(oldClip.x, oldClip.y, oldClip.dx, oldClip.dy);

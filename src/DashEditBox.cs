@@ -65,7 +65,7 @@ namespace Castlevania_OoS
         public virtual bool HandleEvent(int wParam)
         {
             char c = m_text[m_text.Length - 1];
-            if (DashEngine.getCanvasGameAction(wParam) == 2 || wParam == 7 || wParam == 11)
+            if (DashEngine.getCanvasGameAction(wParam) == DashEngine.KEY_LEFT || wParam == DashEngine.KEY_CLR || wParam == DashEngine.KEY_4)
             {
                 if (m_text.Length > 1)
                 {
@@ -74,7 +74,7 @@ namespace Castlevania_OoS
                 }
                 return false;
             }
-            if (DashEngine.getCanvasGameAction(wParam) == 3 || wParam == 13)
+            if (DashEngine.getCanvasGameAction(wParam) == DashEngine.KEY_RIGHT || wParam == DashEngine.KEY_6)
             {
                 if (m_text.Length < m_numChars)
                 {
@@ -82,7 +82,7 @@ namespace Castlevania_OoS
                 }
                 return true;
             }
-            if (DashEngine.getCanvasGameAction(wParam) == 0 || wParam == 9)
+            if (DashEngine.getCanvasGameAction(wParam) == DashEngine.KEY_UP || wParam == DashEngine.KEY_2)
             {
                 while (true)
                 {
@@ -105,7 +105,7 @@ namespace Castlevania_OoS
                 m_text[m_text.Length - 1] = c;
                 return true;
             }
-            if (DashEngine.getCanvasGameAction(wParam) == 1 || wParam == 15)
+            if (DashEngine.getCanvasGameAction(wParam) == DashEngine.KEY_DOWN || wParam == DashEngine.KEY_8)
             {
                 while (true)
                 {

@@ -80,7 +80,7 @@ namespace Castlevania_OoS
 
 		public void setColor(int color)
 		{
-			m_sysFontColor = Int32.Parse(color.ToString());
+			m_sysFontColor = color;
 		}
 
 		public virtual int Color

@@ -63,7 +63,7 @@ namespace Castlevania_OoS
 			int newFrameSize = 0, newNumFrames = 0, tempVal;
 			if (FS.getMeta(fileID, METADATA_IMAGE_FRAMESIZE) != null)
 			{
-				tempVal = System.Convert.ToInt32(((System.Int32) FS.getMeta(fileID, METADATA_IMAGE_FRAMESIZE)));
+				tempVal = (int) FS.getMeta(fileID, METADATA_IMAGE_FRAMESIZE);
 				if (tempVal != 0)
 				{
 					newFrameSize = tempVal;
@@ -74,7 +74,7 @@ namespace Castlevania_OoS
             
 			if (FS.getMeta(fileID, METADATA_IMAGE_NUMFRAMES) != null)
 			{
-				tempVal = System.Convert.ToInt32(((System.Int32) FS.getMeta(fileID, METADATA_IMAGE_NUMFRAMES)));
+				tempVal = (int) FS.getMeta(fileID, METADATA_IMAGE_NUMFRAMES);
 				if (tempVal != 0)
 				{
 					newNumFrames = tempVal;

@@ -49,29 +49,29 @@ namespace Castlevania_OoS
             }
             switch (key)
             {
-                case 0:
-                case 9:
+                case DashEngine.KEY_UP:
+                case DashEngine.KEY_2:
                     if (m_selected > 0)
                     {
                         --m_selected;
                     }
                     return -1;
-                case 1:
-                case 15:
+                case DashEngine.KEY_DOWN:
+                case DashEngine.KEY_8:
                     if (m_selected < m_items.Count - 1)
                     {
                         ++m_selected;
                     }
                     return -1;
-                case 4:
-                case 12:
-                    return ((DashMenuItem)m_items[m_selected]).HandleAction(4);
-                case 2:
-                case 11:
-                    return ((DashMenuItem)m_items[m_selected]).HandleAction(2);
-                case 3:
-                case 13:
-                    return ((DashMenuItem)m_items[m_selected]).HandleAction(3);
+                case DashEngine.KEY_SELECT:
+                case DashEngine.KEY_5:
+                    return ((DashMenuItem)m_items[m_selected]).HandleAction(DashEngine.KEY_SELECT);
+                case DashEngine.KEY_LEFT:
+                case DashEngine.KEY_4:
+                    return ((DashMenuItem)m_items[m_selected]).HandleAction(DashEngine.KEY_LEFT);
+                case DashEngine.KEY_RIGHT:
+                case DashEngine.KEY_6:
+                    return ((DashMenuItem)m_items[m_selected]).HandleAction(DashEngine.KEY_RIGHT);
                 default:
                     return -1;
             }

@@ -74,21 +74,21 @@ namespace Castlevania_OoS
         {
             switch (key)
             {
-                case 2:
+                case DashEngine.KEY_LEFT:
                     if (hasOptions())
                     {
                         --currOption;
                         if (currOption < 1) currOption = m_ID.Count - 1;
                     }
                     return (int)m_ID[currOption];
-                case 3:
+                case DashEngine.KEY_RIGHT:
                     if (hasOptions())
                     {
 	                    ++currOption;
                       if (currOption == m_ID.Count) currOption = 1;
                     }
                     return (int)m_ID[currOption];
-                case 4:
+                case DashEngine.KEY_SELECT:
                     if (hasOptions())
                     {
                         ++currOption;

@@ -42,8 +42,7 @@ namespace Castlevania_OoS
 		{
 			get
 			{
-				var rect = new AEERect(0, 0, dx, dy);
-				return rect;
+				return new AEERect(0, 0, dx, dy);
 			}
 		}
 
@@ -347,9 +346,9 @@ namespace Castlevania_OoS
 					{
 						// Draw a rectangle on the right side
 						g.setColor(m_borderColor);
-						g.drawRect(m_subWindow.x + m_subWindow.dx - 6 - 1, m_subWindow.y, 6, m_subWindow.dy - 1);
+						g.drawRect(m_subWindow.x + m_subWindow.dx - SCROLLBAR_WIDTH - 1, m_subWindow.y, SCROLLBAR_WIDTH, m_subWindow.dy - 1);
 
-						DashStylus.FillMenuArray(m_subWindow.x + m_subWindow.dx - 6 - 1,
+						DashStylus.FillMenuArray(m_subWindow.x + m_subWindow.dx - SCROLLBAR_WIDTH - 1,
 													m_subWindow.y,
 													m_subWindow.x + m_subWindow.dx + 6,
 													m_subWindow.dy - 2);
@@ -357,9 +356,9 @@ namespace Castlevania_OoS
 						// Draw a scrollbar on the right side
 						int scrollHeight = m_subWindow.dy * m_subWindow.dy / dy;
 						int scrollPos = scrollPosition * m_subWindow.dy / dy + m_subWindow.y;
-						g.fillRect(m_subWindow.x + m_subWindow.dx - 6 - 1, scrollPos, 6, scrollHeight);
+						g.fillRect(m_subWindow.x + m_subWindow.dx - SCROLLBAR_WIDTH - 1, scrollPos, SCROLLBAR_WIDTH, scrollHeight);
 						
-						DashStylus.FillMenuArray(m_subWindow.x + m_subWindow.dx - 6 - 1,
+						DashStylus.FillMenuArray(m_subWindow.x + m_subWindow.dx - SCROLLBAR_WIDTH - 1,
 													scrollPos,
 													m_subWindow.x + m_subWindow.dx + 6,
 													scrollHeight);
@@ -416,9 +415,9 @@ namespace Castlevania_OoS
 					{
 						// Draw a rectangle on the right side
 						g.setColor(m_borderColor);
-						g.drawRect(m_subWindow.x + m_subWindow.dx - 6 - 1, m_subWindow.y, 6, m_subWindow.dy - 1);
+						g.drawRect(m_subWindow.x + m_subWindow.dx - SCROLLBAR_WIDTH - 1, m_subWindow.y, SCROLLBAR_WIDTH, m_subWindow.dy - 1);
 
-						DashStylus.FillMenuArray(m_subWindow.x + m_subWindow.dx - 6 - 1,
+						DashStylus.FillMenuArray(m_subWindow.x + m_subWindow.dx - SCROLLBAR_WIDTH - 1,
 													m_subWindow.y,
 													m_subWindow.x + m_subWindow.dx + 6,
 													m_subWindow.dy - 2);
@@ -426,9 +425,9 @@ namespace Castlevania_OoS
 						// Draw a scrollbar on the right side
 						int scrollHeight = m_subWindow.dy * m_subWindow.dy / dy;
 						int scrollPos = scrollPosition * m_subWindow.dy / dy + m_subWindow.y;
-						g.fillRect(m_subWindow.x + m_subWindow.dx - 6 - 1, scrollPos, 6, scrollHeight);
+						g.fillRect(m_subWindow.x + m_subWindow.dx - SCROLLBAR_WIDTH - 1, scrollPos, SCROLLBAR_WIDTH, scrollHeight);
 						
-						DashStylus.FillMenuArray(m_subWindow.x + m_subWindow.dx - 6 - 1,
+						DashStylus.FillMenuArray(m_subWindow.x + m_subWindow.dx - SCROLLBAR_WIDTH - 1,
 													scrollPos,
 													m_subWindow.x + m_subWindow.dx + 6,
 													scrollHeight);
@@ -476,7 +475,7 @@ namespace Castlevania_OoS
 				try
 				{
 					// drawImage is used so that we aren't drawing text twice
-					DashImage.drawImage(g, txtBuffer, m_subWindow.x + 2 + m_alignOff, m_subWindow.y - scrollPosition + voffset, 0, 0, m_subWindow.dx, txtBuffer.Height + m_font.Height * 8, 4);
+					DashImage.drawImage(g, txtBuffer, m_subWindow.x + 2 + m_alignOff, m_subWindow.y - scrollPosition + voffset, 0, 0, m_subWindow.dx, txtBuffer.Height + m_font.Height * 8, GraphicsEngine.LEFT);
 				}
 				catch (Exception ex)
 				{}
@@ -492,9 +491,9 @@ namespace Castlevania_OoS
 					{
 						// Draw a rectangle on the right side
 						g.setColor(m_borderColor);
-						g.drawRect(m_subWindow.x + m_subWindow.dx - 6 - 1, m_subWindow.y, 6, m_subWindow.dy - 2);
+						g.drawRect(m_subWindow.x + m_subWindow.dx - SCROLLBAR_WIDTH - 1, m_subWindow.y, SCROLLBAR_WIDTH, m_subWindow.dy - 2);
 
-						DashStylus.FillMenuArray(m_subWindow.x + m_subWindow.dx - 6 - 1,
+						DashStylus.FillMenuArray(m_subWindow.x + m_subWindow.dx - SCROLLBAR_WIDTH - 1,
 													m_subWindow.y,
 													m_subWindow.x + m_subWindow.dx + 6,
 													m_subWindow.dy - 2);
@@ -502,9 +501,9 @@ namespace Castlevania_OoS
 						// Draw a scrollbar on the right side
 						int scrollHeight = m_subWindow.dy * m_subWindow.dy / dy - 2;
 						int scrollPos = scrollPosition * m_subWindow.dy / dy + m_subWindow.y;
-						g.fillRect(m_subWindow.x + m_subWindow.dx - 6 - 1, scrollPos, 6, scrollHeight);
+						g.fillRect(m_subWindow.x + m_subWindow.dx - SCROLLBAR_WIDTH - 1, scrollPos, SCROLLBAR_WIDTH, scrollHeight);
 
-						DashStylus.FillMenuArray(m_subWindow.x + m_subWindow.dx - 6 - 1,
+						DashStylus.FillMenuArray(m_subWindow.x + m_subWindow.dx - SCROLLBAR_WIDTH - 1,
 													scrollPos,
 													m_subWindow.x + m_subWindow.dx + 6,
 													scrollHeight);
@@ -530,7 +529,7 @@ namespace Castlevania_OoS
 			}
 
 			// scroll up
-			if (key == 0 || key == 9)
+			if (key == DashEngine.KEY_UP || key == DashEngine.KEY_2)
 			{
 				scrollPosition -= scroll_jump;
 				if (scrollPosition < 0)
@@ -540,7 +539,7 @@ namespace Castlevania_OoS
 			}
 			
 			// scroll down
-			if (key == 1 || key == 15)
+			if (key == DashEngine.KEY_DOWN || key == DashEngine.KEY_8)
 			{
 				scrollPosition += scroll_jump;
 				if (scrollPosition >= (dy - m_subWindow.dy + 4))

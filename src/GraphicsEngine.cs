@@ -78,13 +78,12 @@ namespace Castlevania_OoS
             {
                 // mirror through the transform: libgdiplus does not draw a source rect with a negative width
                 System.Drawing.Drawing2D.GraphicsState unmirrored = this.g.Save();
-                this.g.TranslateTransform((float) (2 * x_dest + width), 0f);
+                this.g.TranslateTransform(2 * x_dest + width, 0f);
                 this.g.ScaleTransform(-1f, 1f);
-                Color pixel = ((Bitmap) src).GetPixel(0, 0);
-                int stransperent = pixel.ToArgb();
-                if ((stransperent == -1) || (stransperent == -65281))
+                int topLeft = ((Bitmap) src).GetPixel(0, 0).ToArgb();
+                if ((topLeft == -1) || (topLeft == -65281))
                 {
-                    this.imageTransperent.SetColorKey(System.Drawing.Color.FromArgb(stransperent), System.Drawing.Color.FromArgb(stransperent));
+                    this.imageTransperent.SetColorKey(System.Drawing.Color.FromArgb(topLeft), System.Drawing.Color.FromArgb(topLeft));
                     this.g.DrawImage(src, new System.Drawing.Rectangle(x_dest, y_dest, width, height), x_src, y_src, width, height, GraphicsUnit.Pixel, this.imageTransperent);
                 }
                 else
@@ -95,11 +94,10 @@ namespace Castlevania_OoS
             }
             else
             {
-                Color color2 = ((Bitmap) src).GetPixel(0, 0);
-                int num2 = color2.ToArgb();
-                if ((num2 == -1) || (num2 == -65281))
+                int topLeft = ((Bitmap) src).GetPixel(0, 0).ToArgb();
+                if ((topLeft == -1) || (topLeft == -65281))
                 {
-                    this.imageTransperent.SetColorKey(System.Drawing.Color.FromArgb(num2), System.Drawing.Color.FromArgb(num2));
+                    this.imageTransperent.SetColorKey(System.Drawing.Color.FromArgb(topLeft), System.Drawing.Color.FromArgb(topLeft));
                     this.g.DrawImage(src, new System.Drawing.Rectangle(x_dest, y_dest, width, height), x_src, y_src, width, height, GraphicsUnit.Pixel, this.imageTransperent);
                 }
                 else
@@ -130,11 +128,10 @@ namespace Castlevania_OoS
             if (img != null)
             {
                 this.Alignment(ref x, ref y, img.Width, img.Height, anchor);
-                Color pixel = ((Bitmap) img).GetPixel(0, 0);
-                int num = pixel.ToArgb();
-                if ((num == -1) || (num == -65281))
+                int topLeft = ((Bitmap) img).GetPixel(0, 0).ToArgb();
+                if ((topLeft == -1) || (topLeft == -65281))
                 {
-                    this.imageTransperent.SetColorKey(System.Drawing.Color.FromArgb(num), System.Drawing.Color.FromArgb(num));
+                    this.imageTransperent.SetColorKey(System.Drawing.Color.FromArgb(topLeft), System.Drawing.Color.FromArgb(topLeft));
                     this.g.DrawImage(img, new System.Drawing.Rectangle(x, y, img.Width, img.Height), 0, 0, img.Width, img.Height, GraphicsUnit.Pixel, this.imageTransperent);
                 }
                 else
@@ -219,7 +216,7 @@ namespace Castlevania_OoS
             SizeF size = this.g.MeasureString(str, currentFont);
             this.Alignment(ref x, ref y, (int) size.Width, (int) size.Height, anchor);
             using (SolidBrush brush = new SolidBrush(currentColor))
-                this.g.DrawString(str, currentFont, brush, (float) x, (float) y);
+                this.g.DrawString(str, currentFont, brush, x, y);
         }
 
         public void drawString(string s, int x, int y, int anchor, bool Transparent)
@@ -227,7 +224,7 @@ namespace Castlevania_OoS
             SizeF size = this.g.MeasureString(s, currentFont);
             this.Alignment(ref x, ref y, (int) size.Width, (int) size.Height, anchor);
             using (SolidBrush brush = new SolidBrush(currentColor))
-                this.g.DrawString(s, currentFont, brush, (float) x, (float) y);
+                this.g.DrawString(s, currentFont, brush, x, y);
         }
 
         public void drawSubstring(string s, int offset, int len, int x, int y, int anchor, bool Transparent)
@@ -295,46 +292,46 @@ namespace Castlevania_OoS
         {
             switch (align)
             {
-                case 0:
+                case NONE:
                 {
                     return;
                 }
-                case 1:
-                case 17:
+                case HCENTER:
+                case HCENTER | TOP:
                 {
                     x = x - (objWidth / 2);
                     return;
                 }
-                case 2:
+                case VCENTER:
                 {
                     y = y - (objHeight / 2);
                     return;
                 }
-                case 3:
+                case HCENTER | VCENTER:
                 {
                     x = x - (objWidth / 2);
                     y = y - (objHeight / 2);
                     return;
                 }
-                case 8:
-                case 24:
+                case RIGHT:
+                case RIGHT | TOP:
                 {
                     x = x - objWidth;
                     return;
                 }
-                case 32:
-                case 36:
+                case BOTTOM:
+                case BOTTOM | LEFT:
                 {
                     y = y - objHeight;
                     return;
                 }
-                case 33:
+                case BOTTOM | HCENTER:
                 {
                     x = x - (objWidth / 2);
                     y = y - objHeight;
                     return;
                 }
-                case 40:
+                case BOTTOM | RIGHT:
                 {
                     x = x - objWidth;
                     y = y - objHeight;
@@ -347,8 +344,7 @@ namespace Castlevania_OoS
 
         static GraphicsEngine()
         {
-            System.Drawing.Rectangle bounds = Screen.PrimaryScreen.Bounds;
-            SCREEN_WIDTH = bounds.Width;
+            SCREEN_WIDTH = Screen.PrimaryScreen.Bounds.Width;
             SCREEN_HEIGHT = Screen.PrimaryScreen.Bounds.Height;
             clipW = SCREEN_WIDTH;
             clipH = SCREEN_HEIGHT;
