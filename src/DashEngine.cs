@@ -110,8 +110,8 @@ namespace Castlevania_OoS
         public static Image img = null;
         public static string DebugDisplay = string.Empty;
         //************************ALPHA_KEYS*****************
-        public static bool alphaKeyUp = false;
-        public static bool alphaKeyDown = false;
+        public static bool alphaKey8 = false;
+        public static bool alphaKey2 = false;
         public static bool alphaKeyLeft = false;
         public static bool alphaKeyRight = false;
         public static bool alphaKeyEnter = false;
@@ -204,7 +204,7 @@ public DashEngine dashEngine;
         }
         public int getWidth()
         {
-            return (int)(GraphicsEngine.SCREEN_WIDTH);
+            return GraphicsEngine.SCREEN_WIDTH;
         }
 
 
@@ -212,19 +212,19 @@ public DashEngine dashEngine;
         {
             try
             {
-                if (key == (int)KEY_2)
+                if (key == KEY_2)
                 {
                     return KEY_UP;
                 }
-                else if (key == (int)KEY_4)
+                else if (key == KEY_4)
                 {
                     return KEY_LEFT;
                 }
-                else if (key == (int)KEY_6)
+                else if (key == KEY_6)
                 {
                     return KEY_RIGHT;
                 }
-                else if (key == (int)KEY_8)
+                else if (key == KEY_8)
                 {
                     return KEY_DOWN;
                 }
@@ -245,9 +245,9 @@ public DashEngine dashEngine;
             {
                 if (softkeyFont == null)
                 {
-                    return (int)GraphicsEngine.SCREEN_HEIGHT;
+                    return GraphicsEngine.SCREEN_HEIGHT;
                 }
-                return (int)(GraphicsEngine.SCREEN_HEIGHT - softkeyFont.getHeight() - 2);
+                return GraphicsEngine.SCREEN_HEIGHT - softkeyFont.getHeight() - 2;
             }
 
         }
@@ -300,7 +300,7 @@ public DashEngine dashEngine;
                     alphaKey1 = true;
                     break;
                 case Keys.W:
-                    alphaKeyDown = true;
+                    alphaKey2 = true;
                     break;
                 case Keys.R:
                     alphaKeyLeft = true;
@@ -309,7 +309,7 @@ public DashEngine dashEngine;
                     alphaKeyRight = true;
                     break;
                 case Keys.I:
-                    alphaKeyUp = true;
+                    alphaKey8 = true;
                     break;
                 case Keys.T:
                     alphaKeyEnter = true;
@@ -377,7 +377,7 @@ public DashEngine dashEngine;
             {
                 keyPressed(KEY_1);
             }
-            if (e.KeyCode == Keys.D2 || alphaKeyDown)
+            if (e.KeyCode == Keys.D2 || alphaKey2)
             {
                 keyPressed(KEY_2);
             }
@@ -401,7 +401,7 @@ public DashEngine dashEngine;
             {
                 keyPressed(KEY_7);
             }
-            if (e.KeyCode == Keys.D8 || alphaKeyUp)
+            if (e.KeyCode == Keys.D8 || alphaKey8)
             {
                 keyPressed(KEY_8);
             }
@@ -463,7 +463,7 @@ public DashEngine dashEngine;
             {
                 keyReleased(KEY_1);
             }
-            if (e.KeyCode == Keys.D2 || alphaKeyDown)
+            if (e.KeyCode == Keys.D2 || alphaKey2)
             {
                 keyReleased(KEY_2);
             }
@@ -487,7 +487,7 @@ public DashEngine dashEngine;
             {
                 keyReleased(KEY_7);
             }
-            if (e.KeyCode == Keys.D8 || alphaKeyUp)
+            if (e.KeyCode == Keys.D8 || alphaKey8)
             {
                 keyReleased(KEY_8);
             }
@@ -508,8 +508,8 @@ public DashEngine dashEngine;
                 keyReleased(KEY_POUND);
             }
 
-            alphaKeyUp = false;
-            alphaKeyDown = false;
+            alphaKey8 = false;
+            alphaKey2 = false;
             alphaKeyLeft = false;
             alphaKeyRight = false;
             alphaKeyEnter = false;
@@ -563,7 +563,7 @@ public DashEngine dashEngine;
 
         public int getHeight()
         {
-            return (int)(GraphicsEngine.SCREEN_HEIGHT);
+            return GraphicsEngine.SCREEN_HEIGHT;
         }
 
         public void Go()
@@ -612,21 +612,21 @@ public DashEngine dashEngine;
             }
 
             g.setColor(Color.Black);
-            g.fillRect(0, (int)getHeight() - softkeyFont.Height - 2, (int)getWidth(), (int)softkeyFont.Height + 2);
+            g.fillRect(0, getHeight() - softkeyFont.Height - 2, getWidth(), softkeyFont.Height + 2);
             if (m_softKeysEnabled)
             {
                 if (softLeft != null)
                 {
-                    softkeyFont.drawString(g, softLeft, 2, (int)GraphicsEngine.SCREEN_HEIGHT - 1, ANCHOR_BOTTOM | ANCHOR_LEFT);
+                    softkeyFont.drawString(g, softLeft, 2, GraphicsEngine.SCREEN_HEIGHT - 1, ANCHOR_BOTTOM | ANCHOR_LEFT);
                 }
                 if (softRight != null)
                 {
-                    softkeyFont.drawString(g, softRight, (int)(getWidth() - 2), (int)(GraphicsEngine.SCREEN_HEIGHT - 1), ANCHOR_BOTTOM | ANCHOR_RIGHT);
+                    softkeyFont.drawString(g, softRight, getWidth() - 2, GraphicsEngine.SCREEN_HEIGHT - 1, ANCHOR_BOTTOM | ANCHOR_RIGHT);
                 }
             }
             else
             {
-                softkeyFont.drawString(g, "LOADING...", (int)getWidth() / 2, (int)GraphicsEngine.SCREEN_HEIGHT - 1, ANCHOR_BOTTOM | ANCHOR_HCENTER);
+                softkeyFont.drawString(g, "LOADING...", getWidth() / 2, GraphicsEngine.SCREEN_HEIGHT - 1, ANCHOR_BOTTOM | ANCHOR_HCENTER);
             }
         }
         /// <summary>
@@ -645,14 +645,12 @@ public DashEngine dashEngine;
 
                 if (val != null)
                 {
-                    int timeout = Convert.ToInt32(val);
-                    ACTimeout = timeout;
+                    ACTimeout = Convert.ToInt32(val);
                 }
                 val = Registry.GetValue(HKey, key, valueName2);
                 if (val != null)
                 {
-                    int timeout = Convert.ToInt32(val);
-                    BatteryTimeout = timeout;
+                    BatteryTimeout = Convert.ToInt32(val);
                 }
             }
             catch (Exception) { }
@@ -913,10 +911,9 @@ public DashEngine dashEngine;
             {
                 if (!allowKeyEvent)
                     allowKeyEvent = true;
-                int tempKeyCode = keyCode;
                 if (m_gameState != null)
                 {
-                    m_gameState.KeyReleased(tempKeyCode);
+                    m_gameState.KeyReleased(keyCode);
                 }
             }
             catch(Exception){}

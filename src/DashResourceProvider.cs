@@ -92,7 +92,7 @@ namespace Castlevania_OoS
 				SoundManager.Stop(true);
 			}
 			m_soundOn = on;
-			if (m_soundOn == 0)
+			if (m_soundOn == SOUND_OFF)
 			{
 				stopSound(false);
 			}
@@ -505,20 +505,20 @@ namespace Castlevania_OoS
 		{
 			try
 			{
-                if(fileID == 223)
-                { fileID = 224; }
+                if(fileID == SPDefines_Fields.SE_10)
+                { fileID = SPDefines_Fields.SE_11; }
 
 				if (m_soundOn == SOUND_OFF)
 				{
                     return ;
 				}
                 
-                if (m_soundOn == SOUND_MUSIC && fileID > 213)
+                if (m_soundOn == SOUND_MUSIC && fileID > SPDefines_Fields.OLD_SND_9)
                 {
                     return;
                 }
 
-                if (m_soundOn == SOUND_SE && (fileID <= 213 && fileID >= 186))
+                if (m_soundOn == SOUND_SE && (fileID <= SPDefines_Fields.OLD_SND_9 && fileID >= SPDefines_Fields.SND_1))
                 {
                     return;
                 }

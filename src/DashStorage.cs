@@ -29,10 +29,10 @@ namespace Castlevania_OoS
 			if (data == null || data.Length < 4)
 				return -1;
 
-			i |= (int)((data[3] & (byte)0xFF) << 24);
-			i |= (int)((data[2] & (byte)0xFF) << 16);
-			i |= (int)((data[1] & (byte)0xFF) << 8);
-			i |= (int)((data[0] & (byte)0xFF));
+			i |= (data[3] & 0xFF) << 24;
+			i |= (data[2] & 0xFF) << 16;
+			i |= (data[1] & 0xFF) << 8;
+			i |= data[0] & 0xFF;
 
 			return i;
 		}

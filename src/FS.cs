@@ -258,21 +258,21 @@ namespace Castlevania_OoS
 			
 			if (System.IO.File.Exists(fileName))
 			{
-				System.IO.BinaryReader in_Renamed = new System.IO.BinaryReader(System.IO.File.Open(fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read));
+				System.IO.BinaryReader reader = new System.IO.BinaryReader(System.IO.File.Open(fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read));
 
 				// read header
-				DashResourceProvider.INT_little_endian_TO_big_endian(in_Renamed.ReadInt32());
-				int count = DashResourceProvider.INT_little_endian_TO_big_endian(in_Renamed.ReadInt32());
-				DashResourceProvider.INT_little_endian_TO_big_endian(in_Renamed.ReadInt32());
-				int metaLen = DashResourceProvider.INT_little_endian_TO_big_endian(in_Renamed.ReadInt32());
+				DashResourceProvider.INT_little_endian_TO_big_endian(reader.ReadInt32());
+				int count = DashResourceProvider.INT_little_endian_TO_big_endian(reader.ReadInt32());
+				DashResourceProvider.INT_little_endian_TO_big_endian(reader.ReadInt32());
+				int metaLen = DashResourceProvider.INT_little_endian_TO_big_endian(reader.ReadInt32());
 				createTable(count);
 				
 				for (int i = 0; i < count; i++)
 				{
-					fileTable[i].id = DashResourceProvider.INT_little_endian_TO_big_endian(in_Renamed.ReadInt32());
-					fileTable[i].offset = DashResourceProvider.INT_little_endian_TO_big_endian(in_Renamed.ReadInt32());
-					fileTable[i].length = DashResourceProvider.INT_little_endian_TO_big_endian(in_Renamed.ReadInt32());
-					fileTable[i].unused = DashResourceProvider.INT_little_endian_TO_big_endian(in_Renamed.ReadInt32());
+					fileTable[i].id = DashResourceProvider.INT_little_endian_TO_big_endian(reader.ReadInt32());
+					fileTable[i].offset = DashResourceProvider.INT_little_endian_TO_big_endian(reader.ReadInt32());
+					fileTable[i].length = DashResourceProvider.INT_little_endian_TO_big_endian(reader.ReadInt32());
+					fileTable[i].unused = DashResourceProvider.INT_little_endian_TO_big_endian(reader.ReadInt32());
 
 					fileTable[i].data = null;
 					fileTable[i].rawObject = null;
@@ -285,9 +285,9 @@ namespace Castlevania_OoS
 				
 				while (metaLen > 0)
 				{
-					int fileID = DashResourceProvider.INT_little_endian_TO_big_endian(in_Renamed.ReadInt32());
+					int fileID = DashResourceProvider.INT_little_endian_TO_big_endian(reader.ReadInt32());
 					metaLen -= 4;
-					int n = DashResourceProvider.INT_little_endian_TO_big_endian(in_Renamed.ReadInt32());
+					int n = DashResourceProvider.INT_little_endian_TO_big_endian(reader.ReadInt32());
 					metaLen -= 4;
 					
 					FSNode node = findFile(fileID);
@@ -295,7 +295,7 @@ namespace Castlevania_OoS
 					
 					for (int i = 0; i < n; i++)
 					{
-						int type = DashResourceProvider.INT_little_endian_TO_big_endian(in_Renamed.ReadInt32());
+						int type = DashResourceProvider.INT_little_endian_TO_big_endian(reader.ReadInt32());
 						metaLen -= 4;
 						
 						switch (type)
@@ -303,7 +303,7 @@ namespace Castlevania_OoS
 							case METATYPE_INT: 
 								try
 								{
-									node.meta[i] = DashResourceProvider.INT_little_endian_TO_big_endian(in_Renamed.ReadInt32());
+									node.meta[i] = DashResourceProvider.INT_little_endian_TO_big_endian(reader.ReadInt32());
 									metaLen -= 4;
 								}
 								catch (System.Exception e)
@@ -314,7 +314,7 @@ namespace Castlevania_OoS
 							case METATYPE_STRING: 
 								try
 								{
-									node.meta[i] = readString(in_Renamed);
+									node.meta[i] = readString(reader);
 									metaLen -= ((System.String) node.meta[i]).Length + 1;
 								}
 								catch (System.Exception e)
@@ -325,18 +325,18 @@ namespace Castlevania_OoS
 					}
 				}
 				
-				in_Renamed.Close();
+				reader.Close();
 			}
 		}
 		
-		protected internal static System.String readString(System.IO.BinaryReader in_Renamed)
+		protected internal static System.String readString(System.IO.BinaryReader reader)
 		{
 			System.String s = "";
 			
 			int c;
 			try
 			{
-				while ((c = in_Renamed.Read()) > 0)
+				while ((c = reader.Read()) > 0)
 				{
 					s = s + (char) c;
 				}
@@ -441,9 +441,7 @@ namespace Castlevania_OoS
 		// returns the amount RAM freed
 		protected internal static int freeMem()
 		{
-			int dumpLRU = dumpOldest();
-
-			return dumpLRU;
+			return dumpOldest();
 		}
 		
 		//Stores a page of data in the rms file
@@ -719,7 +717,7 @@ namespace Castlevania_OoS
 
 			var inputMem = new MemoryStream(pixels, imageOffset, imageLength);
 
-			Bitmap newImage = new System.Drawing.Bitmap((Stream)inputMem);
+			Bitmap newImage = new System.Drawing.Bitmap(inputMem);
 			
 			return newImage;
 		}

@@ -48,8 +48,7 @@ namespace Castlevania_OoS
         }
         public sbyte[] getRecord(int recordId) 
         {
-            sbyte[] sBuffer = new sbyte[10];
-            return sBuffer;
+            return new sbyte[10];
         }
         public int getRecord(int recordId, byte[] buffer, int offset) 
         {
@@ -73,8 +72,7 @@ namespace Castlevania_OoS
         }
         public static String[] listRecordStores() 
         {
-            String[] sBuff = new String[10];
-            return sBuff;
+            return new String[10];
         }
         public static NRecordStore openRecordStore(String recordStoreName, bool createIfNecessary, int authmode, bool writable)
         {

@@ -22,17 +22,17 @@ namespace Castlevania_OoS
 
         public bool unlimitedItems;
         public playerStats ps;
-        public bool[] weaponsUnlocked = new bool[9];
+        public bool[] weaponsUnlocked = new bool[IDM_WHIP_TOTAL];
         public bool[] magicUnlocked = new bool[14];
         public bool [] subweaponsUnlocked = new bool [10];
-        public bool [] doNotDrop = new bool [39];
+        public bool [] doNotDrop = new bool [MAX_ENT];
         public sbyte mode;
         public int warpPortal;
         public int warpLevel;
         public int selectedWeapon;
         public int selectedMagic;
         public int selectedSubweapon;
-        public int[] sInventory = new int[21];
+        public int[] sInventory = new int[MAX_INVENTORY];
         public int selectedOffhand;
         public bool facingR;
         public bool[] cinematics = new bool[12];
@@ -173,9 +173,9 @@ namespace Castlevania_OoS
         {
             try
             {
-                using (FileStream bufOutF = new FileStream(GraphicsEngine.APP_PATH + "/savedata.txt", FileMode.Open))
+                using (FileStream bufInF = new FileStream(GraphicsEngine.APP_PATH + "/savedata.txt", FileMode.Open))
                 {
-                    BinaryReader bufIn = new BinaryReader(bufOutF);
+                    BinaryReader bufIn = new BinaryReader(bufInF);
                     unlimitedItems = bufIn.ReadBoolean();
                     ps.unserialize(bufIn);
                     mode = (sbyte)bufIn.ReadByte();
@@ -220,7 +220,7 @@ namespace Castlevania_OoS
                     }
                     initials = bufIn.ReadString();
                     bufIn.Close();
-                    bufOutF.Close();
+                    bufInF.Close();
                 }
             }
             catch (System.Exception)

@@ -108,18 +108,18 @@ namespace Castlevania_OoS
                     Init(44100, 16, 0);
                     SoundSystemClosed = false;
                 }
-                if ((nFileId - 214) >= 0 && (nFileId - 214) <= 13)
+                if ((nFileId - SPDefines_Fields.SE_1) >= 0 && (nFileId - SPDefines_Fields.SE_1) <= 13)
                 {
-                    if (arrSoundHandle[nFileId - 214] == IntPtr.Zero)
+                    if (arrSoundHandle[nFileId - SPDefines_Fields.SE_1] == IntPtr.Zero)
                     {
                         Init(44100, 16, 0);
                         soundStream = GetStream(fileName);
-                        arrSoundHandle[nFileId - 214] = Open(soundStream, 256, 0, 0);
+                        arrSoundHandle[nFileId - SPDefines_Fields.SE_1] = Open(soundStream, 256, 0, 0);
                     }
 
-                    if (arrSoundHandle[nFileId - 214] != IntPtr.Zero)
+                    if (arrSoundHandle[nFileId - SPDefines_Fields.SE_1] != IntPtr.Zero)
                     {
-                        Play(0, arrSoundHandle[nFileId - 214]);
+                        Play(0, arrSoundHandle[nFileId - SPDefines_Fields.SE_1]);
                     }
 
                 }
@@ -132,12 +132,12 @@ namespace Castlevania_OoS
 
         public static void InitSFXSounds()
         {
-            int fileNO = 214;
+            int fileNO = SPDefines_Fields.SE_1;
             for (int i = 0; i <= 13; ++i)
             {
-                if (fileNO == 223)
+                if (fileNO == SPDefines_Fields.SE_10)
                 {
-                    fileNO = 224;
+                    fileNO = SPDefines_Fields.SE_11;
                     arrSoundHandle[i] = IntPtr.Zero;
                     continue;
 

@@ -255,16 +255,16 @@ namespace Castlevania_OoS
                     rp = null;
                 }
 
-                if ((nFileId - 214) >= 0 && (nFileId - 214) <= 13)
+                if ((nFileId - SPDefines_Fields.SE_1) >= 0 && (nFileId - SPDefines_Fields.SE_1) <= 13)
                 {
-                    if (arrsndHandle[nFileId - 214] == IntPtr.Zero)
+                    if (arrsndHandle[nFileId - SPDefines_Fields.SE_1] == IntPtr.Zero)
                     {
-                        SndOpen(fileName, ref arrsndHandle[nFileId - 214]);
+                        SndOpen(fileName, ref arrsndHandle[nFileId - SPDefines_Fields.SE_1]);
                     }
 
-                    if (arrsndHandle[nFileId - 214] != IntPtr.Zero)
+                    if (arrsndHandle[nFileId - SPDefines_Fields.SE_1] != IntPtr.Zero)
                     {
-                        SndPlayAsync(arrsndHandle[nFileId - 214], (uint)Flags.SND_ASYNC);
+                        SndPlayAsync(arrsndHandle[nFileId - SPDefines_Fields.SE_1], (uint)Flags.SND_ASYNC);
                     }
                 }
             }
@@ -282,12 +282,12 @@ namespace Castlevania_OoS
 
         public static void InitSFXSounds()
         {
-            int fileNO = 214;
+            int fileNO = SPDefines_Fields.SE_1;
             for (int i = 0; i <= 13; ++i)
             {
-                if (fileNO == 223)
+                if (fileNO == SPDefines_Fields.SE_10)
                 {
-                    fileNO = 224;
+                    fileNO = SPDefines_Fields.SE_11;
                     arrsndHandle[i] = IntPtr.Zero;
                     continue;
 
