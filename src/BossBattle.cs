@@ -28,7 +28,7 @@ namespace Castlevania_OoS
         public DAC_WorldObj m_avatar2;
         protected internal int m_damageReduction;
         protected internal int m_hitpoints;
-        protected internal bool m_l2codeMibelio;
+        protected internal bool m_battleEntered;
         protected internal long m_lastAttack;
         protected internal long m_lastHit;
         protected internal int m_lastChoice;
@@ -54,7 +54,7 @@ namespace Castlevania_OoS
 
         public virtual AEERect BossPos => m_avatar1.pos;
 
-        public virtual AEERect BossPos2 => (m_whichBoss == 2) ? m_avatar2.pos : new AEERect();
+        public virtual AEERect BossPos2 => (m_whichBoss == TWIN_BATS) ? m_avatar2.pos : new AEERect();
 
         public virtual bool Started => m_battleStarted;
 
@@ -81,7 +81,7 @@ namespace Castlevania_OoS
             m_hitpoints -= reducedDamage;
             m_pWorld.GameState.ParticleSystem.createDamageNumbers(BossPos.x + (BossPos.dx / 2), BossPos.y + (BossPos.dy / 2), Convert.ToString(reducedDamage));
 
-            if (m_whichBoss == 2)
+            if (m_whichBoss == TWIN_BATS)
             {
                 m_pWorld.GameState.ParticleSystem.createDamageNumbers(BossPos2.x + (BossPos2.dx / 2), BossPos2.y + (BossPos2.dy / 2), Convert.ToString(reducedDamage));
             }
@@ -108,10 +108,10 @@ namespace Castlevania_OoS
             m_tileSize = m_pWorld.GetTileSize();
             m_worldW = m_pWorld.Width;
             m_dac = new DashAnimationController();
-            m_l2codeMibelio = false;
+            m_battleEntered = false;
             switch (m_whichBoss)
             {
-                case 4:
+                case MEDUSA:
                     m_dac.Load(SPDefines_Fields.DAC_MEDUSA);
                     m_avatar1 = new DAC_WorldObj(m_dac);
                     m_avatar1.setPos(triggerArea.x + (m_tileSize * 5), triggerArea.y - m_tileSize);
@@ -120,7 +120,7 @@ namespace Castlevania_OoS
                     m_damageReduction = 20;
                     break;
 
-                case 0:
+                case DRACULA:
                     m_dac.Load(SPDefines_Fields.DAC_DRACULA);
                     m_avatar1 = new DAC_WorldObj(m_dac);
                     m_avatar1.setPos(triggerArea.x - (m_tileSize * 5), triggerArea.y);
@@ -129,7 +129,7 @@ namespace Castlevania_OoS
                     m_damageReduction = 50;
                     break;
 
-                case 1:
+                case ORDER_KNIGHT:
                     m_dac.Load(SPDefines_Fields.DAC_ORDERKNIGHT);
                     m_avatar1 = new DAC_WorldObj(m_dac);
                     m_avatar1.setPos(triggerArea.x + (m_tileSize * 8), triggerArea.y - 20);
@@ -138,7 +138,7 @@ namespace Castlevania_OoS
                     m_damageReduction = 30;
                     break;
 
-                case 2:
+                case TWIN_BATS:
                     m_centerOfMass = new AEERect(m_origin);
                     m_centerOfMass.y -= m_tileSize * 3;
                     m_centerOfMass.dx = m_tileSize * 2;
@@ -154,7 +154,7 @@ namespace Castlevania_OoS
                     m_damageReduction = 10;
                     break;
 
-                case 3:
+                case KRAUSE:
                     m_dac.Load(SPDefines_Fields.DAC_KRAUSE);
                     m_avatar1 = new DAC_WorldObj(m_dac);
                     m_avatar1.setPos(triggerArea.x + (m_tileSize * 5), triggerArea.y + ((m_tileSize * 4) - (m_tileSize / 2)));
@@ -180,7 +180,7 @@ namespace Castlevania_OoS
         {
             switch (m_whichBoss)
             {
-                case 2:
+                case TWIN_BATS:
                     if (m_pWorld.testRectOverlap(m_avatar1.pos, player.pos) || m_pWorld.testRectOverlap(m_avatar2.pos, player.pos))
                     {
                         player.hit(10);
@@ -188,7 +188,7 @@ namespace Castlevania_OoS
 
                     break;
 
-                case 1:
+                case ORDER_KNIGHT:
                     if (m_pWorld.testRectOverlap(m_avatar1.pos, player.pos))
                     {
                         player.hit(5);
@@ -200,7 +200,7 @@ namespace Castlevania_OoS
 
                     break;
 
-                case 4:
+                case MEDUSA:
                     if (m_pWorld.testRectOverlap(m_avatar1.pos, player.pos))
                     {
                         player.hit(5);
@@ -219,7 +219,7 @@ namespace Castlevania_OoS
             var stateDuration = DashResourceProvider.getTime(1) - m_stateStart;
             switch (m_whichBoss)
             {
-                case 3:
+                case KRAUSE:
                     {
                         switch (m_bossState)
                         {
@@ -239,8 +239,7 @@ namespace Castlevania_OoS
 
                                     m_avatar1.velX = 0;
                                     m_avatar1.HandleEvent(KRAUSE_Header_Fields.ANIM_EVT_KRAUSE_IDLE, m_stateStart);
-                                    var flag4 = (m_avatar1.pos.x + (m_avatar1.pos.dx / 2)) < (m_pPlayer.pos.x + (m_pPlayer.pos.dx / 2));
-                                    m_avatar1.facingRight = flag4;
+                                    m_avatar1.facingRight = (m_avatar1.pos.x + (m_avatar1.pos.dx / 2)) < (m_pPlayer.pos.x + (m_pPlayer.pos.dx / 2));
                                     break;
                                 }
                                 break;
@@ -248,25 +247,25 @@ namespace Castlevania_OoS
                             case BBS_PATROL_LEFT:
                             case BBS_PATROL_RIGHT:
                                 {
-                                    var flag5 = (m_avatar1.pos.x + (m_avatar1.pos.dx / 2)) <
+                                    var playerOnRight = (m_avatar1.pos.x + (m_avatar1.pos.dx / 2)) <
                                                 (m_pPlayer.pos.x + (m_pPlayer.pos.dx / 2));
-                                    m_avatar1.facingRight = flag5;
+                                    m_avatar1.facingRight = playerOnRight;
                                     if (m_bossState == BBS_PATROL_LEFT)
                                     {
-                                        if (flag5 && (m_avatar1.velX > 0))
+                                        if (playerOnRight && (m_avatar1.velX > 0))
                                         {
                                             m_avatar1.velX *= -1;
                                         }
-                                        else if (!flag5 && (m_avatar1.velX < 0))
+                                        else if (!playerOnRight && (m_avatar1.velX < 0))
                                         {
                                             m_avatar1.velX *= -1;
                                         }
                                     }
-                                    else if (flag5 && (m_avatar1.velX < 0))
+                                    else if (playerOnRight && (m_avatar1.velX < 0))
                                     {
                                         m_avatar1.velX *= -1;
                                     }
-                                    else if (!flag5 && (m_avatar1.velX > 0))
+                                    else if (!playerOnRight && (m_avatar1.velX > 0))
                                     {
                                         m_avatar1.velX *= -1;
                                     }
@@ -286,7 +285,7 @@ namespace Castlevania_OoS
                                         {
                                             m_bossState = BBS_PATROL_RIGHT;
                                             m_stateStart = DashResourceProvider.getTime(1);
-                                            m_avatar1.velX = (m_tileSize / 2) * (flag5 ? 1 : -1);
+                                            m_avatar1.velX = (m_tileSize / 2) * (playerOnRight ? 1 : -1);
                                             break;
                                         }
                                         m_bossState = BBS_IDLE;
@@ -300,7 +299,7 @@ namespace Castlevania_OoS
                                     {
                                         m_bossState = BBS_PATROL_LEFT;
                                         m_stateStart = DashResourceProvider.getTime(1);
-                                        m_avatar1.velX = (m_tileSize / 3) * (flag5 ? -1 : 1);
+                                        m_avatar1.velX = (m_tileSize / 3) * (playerOnRight ? -1 : 1);
                                         break;
                                     }
                                     if (stateDuration > 8000L)
@@ -315,7 +314,7 @@ namespace Castlevania_OoS
 
                             case BBS_IDLE:
                                 {
-                                    var flag6 = (m_avatar1.pos.x + (m_avatar1.pos.dx / 2)) <
+                                    var playerOnRight = (m_avatar1.pos.x + (m_avatar1.pos.dx / 2)) <
                                                 (m_pPlayer.pos.x + (m_pPlayer.pos.dx / 2));
                                     if (stateDuration <= 500L)
                                     {
@@ -328,13 +327,13 @@ namespace Castlevania_OoS
                                         {
                                             m_bossState = BBS_PATROL_LEFT;
                                             m_stateStart = DashResourceProvider.getTime(1);
-                                            m_avatar1.velX = (m_tileSize / 3) * (flag6 ? -1 : 1);
+                                            m_avatar1.velX = (m_tileSize / 3) * (playerOnRight ? -1 : 1);
                                             m_avatar1.HandleEvent(KRAUSE_Header_Fields.ANIM_EVT_KRAUSE_WALK, m_stateStart);
                                             break;
                                         }
                                     }
 
-                                    castMagic(-1, m_avatar1.pos.x, m_avatar1.pos.y, flag6);
+                                    castMagic(-1, m_avatar1.pos.x, m_avatar1.pos.y, playerOnRight);
                                     if ((DashResourceProvider.getTime(1) - m_lastAttack) > 3000L)
                                     {
                                         m_bossState = BBS_CHARGEUP;
@@ -346,7 +345,7 @@ namespace Castlevania_OoS
 
                             case BBS_CHARGEUP:
                                 {
-                                    var flag7 = m_avatar1.facingRight;
+                                    var dirRight = m_avatar1.facingRight;
                                     if ((DashResourceProvider.getTime(1) - m_stateStart) <= 1200L)
                                     {
                                         break;
@@ -378,19 +377,19 @@ namespace Castlevania_OoS
                                             switch (nextInt)
                                             {
                                                 case 2:
-                                                    castMagic(13, m_avatar1.pos.x, m_avatar1.pos.y, flag7);
+                                                    castMagic(13, m_avatar1.pos.x, m_avatar1.pos.y, dirRight);
                                                     break;
 
                                                 case 3:
-                                                    castMagic(5, m_avatar1.pos.x, m_avatar1.pos.y, flag7);
+                                                    castMagic(5, m_avatar1.pos.x, m_avatar1.pos.y, dirRight);
                                                     break;
 
                                                 case 4:
-                                                    castMagic(6, m_avatar1.pos.x, m_avatar1.pos.y, flag7);
+                                                    castMagic(6, m_avatar1.pos.x, m_avatar1.pos.y, dirRight);
                                                     break;
 
                                                 case 5:
-                                                    castMagic(1, m_avatar1.pos.x, m_avatar1.pos.y, flag7);
+                                                    castMagic(1, m_avatar1.pos.x, m_avatar1.pos.y, dirRight);
                                                     break;
                                             }
                                             break;
@@ -420,7 +419,7 @@ namespace Castlevania_OoS
                                 break;
 
                             default:
-                                if (m_avatar1.CurrentState == 0)
+                                if (m_avatar1.CurrentState == KRAUSE_Header_Fields.ANIM_ST_KRAUSE_idle)
                                 {
                                     m_bossState = BBS_IDLE;
                                     m_avatar1.velX = 0;
@@ -429,12 +428,12 @@ namespace Castlevania_OoS
                                 }
                                 break;
                         }
-                        m_pWorld.ResolveStaticCollision((SideScrollingWorldObj)m_avatar1, false);
+                        m_pWorld.ResolveStaticCollision(m_avatar1, false);
                         m_avatar1.Update();
                         break;
                     }
 
-                case 4:
+                case MEDUSA:
                     switch (m_bossState)
                     {
                         case BBS_PATROL:
@@ -460,17 +459,17 @@ namespace Castlevania_OoS
                         case BBS_IDLE:
                             if ((stateDuration > 500L) && (m_avatar1.CurrentState != MEDUSA_Header_Fields.ANIM_ST_MEDUSA_jump1))
                             {
-                                var flag = m_avatar1.pos.x < m_pPlayer.pos.x;
-                                m_avatar1.facingRight = flag;
+                                var playerOnRight = m_avatar1.pos.x < m_pPlayer.pos.x;
+                                m_avatar1.facingRight = playerOnRight;
                                 if (Math.Abs(distanceToPlayer(m_avatar1)) < (m_tileSize * 4))
                                 {
-                                    var num = DashResourceProvider.getRand(0, 2);
+                                    var nearChoice = DashResourceProvider.getRand(0, 2);
                                     m_stateStart = DashResourceProvider.getTime(1);
-                                    if (num < 2)
+                                    if (nearChoice < 2)
                                     {
                                         m_bossState = BBS_CHARGEUP;
                                         m_avatar1.velX = 0;
-                                        if (num == 0)
+                                        if (nearChoice == 0)
                                         {
                                             m_avatar1.HandleEvent(MEDUSA_Header_Fields.ANIM_EVT_MEDUSA_THROW, m_stateStart);
                                         }
@@ -488,13 +487,13 @@ namespace Castlevania_OoS
                                     m_avatar1.HandleEvent(MEDUSA_Header_Fields.ANIM_EVT_MEDUSA_ATTACK, m_stateStart);
                                     break;
                                 }
-                                var num2 = DashResourceProvider.getRand(0, 3);
+                                var farChoice = DashResourceProvider.getRand(0, 3);
                                 m_stateStart = DashResourceProvider.getTime(1);
-                                if (num2 < 2)
+                                if (farChoice < 2)
                                 {
                                     m_bossState = BBS_CHARGEUP;
                                     m_avatar1.velX = 0;
-                                    if (num2 == 0)
+                                    if (farChoice == 0)
                                     {
                                         m_avatar1.HandleEvent(MEDUSA_Header_Fields.ANIM_EVT_MEDUSA_THROW, m_stateStart);
                                     }
@@ -505,10 +504,10 @@ namespace Castlevania_OoS
 
                                     m_attacked = false;
                                 }
-                                else if (num2 == 2)
+                                else if (farChoice == 2)
                                 {
                                     m_bossState = BBS_PATROL;
-                                    m_avatar1.velX = (m_tileSize / 3) * (flag ? 1 : -1);
+                                    m_avatar1.velX = (m_tileSize / 3) * (playerOnRight ? 1 : -1);
                                     m_avatar1.HandleEvent(MEDUSA_Header_Fields.ANIM_EVT_MEDUSA_WALK, m_stateStart);
                                 }
                                 else
@@ -528,12 +527,12 @@ namespace Castlevania_OoS
                             if ((m_avatar1.CurrentState == MEDUSA_Header_Fields.ANIM_ST_MEDUSA_throw1) && !m_attacked)
                             {
                                 m_attacked = true;
-                                var boolean2 = m_avatar1.facingRight;
+                                var dirRight = m_avatar1.facingRight;
                                 castMagic(0,
-                                    boolean2
+                                    dirRight
                                         ? m_pState.ViewableArea.x - (m_tileSize * 2)
                                         : (m_pState.ViewableArea.x + m_pState.ViewableArea.dx) + (m_tileSize * 2),
-                                    m_avatar1.pos.y, boolean2);
+                                    m_avatar1.pos.y, dirRight);
                             }
                             else if ((m_avatar1.CurrentState == MEDUSA_Header_Fields.ANIM_ST_MEDUSA_shoot3) && !m_attacked)
                             {
@@ -548,7 +547,7 @@ namespace Castlevania_OoS
                                 m_pWorld.GameState.addProjectile(projectile);
                             }
 
-                            if (m_avatar1.CurrentState == 0)
+                            if (m_avatar1.CurrentState == MEDUSA_Header_Fields.ANIM_ST_MEDUSA_idle)
                             {
                                 m_bossState = BBS_IDLE;
                                 m_avatar1.velX = 0;
@@ -565,20 +564,20 @@ namespace Castlevania_OoS
                             break;
 
                         default:
-                            if (m_avatar1.CurrentState == 0)
+                            if (m_avatar1.CurrentState == MEDUSA_Header_Fields.ANIM_ST_MEDUSA_idle)
                             {
                                 m_bossState = BBS_IDLE;
                                 m_avatar1.velX = 0;
                                 m_stateStart = DashResourceProvider.getTime(1);
-                                m_avatar1.HandleEvent(ORDERKNIGHT_Header_Fields.ANIM_EVT_ORDERKNIGHT_IDLE, m_stateStart);
+                                m_avatar1.HandleEvent(MEDUSA_Header_Fields.ANIM_EVT_MEDUSA_IDLE, m_stateStart);
                             }
                             break;
                     }
-                    m_pWorld.ResolveStaticCollision((SideScrollingWorldObj)m_avatar1, false);
+                    m_pWorld.ResolveStaticCollision(m_avatar1, false);
                     m_avatar1.Update();
                     break;
 
-                case 1:
+                case ORDER_KNIGHT:
                     switch (m_bossState)
                     {
                         case BBS_PATROL:
@@ -604,8 +603,8 @@ namespace Castlevania_OoS
                         case BBS_IDLE:
                             if (stateDuration > 700L)
                             {
-                                var boolean4 = m_avatar1.pos.x < m_pPlayer.pos.x;
-                                m_avatar1.facingRight = boolean4;
+                                var playerOnRight = m_avatar1.pos.x < m_pPlayer.pos.x;
+                                m_avatar1.facingRight = playerOnRight;
                                 if (Math.Abs(distanceToPlayer(m_avatar1)) < (m_tileSize * 4))
                                 {
                                     m_bossState = BBS_ATTACK;
@@ -626,7 +625,7 @@ namespace Castlevania_OoS
                                 else
                                 {
                                     m_bossState = BBS_PATROL;
-                                    m_avatar1.velX = (m_tileSize / 3) * (boolean4 ? 1 : -1);
+                                    m_avatar1.velX = (m_tileSize / 3) * (playerOnRight ? 1 : -1);
                                     m_avatar1.HandleEvent(ORDERKNIGHT_Header_Fields.ANIM_EVT_ORDERKNIGHT_WALK, m_stateStart);
                                 }
                             }
@@ -636,17 +635,17 @@ namespace Castlevania_OoS
                             if ((m_avatar1.CurrentState == ORDERKNIGHT_Header_Fields.ANIM_ST_ORDERKNIGHT_throw1) && !m_attacked)
                             {
                                 m_attacked = true;
-                                var boolean6 = m_avatar1.facingRight;
-                                var projectile2 = new Projectile(boolean6
+                                var dirRight = m_avatar1.facingRight;
+                                var projectile2 = new Projectile(dirRight
                                     ? m_avatar1.pos.x + (3 * m_tileSize)
                                     : m_avatar1.pos.x, m_avatar1.pos.y + m_avatar1.pos.dy / 2,
                                     100,
-                                    false, m_tileSize / 2, 0, true, false, boolean6, 5000, true,
+                                    false, m_tileSize / 2, 0, true, false, dirRight, 5000, true,
                                     0xFF0000, SPDefines_Fields.IMG_PROJECTILE_ORDERKNIGHT_SWORD, 0, false, 5, m_pWorld.GameState, 0, false);
                                 m_pWorld.GameState.addProjectile(projectile2);
                             }
 
-                            if (m_avatar1.CurrentState == 0)
+                            if (m_avatar1.CurrentState == ORDERKNIGHT_Header_Fields.ANIM_ST_ORDERKNIGHT_idle)
                             {
                                 m_bossState = BBS_IDLE;
                                 m_avatar1.velX = 0;
@@ -669,7 +668,7 @@ namespace Castlevania_OoS
                                     m_avatar1.velX *= -1;
                                 }
                             }
-                            else if (m_avatar1.CurrentState == 0)
+                            else if (m_avatar1.CurrentState == ORDERKNIGHT_Header_Fields.ANIM_ST_ORDERKNIGHT_idle)
                             {
                                 m_bossState = BBS_IDLE;
                                 m_avatar1.velX = 0;
@@ -682,7 +681,7 @@ namespace Castlevania_OoS
                             break;
 
                         default:
-                            if (m_avatar1.CurrentState == 0)
+                            if (m_avatar1.CurrentState == ORDERKNIGHT_Header_Fields.ANIM_ST_ORDERKNIGHT_idle)
                             {
                                 m_bossState = BBS_IDLE;
                                 m_avatar1.velX = 0;
@@ -692,11 +691,11 @@ namespace Castlevania_OoS
                             break;
                     }
 
-                    m_pWorld.ResolveStaticCollision((SideScrollingWorldObj)m_avatar1, false);
+                    m_pWorld.ResolveStaticCollision(m_avatar1, false);
                     m_avatar1.Update();
                     break;
 
-                case 2:
+                case TWIN_BATS:
                     switch (m_bossState)
                     {
                         case BBS_ENTERBATTLE:
@@ -734,60 +733,59 @@ namespace Castlevania_OoS
                                     m_stateStart = DashResourceProvider.getTime(1);
                                     break;
                                 }
-                                var num3 = m_tileSize * 14;
-                                if ((m_bossState == BBS_PATROL_LEFT) && (m_centerOfMass.x < (m_origin.x - num3)))
+                                var patrolRange = m_tileSize * 14;
+                                if ((m_bossState == BBS_PATROL_LEFT) && (m_centerOfMass.x < (m_origin.x - patrolRange)))
                                 {
                                     m_bossState = BBS_PATROL_RIGHT;
                                     break;
                                 }
-                                if ((m_bossState == BBS_PATROL_RIGHT) && (m_centerOfMass.x > (m_origin.x + num3)))
+                                if ((m_bossState == BBS_PATROL_RIGHT) && (m_centerOfMass.x > (m_origin.x + patrolRange)))
                                 {
                                     m_bossState = BBS_PATROL_LEFT;
                                     break;
                                 }
-                                var num4 = 1;
-                                var num5 = -1;
+                                var dir = 1;
+                                var backDir = -1;
                                 if (m_bossState == BBS_PATROL_LEFT)
                                 {
-                                    num4 = -1;
-                                    num5 = 1;
+                                    dir = -1;
+                                    backDir = 1;
                                 }
-                                m_centerOfMass.x += num4 * (m_tileSize / 4);
-                                var num6 = m_tileSize * 4;
-                                var num7 = period / 4;
-                                var num8 = (int)((stateDuration % period) / num7);
-                                var num9 = (int)(stateDuration % num7);
-                                var num10 = ((num6 * num9) / num7);
-                                var num11 = num10;
-                                var num12 = num6 - num10;
-                                switch (num8)
+                                m_centerOfMass.x += dir * (m_tileSize / 4);
+                                var radius = m_tileSize * 4;
+                                var quarter = period / 4;
+                                var phase = (int)((stateDuration % period) / quarter);
+                                var phaseTime = (int)(stateDuration % quarter);
+                                var offset = ((radius * phaseTime) / quarter);
+                                var remaining = radius - offset;
+                                switch (phase)
                                 {
                                     case 0:
-                                        m_avatar1.pos.x = m_centerOfMass.x + (num5 * num11);
-                                        m_avatar2.pos.x = m_centerOfMass.x + (num4 * num11);
-                                        m_avatar1.pos.y = m_centerOfMass.y + num12;
-                                        m_avatar2.pos.y = m_centerOfMass.y - num12;
+                                        m_avatar1.pos.x = m_centerOfMass.x + (backDir * offset);
+                                        m_avatar2.pos.x = m_centerOfMass.x + (dir * offset);
+                                        m_avatar1.pos.y = m_centerOfMass.y + remaining;
+                                        m_avatar2.pos.y = m_centerOfMass.y - remaining;
                                         break;
 
                                     case 1:
-                                        m_avatar1.pos.x = m_centerOfMass.x + (num5 * num12);
-                                        m_avatar2.pos.x = m_centerOfMass.x + (num4 * num12);
-                                        m_avatar1.pos.y = m_centerOfMass.y - num11;
-                                        m_avatar2.pos.y = m_centerOfMass.y + num11;
+                                        m_avatar1.pos.x = m_centerOfMass.x + (backDir * remaining);
+                                        m_avatar2.pos.x = m_centerOfMass.x + (dir * remaining);
+                                        m_avatar1.pos.y = m_centerOfMass.y - offset;
+                                        m_avatar2.pos.y = m_centerOfMass.y + offset;
                                         break;
 
                                     case 2:
-                                        m_avatar1.pos.x = m_centerOfMass.x + (num4 * num11);
-                                        m_avatar2.pos.x = m_centerOfMass.x + (num5 * num11);
-                                        m_avatar1.pos.y = m_centerOfMass.y - num12;
-                                        m_avatar2.pos.y = m_centerOfMass.y + num12;
+                                        m_avatar1.pos.x = m_centerOfMass.x + (dir * offset);
+                                        m_avatar2.pos.x = m_centerOfMass.x + (backDir * offset);
+                                        m_avatar1.pos.y = m_centerOfMass.y - remaining;
+                                        m_avatar2.pos.y = m_centerOfMass.y + remaining;
                                         break;
 
                                     case 3:
-                                        m_avatar1.pos.x = m_centerOfMass.x + (num4 * num12);
-                                        m_avatar2.pos.x = m_centerOfMass.x + (num5 * num12);
-                                        m_avatar1.pos.y = m_centerOfMass.y + num11;
-                                        m_avatar2.pos.y = m_centerOfMass.y - num11;
+                                        m_avatar1.pos.x = m_centerOfMass.x + (dir * remaining);
+                                        m_avatar2.pos.x = m_centerOfMass.x + (backDir * remaining);
+                                        m_avatar1.pos.y = m_centerOfMass.y + offset;
+                                        m_avatar2.pos.y = m_centerOfMass.y - offset;
                                         break;
                                 }
                                 break;
@@ -805,8 +803,8 @@ namespace Castlevania_OoS
                                     {
                                         m_counter = 1;
                                         m_avatar1.HandleEvent(BATBOSS_Header_Fields.ANIM_EVT_BATBOSS_SPIT, DashResourceProvider.getTime(1));
-                                        var flag2 = m_avatar1.pos.x < m_pPlayer.pos.x;
-                                        var projectile3 = new Projectile(flag2 ? m_avatar1.pos.x + m_avatar1.pos.dx : m_avatar1.pos.x, m_avatar1.pos.y + m_avatar1.pos.dy / 2, 100, true, 10, 0, true, false, flag2, 5000, true, 0xFF0000, SPDefines_Fields.IMG_MAGIC_FIREBALL, 0, false, 25, m_pWorld.GameState, 0, false);
+                                        var playerOnRight = m_avatar1.pos.x < m_pPlayer.pos.x;
+                                        var projectile3 = new Projectile(playerOnRight ? m_avatar1.pos.x + m_avatar1.pos.dx : m_avatar1.pos.x, m_avatar1.pos.y + m_avatar1.pos.dy / 2, 100, true, 10, 0, true, false, playerOnRight, 5000, true, 0xFF0000, SPDefines_Fields.IMG_MAGIC_FIREBALL, 0, false, 25, m_pWorld.GameState, 0, false);
                                         m_pWorld.GameState.addProjectile(projectile3);
                                         m_avatar2.facingRight = m_avatar2.pos.x < m_pPlayer.pos.x;
                                         m_avatar1.facingRight = m_avatar1.pos.x < m_pPlayer.pos.x;
@@ -823,10 +821,10 @@ namespace Castlevania_OoS
                                         m_avatar2.facingRight = m_avatar2.pos.x < m_pPlayer.pos.x;
                                         m_avatar1.facingRight = m_avatar1.pos.x < m_pPlayer.pos.x;
                                     }
-                                    var num = stateDuration - 4000L;
-                                    var num2 = 3000;
-                                    m_avatar2.pos.x = (int)(m_avatar2.pos.x + (((m_target.x - m_avatar2.pos.x) * num) / num2));
-                                    m_avatar2.pos.y = (int)(m_avatar2.pos.y + (((m_target.y - m_avatar2.pos.y) * num) / num2));
+                                    var swoopTime = stateDuration - 4000L;
+                                    var swoopDuration = 3000;
+                                    m_avatar2.pos.x = (int)(m_avatar2.pos.x + (((m_target.x - m_avatar2.pos.x) * swoopTime) / swoopDuration));
+                                    m_avatar2.pos.y = (int)(m_avatar2.pos.y + (((m_target.y - m_avatar2.pos.y) * swoopTime) / swoopDuration));
                                 }
                                 else if (stateDuration < 9000L)
                                 {
@@ -835,13 +833,13 @@ namespace Castlevania_OoS
                                         m_counter = 3;
                                         m_avatar2.HandleEvent(BATBOSS_Header_Fields.ANIM_EVT_BATBOSS_FLY, DashResourceProvider.getTime(1));
                                     }
-                                    var num3 = stateDuration - 7000L;
-                                    var num4 = 2000;
-                                    var num5 = m_tileSize * 4;
-                                    var num6 = m_centerOfMass.x;
-                                    var num7 = m_centerOfMass.y - num5;
-                                    m_avatar2.pos.x = (int)(m_target.x + (((num6 - m_target.x) * num3) / num4));
-                                    m_avatar2.pos.y = (int)(m_target.y + (((num7 - m_target.y) * num3) / num4));
+                                    var returnTime = stateDuration - 7000L;
+                                    var returnDuration = 2000;
+                                    var hoverHeight = m_tileSize * 4;
+                                    var homeX = m_centerOfMass.x;
+                                    var homeY = m_centerOfMass.y - hoverHeight;
+                                    m_avatar2.pos.x = (int)(m_target.x + (((homeX - m_target.x) * returnTime) / returnDuration));
+                                    m_avatar2.pos.y = (int)(m_target.y + (((homeY - m_target.y) * returnTime) / returnDuration));
                                 }
                                 else
                                 {
@@ -869,19 +867,19 @@ namespace Castlevania_OoS
                     m_avatar2.Update();
                     break;
 
-                case 0:
-                    if (!m_l2codeMibelio && (m_bossState != BBS_PREBATTLE))
+                case DRACULA:
+                    if (!m_battleEntered && (m_bossState != BBS_PREBATTLE))
                     {
-                        m_l2codeMibelio = true;
+                        m_battleEntered = true;
                     }
                     switch (m_bossState)
                     {
                         case BBS_IDLE:
                             if (stateDuration > 400L)
                             {
-                                var boolean8 = (m_avatar1.pos.x + (m_avatar1.pos.dx / 2)) <
+                                var playerOnRight = (m_avatar1.pos.x + (m_avatar1.pos.dx / 2)) <
                                                (m_pPlayer.pos.x + (m_pPlayer.pos.dx / 2));
-                                m_avatar1.facingRight = boolean8;
+                                m_avatar1.facingRight = playerOnRight;
                                 m_attacked = false;
                                 m_lastAttack = 0L;
                                 int nextInt2;
@@ -913,7 +911,7 @@ namespace Castlevania_OoS
 
                                     case 4:
                                         m_bossState = BBS_CHARGEUP;
-                                        m_avatar1.velX = (m_tileSize * 3) / 5 * (boolean8 ? 1 : -1);
+                                        m_avatar1.velX = (m_tileSize * 3) / 5 * (playerOnRight ? 1 : -1);
                                         m_avatar1.HandleEvent(DRACULA_Header_Fields.ANIM_EVT_DRACULA_VAMP, DashResourceProvider.getTime(1));
                                         break;
                                 }
@@ -930,7 +928,7 @@ namespace Castlevania_OoS
                             }
                             else
                             {
-                                if (m_avatar1.CurrentState == 0)
+                                if (m_avatar1.CurrentState == DRACULA_Header_Fields.ANIM_ST_DRACULA_idle1)
                                 {
                                     m_bossState = BBS_IDLE;
                                     m_avatar1.velX = 0;
@@ -983,9 +981,9 @@ namespace Castlevania_OoS
                                 if ((DashResourceProvider.getTime(1) - m_lastAttack) > 1500L)
                                 {
                                     m_lastAttack = DashResourceProvider.getTime(1);
-                                    var positionS = new AEERect(m_avatar1.pos);
-                                    var num13 = DashResourceProvider.getRand(0, 3);
-                                    var projectile4 = new Projectile(positionS.x + (m_avatar1.facingRight ? m_tileSize : 3 * m_tileSize), positionS.y + (m_tileSize * (2 + num13)) - m_tileSize / 2, 150, true, m_tileSize / 2, 0, true, false, m_avatar1.facingRight, 3000, false, 0, SPDefines_Fields.IMG_PROJECTILE_DARKATTACK, 0, false, 30, m_pWorld.GameState, 0, false);
+                                    var bossPos = new AEERect(m_avatar1.pos);
+                                    var row = DashResourceProvider.getRand(0, 3);
+                                    var projectile4 = new Projectile(bossPos.x + (m_avatar1.facingRight ? m_tileSize : 3 * m_tileSize), bossPos.y + (m_tileSize * (2 + row)) - m_tileSize / 2, 150, true, m_tileSize / 2, 0, true, false, m_avatar1.facingRight, 3000, false, 0, SPDefines_Fields.IMG_PROJECTILE_DARKATTACK, 0, false, 30, m_pWorld.GameState, 0, false);
                                     m_pWorld.GameState.addProjectile(projectile4);
                                 }
                             }
@@ -1000,16 +998,16 @@ namespace Castlevania_OoS
                                 if (!m_attacked)
                                 {
                                     m_attacked = true;
-                                    var positionS2 = new AEERect {x = m_pPlayer.pos.x + m_tileSize, y = m_pPlayer.pos.y - (m_tileSize * 8)};
-                                    var num14 = m_pPlayer.pos.y + m_pPlayer.pos.dy - m_tileSize;
-                                    var projectile5 = new Projectile(positionS2.x, positionS2.y, 150, true, 0, 0, false, false, true, 3000, false, 0, SPDefines_Fields.IMG_PROJECTILE_LIGHTNINGATTACK, 0, true, 30, m_pWorld.GameState, 0, false);
+                                    var strikePos = new AEERect {x = m_pPlayer.pos.x + m_tileSize, y = m_pPlayer.pos.y - (m_tileSize * 8)};
+                                    var groundY = m_pPlayer.pos.y + m_pPlayer.pos.dy - m_tileSize;
+                                    var projectile5 = new Projectile(strikePos.x, strikePos.y, 150, true, 0, 0, false, false, true, 3000, false, 0, SPDefines_Fields.IMG_PROJECTILE_LIGHTNINGATTACK, 0, true, 30, m_pWorld.GameState, 0, false);
                                     m_pWorld.GameState.addProjectile(projectile5);
-                                    var projectile6 = new Projectile(positionS2.x, num14, 150, true, 0, 0, false, false, true, 3000, false, 0, SPDefines_Fields.IMG_PROJECTILE_STATIC, 0, true, 30, m_pWorld.GameState, 3000, false);
+                                    var projectile6 = new Projectile(strikePos.x, groundY, 150, true, 0, 0, false, false, true, 3000, false, 0, SPDefines_Fields.IMG_PROJECTILE_STATIC, 0, true, 30, m_pWorld.GameState, 3000, false);
                                     m_pWorld.GameState.addProjectile(projectile6);
                                 }
                             }
 
-                            if (m_avatar1.CurrentState == 0)
+                            if (m_avatar1.CurrentState == DRACULA_Header_Fields.ANIM_ST_DRACULA_idle1)
                             {
                                 m_bossState = BBS_IDLE;
                                 m_avatar1.velX = 0;
@@ -1022,7 +1020,7 @@ namespace Castlevania_OoS
                             break;
 
                         default:
-                            if (m_avatar1.CurrentState == 0)
+                            if (m_avatar1.CurrentState == DRACULA_Header_Fields.ANIM_ST_DRACULA_idle1)
                             {
                                 m_bossState = BBS_IDLE;
                                 m_avatar1.velX = 0;
@@ -1032,7 +1030,7 @@ namespace Castlevania_OoS
                             break;
                     }
 
-                    m_pWorld.ResolveStaticCollision((SideScrollingWorldObj)m_avatar1, false);
+                    m_pWorld.ResolveStaticCollision(m_avatar1, false);
                     m_avatar1.Update();
                     break;
             }
@@ -1048,24 +1046,24 @@ namespace Castlevania_OoS
             var beamDuration = 1500L;
             if (time - m_startBeam < beamDuration)
             {
-                var num = time - m_startBeam;
+                var beamTime = time - m_startBeam;
                 var triangle = new AEERect();
-                if (num < (beamDuration / 2L))
+                if (beamTime < (beamDuration / 2L))
                 {
-                    triangle.dx = (int)((m_beamPos.dx * num) / (beamDuration / 2L));
+                    triangle.dx = (int)((m_beamPos.dx * beamTime) / (beamDuration / 2L));
                 }
                 else
                 {
-                    triangle.dx = (int)(m_beamPos.dx - ((m_beamPos.dx * (num - (beamDuration / 2L))) / (beamDuration / 2L)));
+                    triangle.dx = (int)(m_beamPos.dx - ((m_beamPos.dx * (beamTime - (beamDuration / 2L))) / (beamDuration / 2L)));
                 }
                 triangle.dy = m_beamPos.dy;
                 triangle.x = m_beamPos.x - triangle.dx / 2;
                 triangle.y = m_beamPos.y - triangle.dy;
                 m_pWorld.drawRect(g, triangle, 0xFFFF80, true);
-                var aEERect = new AEERect(triangle);
-                aEERect.dx = triangle.dx / 2;
-                aEERect.x = m_beamPos.x - aEERect.dx / 2;
-                m_pWorld.drawRect(g, aEERect, 0xFFFFFF, true);
+                var beamCore = new AEERect(triangle);
+                beamCore.dx = triangle.dx / 2;
+                beamCore.x = m_beamPos.x - beamCore.dx / 2;
+                m_pWorld.drawRect(g, beamCore, 0xFFFFFF, true);
             }
             if ((time - m_lastHit) < 2000L)
             {
@@ -1079,7 +1077,7 @@ namespace Castlevania_OoS
                 default:                               
                     m_pWorld.drawEntity(g, m_avatar1, true);
                     break;
-                case 2:
+                case TWIN_BATS:
                     m_pWorld.drawEntity(g, m_avatar1, true);
                     m_pWorld.drawEntity(g, m_avatar2, true);
                     break;
@@ -1090,7 +1088,7 @@ namespace Castlevania_OoS
         {
             switch (m_whichBoss)
             {
-                case 4:
+                case MEDUSA:
                     if (m_hitpoints > 0)
                     {
                         if ((DashResourceProvider.getTime(1) - m_lastHit) >= 2000L)
@@ -1118,7 +1116,7 @@ namespace Castlevania_OoS
                     }
                     break;
 
-                case 3:
+                case KRAUSE:
                     if (m_hitpoints > 0)
                     {
                         if ((DashResourceProvider.getTime(1) - m_lastHit) >= 2000L)
@@ -1151,7 +1149,7 @@ namespace Castlevania_OoS
                     }
                     break;
 
-                case 1:
+                case ORDER_KNIGHT:
                     if (m_hitpoints > 0)
                     {
                         if ((DashResourceProvider.getTime(1) - m_lastHit) >= 2000L)
@@ -1165,12 +1163,12 @@ namespace Castlevania_OoS
                             else
                             {
                                 m_pWorld.shakeWorld(0, 0, 6000);
-                                m_bossState = 8;
+                                m_bossState = BBS_DEATH;
                                 m_stateStart = DashResourceProvider.getTime(1);
                                 m_avatar1.HandleEvent(ORDERKNIGHT_Header_Fields.ANIM_EVT_ORDERKNIGHT_BOSS_DIED, DashResourceProvider.getTime(1));
                                 m_pPlayer.backdashUnlocked = true;
-                                var saveGame2 = (SaveGame)m_pState.m_handler.getAsset("SaveGame");
-                                saveGame2.movesUnlocked[0] = true;
+                                var saveGame = (SaveGame)m_pState.m_handler.getAsset("SaveGame");
+                                saveGame.movesUnlocked[0] = true;
 
                                 DashResourceProvider.playSound(SPDefines_Fields.OLD_SND_2, 1, false);
                                 var ps = m_pState.m_handler.m_savedGame.ps;
@@ -1181,7 +1179,7 @@ namespace Castlevania_OoS
                     }
                     break;
 
-                case 2:
+                case TWIN_BATS:
                     if (m_hitpoints > 0)
                     {
                         if ((DashResourceProvider.getTime(1) - m_lastHit) >= 2000L)
@@ -1201,18 +1199,18 @@ namespace Castlevania_OoS
                                 m_avatar2.HandleEvent(BATBOSS_Header_Fields.ANIM_EVT_BATBOSS_SWOOP, DashResourceProvider.getTime(1));
                                 m_avatar2.facingRight = true;
                                 m_pPlayer.slideUnlocked = true;
-                                var saveGame3 = (SaveGame)m_pState.m_handler.getAsset("SaveGame");
-                                saveGame3.movesUnlocked[1] = true;
+                                var saveGame = (SaveGame)m_pState.m_handler.getAsset("SaveGame");
+                                saveGame.movesUnlocked[1] = true;
                                 DashResourceProvider.playSound(SPDefines_Fields.OLD_SND_2, 1, false);
-                                var ps2 = m_pState.m_handler.m_savedGame.ps;
-                                ps2.points += 4000L;
-                                ps2.currXP += 250;
+                                var ps = m_pState.m_handler.m_savedGame.ps;
+                                ps.points += 4000L;
+                                ps.currXP += 250;
                             }
                         }
                     }
                     break;
 
-                case 0:
+                case DRACULA:
                     if ((m_hitpoints > 0) && ((DashResourceProvider.getTime(1) - m_lastHit) >= 3000L))
                     {
                         if (m_avatar1.CurrentState != DRACULA_Header_Fields.ANIM_ST_DRACULA_hidden)
@@ -1230,8 +1228,8 @@ namespace Castlevania_OoS
                                 m_avatar1.HandleEvent(DRACULA_Header_Fields.ANIM_EVT_DRACULA_BOSS_DIED, DashResourceProvider.getTime(1));
                                 m_avatar1.setPos(m_origin.x - (m_tileSize * 5), m_origin.y - (m_tileSize * 2));
                                 DashResourceProvider.playSound(SPDefines_Fields.OLD_SND_2, 1, false);
-                                var ps3 = m_pState.m_handler.m_savedGame.ps;
-                                ps3.points += 20000L;
+                                var ps = m_pState.m_handler.m_savedGame.ps;
+                                ps.points += 20000L;
                             }
                         }
                     }
@@ -1244,30 +1242,30 @@ namespace Castlevania_OoS
             m_battleStarted = true;
             switch (m_whichBoss)
             {
-                case 0:
+                case DRACULA:
                     m_bossState = BBS_IDLE;
                     m_stateStart = DashResourceProvider.getTime(1);
                     m_avatar1.HandleEvent(DRACULA_Header_Fields.ANIM_EVT_DRACULA_IDLE, DashResourceProvider.getTime(1));
                     break;
 
-                case 4:
+                case MEDUSA:
                     m_bossState = BBS_IDLE;
                     m_stateStart = DashResourceProvider.getTime(1);
                     break;
 
-                case 1:
+                case ORDER_KNIGHT:
                     m_bossState = BBS_IDLE;
                     m_stateStart = DashResourceProvider.getTime(1);
                     break;
 
-                case 2:
+                case TWIN_BATS:
                     m_bossState = BBS_ENTERBATTLE;
                     m_avatar1.HandleEvent(BATBOSS_Header_Fields.ANIM_EVT_BATBOSS_FLY, DashResourceProvider.getTime(1));
                     m_avatar2.HandleEvent(BATBOSS_Header_Fields.ANIM_EVT_BATBOSS_FLY, DashResourceProvider.getTime(1) + 500L);
                     m_stateStart = DashResourceProvider.getTime(1);
                     break;
 
-                case 3:
+                case KRAUSE:
                     m_bossState = BBS_IDLE;
                     m_stateStart = DashResourceProvider.getTime(1);
                     break;
@@ -1295,17 +1293,17 @@ namespace Castlevania_OoS
                     break;
 
                 case 13:
-                    int num5 = (startX + (dirRight ? 0 : -DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_FIREBALL).Width));
+                    int fireballX = (startX + (dirRight ? 0 : -DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_FIREBALL).Width));
                     lock (gs_SideScrolling.LockProjectile)
                     {
                         if (m_pWorld.m_projectiles.Count < 90)
                         {
                             Projectile projectile3 = null;
-                            projectile3 = new Projectile(num5, startY, 100, true, m_tileSize / 3, 0, true, false, dirRight, 6000, false, 0, SPDefines_Fields.IMG_MAGIC_FIREBALL, 0, false, 55, m_pState, 0, false);
+                            projectile3 = new Projectile(fireballX, startY, 100, true, m_tileSize / 3, 0, true, false, dirRight, 6000, false, 0, SPDefines_Fields.IMG_MAGIC_FIREBALL, 0, false, 55, m_pState, 0, false);
                             m_pState.addProjectile(projectile3);
-                            projectile3 = new Projectile(num5, startY + m_tileSize * 2 - DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_FIREBALL).Height / 2, 100, true, (m_tileSize * 2) / 5, 0, true, false, dirRight, 6000, false, 0, SPDefines_Fields.IMG_MAGIC_FIREBALL, 0, false, 55, m_pState, 0, false);
+                            projectile3 = new Projectile(fireballX, startY + m_tileSize * 2 - DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_FIREBALL).Height / 2, 100, true, (m_tileSize * 2) / 5, 0, true, false, dirRight, 6000, false, 0, SPDefines_Fields.IMG_MAGIC_FIREBALL, 0, false, 55, m_pState, 0, false);
                             m_pState.addProjectile(projectile3);
-                            projectile3 = new Projectile(num5, startY + m_tileSize * 4 - DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_FIREBALL).Height, 100, true, m_tileSize / 3, 0, true, false, dirRight, 6000, false, 0, SPDefines_Fields.IMG_MAGIC_FIREBALL, 0, false, 55, m_pState, 0, false);
+                            projectile3 = new Projectile(fireballX, startY + m_tileSize * 4 - DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_FIREBALL).Height, 100, true, m_tileSize / 3, 0, true, false, dirRight, 6000, false, 0, SPDefines_Fields.IMG_MAGIC_FIREBALL, 0, false, 55, m_pState, 0, false);
                             m_pState.addProjectile(projectile3);
                         }
                     }
@@ -1317,7 +1315,7 @@ namespace Castlevania_OoS
                     break;
 
                 case 6:
-                    var num = startX + m_tileSize - DashResourceProvider.getImage(SPDefines_Fields.IMG_BOSS_SPOTFIRE).Width * 5;
+                    var firesX = startX + m_tileSize - DashResourceProvider.getImage(SPDefines_Fields.IMG_BOSS_SPOTFIRE).Width * 5;
                     Projectile projectile4 = null;
                     lock (gs_SideScrolling.LockProjectile)
                     {
@@ -1325,13 +1323,13 @@ namespace Castlevania_OoS
                         {
                             for (var i = 0; i < 10; i++)
                             {
-                                var num2 = DashResourceProvider.getRand(0, -(m_tileSize / 8) * 3);
+                                var fireVelY = DashResourceProvider.getRand(0, -(m_tileSize / 8) * 3);
                                 for (var j = 1; j <= 3; j++)
                                 {
                                     var spotFireWidth = DashResourceProvider.getImage(SPDefines_Fields.IMG_BOSS_SPOTFIRE).Width;
-                                    projectile4 = new Projectile(num + i * spotFireWidth + DashResourceProvider.getRand(-(spotFireWidth / 2), spotFireWidth / 2), startY - m_avatar1.pos.dy * 3 / 2, 100, true, 0, num2, false, false, dirRight, 5500, false, 0, SPDefines_Fields.IMG_BOSS_SPOTFIRE, 0, true, 40, m_pState, 0, false);
+                                    projectile4 = new Projectile(firesX + i * spotFireWidth + DashResourceProvider.getRand(-(spotFireWidth / 2), spotFireWidth / 2), startY - m_avatar1.pos.dy * 3 / 2, 100, true, 0, fireVelY, false, false, dirRight, 5500, false, 0, SPDefines_Fields.IMG_BOSS_SPOTFIRE, 0, true, 40, m_pState, 0, false);
                                     m_pState.addProjectile(projectile4);
-                                    num2 -= m_tileSize / 8;
+                                    fireVelY -= m_tileSize / 8;
                                 }
                             }
                         }

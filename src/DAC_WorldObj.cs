@@ -32,7 +32,7 @@ namespace Castlevania_OoS
 
         public override void eventHitGround()
         {
-            this.m_pDac.HandleEvent( this.m_state, this.m_stateStart, 1, DashResourceProvider.getTime( 1 ), this );
+            this.m_pDac.HandleEvent( this.m_state, this.m_stateStart, EDACPE_HIT_GROUND, DashResourceProvider.getTime( 1 ), this );
             this.velY = 0;
             if( !this.onGround )
             {

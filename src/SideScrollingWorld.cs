@@ -8,7 +8,7 @@ namespace Castlevania_OoS
     //coordinates are world pixels; screen = world + (m_offsetX, m_offsetY)
     public class SideScrollingWorld
     {
-        //collisionFlag bits of a tile (the characters are those of the BIN file, see /work/tools/LEVEL_FORMAT.md)
+        //collisionFlag bits of a tile (the characters are those of the BIN file, see LoadLevel)
         public const int TILE_PLATFORM = 1;     // '=' stood on from above, passed from below and the sides
         public const int TILE_SOLID = 2;        // '#' wall, floor and ceiling
         public const int TILE_STAIR_LEFT = 4;   // with TILE_STAIR: '\' a staircase rising to the left
@@ -456,11 +456,11 @@ namespace Castlevania_OoS
             SetCamTarget(centreX, centreY);
         }
 
-        //earthquake for durationMs; a and b are the shake amplitudes in pixels (0 = an eighth of a tile)
-        public virtual void shakeWorld(int a, int b, int durationMs)
+        //earthquake for durationMs; ampX and ampY are the shake amplitudes in pixels (0 = an eighth of a tile)
+        public virtual void shakeWorld(int ampX, int ampY, int durationMs)
         {
-            m_shakeAmpX = (a > 0) ? a : Math.Max(1, m_tileSize / 8);
-            m_shakeAmpY = (b > 0) ? b : Math.Max(1, m_tileSize / 8);
+            m_shakeAmpX = (ampX > 0) ? ampX : Math.Max(1, m_tileSize / 8);
+            m_shakeAmpY = (ampY > 0) ? ampY : Math.Max(1, m_tileSize / 8);
             m_shakeStart = DashResourceProvider.getTime(1);
             m_shakeDuration = durationMs;
             m_shaking = true;

@@ -338,7 +338,7 @@ namespace Castlevania_OoS
 
             if (m_pSG.unlimitedItems)
             {
-                for (int i = 0; i < SLOTS_PER_TABLE; i++)
+                for (int i = 0; i < 10; i++)
                 {
                     m_pSG.subweaponsUnlocked[i] = true;
                 }
@@ -469,10 +469,10 @@ namespace Castlevania_OoS
             if (m_pSG.warpLevel == 26 && m_pSG.bossFights[0])
             {
                 m_world.m_levelWarps.RemoveAt(1);
-                m_world.m_tiles[1 + 25 * m_world.Width].collisionFlag = 2;
+                m_world.m_tiles[1 + 25 * m_world.Width].collisionFlag = SideScrollingWorld.TILE_SOLID;
                 m_world.m_tiles[1 + 25 * m_world.Width].imgIndex = 20;
                 m_world.m_tiles[25 * m_world.Width].imgIndex = 19;
-                m_world.m_tiles[1 + 26 * m_world.Width].collisionFlag = 2;
+                m_world.m_tiles[1 + 26 * m_world.Width].collisionFlag = SideScrollingWorld.TILE_SOLID;
                 m_world.m_tiles[1 + 26 * m_world.Width].imgIndex = 20;
                 m_world.m_tiles[26 * m_world.Width].imgIndex = 19;
 
@@ -795,12 +795,12 @@ namespace Castlevania_OoS
 
 
                 //resolve collisions
-                bool fightingDracula = false;
+                bool fightingBoss = false;
                 if (m_boss != null)
                 {
-                    fightingDracula = true;
+                    fightingBoss = true;
                 }
-                m_world.ResolveStaticCollision(testNinja, false, fightingDracula);
+                m_world.ResolveStaticCollision(testNinja, false, fightingBoss);
 
 
                 //is this a cutscene and have we triggered the start of it?
@@ -1021,7 +1021,7 @@ namespace Castlevania_OoS
                             }
 
 
-                            EntityContainer powerup = new EntityContainer(2, getDrop(c.Value2), SPDefines_Fields.IMG_ENT_POWERUPS);
+                            EntityContainer powerup = new EntityContainer(EntityContainer.KIND_POWERUP, getDrop(c.Value2), SPDefines_Fields.IMG_ENT_POWERUPS);
                             powerup.pos.x = c.pos.x;
                             powerup.pos.y = c.pos.y;
                             m_world.m_powerUps.Add(powerup);
@@ -1133,7 +1133,7 @@ namespace Castlevania_OoS
                                         {
                                             m_world.clearBrokenWall();
                                         }
-                                        EntityContainer powerup = new EntityContainer(2, getDrop(c.Value2), SPDefines_Fields.IMG_ENT_POWERUPS);
+                                        EntityContainer powerup = new EntityContainer(EntityContainer.KIND_POWERUP, getDrop(c.Value2), SPDefines_Fields.IMG_ENT_POWERUPS);
                                         powerup.pos.x = c.pos.x;
                                         powerup.pos.y = c.pos.y;
                                         m_world.m_powerUps.Add(powerup);
@@ -1276,10 +1276,10 @@ namespace Castlevania_OoS
 
 
                 //the rest of the containers need to update too
-                IEnumerator enemiesThisFrame2 = m_world.m_containers.GetEnumerator();
-                while (enemiesThisFrame2.MoveNext())
+                IEnumerator containersThisFrame = m_world.m_containers.GetEnumerator();
+                while (containersThisFrame.MoveNext())
                 {
-                    EntityContainer ec1 = (EntityContainer)enemiesThisFrame2.Current;
+                    EntityContainer ec1 = (EntityContainer)containersThisFrame.Current;
                     ec1.Update();
                 }
 
@@ -1593,9 +1593,9 @@ namespace Castlevania_OoS
         {
             int width = DashResourceProvider.getFont(SPDefines_Fields.FNT_LARGE).stringWidth(txt);
             int textWidthPlus = 0;
-            if (width > NUM_TABLES)
+            if (width > 28)
             {
-                textWidthPlus = width - NUM_TABLES;
+                textWidthPlus = width - 28;
             }
 
             int x = 0;
@@ -1790,7 +1790,7 @@ namespace Castlevania_OoS
         public virtual int getDrop(int itemset)
         {
 
-            System.Collections.ArrayList poss = System.Collections.ArrayList.Synchronized(new System.Collections.ArrayList(10));//10 items in a loot table
+            System.Collections.ArrayList poss = System.Collections.ArrayList.Synchronized(new System.Collections.ArrayList(SLOTS_PER_TABLE));//10 items in a loot table
             TwoInt p;
 
             SaveGame sg = m_handler.m_savedGame;
@@ -1858,7 +1858,7 @@ namespace Castlevania_OoS
                 testNinja.handleAction(2, false);
                 testNinja.handleAction(3, false);
 
-                if (scene == null || (scene != null && m_gameState == (AppState)scene))
+                if (scene == null || (scene != null && m_gameState == scene))
                 {
                     //From Scene
                     m_gameState.Destroy();
@@ -2056,7 +2056,7 @@ namespace Castlevania_OoS
                 case 1:
                     {
                         isCinematic1 = true;
-                        m_gameState = scene = new gs_AnimatedScene((AppStateHandler)this, m_world, "", "", DashResourceProvider.ScreenHeight - 20, false,
+                        m_gameState = scene = new gs_AnimatedScene(this, m_world, "", "", DashResourceProvider.ScreenHeight - 20, false,
                             (m_world.GetTileSize() == 16 ? DashResourceProvider.getFont(SPDefines_Fields.FNT_LARGE) : DashResourceProvider.getFont(SPDefines_Fields.FNT_SMALL)), isCinematic1);
 
                         testNinja.pos.y = triggerArea.y + ts * 2;
@@ -2115,7 +2115,7 @@ namespace Castlevania_OoS
                     {
 
                         isCinematic1 = true;
-                        m_gameState = scene = new gs_AnimatedScene((AppStateHandler)this, m_world,
+                        m_gameState = scene = new gs_AnimatedScene(this, m_world,
                             "", "", DashResourceProvider.ScreenHeight - 20, false,
                             (m_world.GetTileSize() == 16 ? DashResourceProvider.getFont(SPDefines_Fields.FNT_LARGE) : DashResourceProvider.getFont(SPDefines_Fields.FNT_SMALL)), isCinematic1);
 
@@ -2126,7 +2126,7 @@ namespace Castlevania_OoS
                         int zoePos = testNinja.pos.x - triggerArea.x;
                         int bussed = (Math.Abs(zoePos) / (ts)) * 333;
                         scene.addSSWorldObjScript_SceneWalk(0, bussed, 0, 2,
-                            testNinja.pos.x, py, triggerArea.x, py, testNinja, (zoePos < 0 ? 3 : 2), true, (zoePos < 0 ? 1 : 0) != 0);
+                            testNinja.pos.x, py, triggerArea.x, py, testNinja, (zoePos < 0 ? 3 : 2), true, zoePos < 0);
                         scene.addSSWorldScript(0, bussed, 0, 2,
                             testNinja.pos.x, py, triggerArea.x, py, m_world);
                         testNinja.pos.x = triggerArea.x;
@@ -2172,7 +2172,7 @@ namespace Castlevania_OoS
                 case 3:
                     {
                         isCinematic1 = true;
-                        m_gameState = scene = new gs_AnimatedScene((AppStateHandler)this, m_world, "", "",
+                        m_gameState = scene = new gs_AnimatedScene(this, m_world, "", "",
                             DashResourceProvider.ScreenHeight - 20, false,
                             (m_world.GetTileSize() == 16 ? DashResourceProvider.getFont(SPDefines_Fields.FNT_LARGE) : DashResourceProvider.getFont(SPDefines_Fields.FNT_SMALL)), isCinematic1);
 
@@ -2241,7 +2241,7 @@ namespace Castlevania_OoS
                     {
                         testNinja.Init();
                         isCinematic1 = true;
-                        m_gameState = scene = new gs_AnimatedScene((AppStateHandler)this, m_world,
+                        m_gameState = scene = new gs_AnimatedScene(this, m_world,
                             "", "", DashResourceProvider.ScreenHeight - 20, false,
                             (m_world.GetTileSize() == 16 ? DashResourceProvider.getFont(SPDefines_Fields.FNT_LARGE) : DashResourceProvider.getFont(SPDefines_Fields.FNT_SMALL)), isCinematic1);
 
@@ -2285,7 +2285,7 @@ namespace Castlevania_OoS
                     {
                         testNinja.Init();
                         isCinematic1 = true;
-                        m_gameState = scene = new gs_AnimatedScene((AppStateHandler)this, m_world,
+                        m_gameState = scene = new gs_AnimatedScene(this, m_world,
                             "", "", DashResourceProvider.ScreenHeight - 20, false,
                             (m_world.GetTileSize() == 16 ? DashResourceProvider.getFont(SPDefines_Fields.FNT_LARGE) : DashResourceProvider.getFont(SPDefines_Fields.FNT_SMALL)), isCinematic1);
 
@@ -2301,11 +2301,11 @@ namespace Castlevania_OoS
                         scene.addSSWorldObjScript_SceneWalk(0, bussed, 0, 2,
                             testNinja.pos.x, py, triggerArea.x, py,
                             testNinja, (zoePosF < 0 ? 3 : 2), true,
-                            (zoePosF < 0 ? 1 : 0) != 0);
+                            zoePosF < 0);
 
                         scene.addSSWorldObjScript(bussed, bussed + 200, 0, 2,
                             triggerArea.x, py, triggerArea.x, py, testNinja, (zoePosF > 0 ? 3 : 2), false,
-                            (zoePosF < 0 ? 1 : 0) != 0);
+                            zoePosF < 0);
 
                         testNinja.pos.x = triggerArea.x;
                         px = testNinja.pos.x;
@@ -2345,7 +2345,7 @@ namespace Castlevania_OoS
                     {
                         testNinja.Init();
                         isCinematic1 = true;
-                        m_gameState = scene = new gs_AnimatedScene((AppStateHandler)this, m_world,
+                        m_gameState = scene = new gs_AnimatedScene(this, m_world,
                             "", "", DashResourceProvider.ScreenHeight - 20, false,
                             (m_world.GetTileSize() == 16 ? DashResourceProvider.getFont(SPDefines_Fields.FNT_LARGE) : DashResourceProvider.getFont(SPDefines_Fields.FNT_SMALL)), isCinematic1);
 
@@ -2412,7 +2412,7 @@ namespace Castlevania_OoS
                     {
                         testNinja.Init();
                         isCinematic1 = true;
-                        m_gameState = scene = new gs_AnimatedScene((AppStateHandler)this, m_world,
+                        m_gameState = scene = new gs_AnimatedScene(this, m_world,
                             "", "", DashResourceProvider.ScreenHeight - 20, false,
                             (m_world.GetTileSize() == 16 ? DashResourceProvider.getFont(SPDefines_Fields.FNT_LARGE) : DashResourceProvider.getFont(SPDefines_Fields.FNT_SMALL)), isCinematic1);
 
@@ -2433,14 +2433,14 @@ namespace Castlevania_OoS
                         int bussed = (Math.Abs(zoePosF) / (ts)) * 333;
                         scene.addSSWorldObjScript_SceneWalk(0, bussed, 0, 2, testNinja.pos.x,
                             py, triggerArea.x, py, testNinja, (zoePosF < 0 ? 3 : 2), true,
-                            (zoePosF < 0 ? 1 : 0) != 0);
+                            zoePosF < 0);
                         scene.addSSWorldScript(0, bussed, 0, 2, testNinja.pos.x,
                             py, triggerArea.x, py, m_world);
                         testNinja.pos.x = triggerArea.x;
                         zoade = triggerArea.x;
                         scene.addSSWorldObjScript(bussed, bussed + 200, 0, 2,
                             zoade, py, zoade, py, testNinja, (zoePosF > 0 ? 3 : 2), false,
-                            (zoePosF < 0 ? 1 : 0) != 0);
+                            zoePosF < 0);
 
                         //draculafadeiin
                         scene.addAnimatedImageScript(0, bussed + 200, 0, 1, dracfade,
@@ -2512,7 +2512,7 @@ namespace Castlevania_OoS
                     }
                 case 8:
                     {
-                        m_gameState = scene = new gs_AnimatedScene((AppStateHandler)this, m_world,
+                        m_gameState = scene = new gs_AnimatedScene(this, m_world,
                             "", "", DashResourceProvider.ScreenHeight - 20, false,
                             (m_world.GetTileSize() == 16 ? DashResourceProvider.getFont(SPDefines_Fields.FNT_LARGE) : DashResourceProvider.getFont(SPDefines_Fields.FNT_SMALL)), isCinematic1);
 
@@ -2523,13 +2523,13 @@ namespace Castlevania_OoS
                         int bussed = (Math.Abs(zoePosF) / (ts)) * 333;
                         scene.addSSWorldObjScript_SceneWalk(0, bussed, 0, 2, testNinja.pos.x,
                            py, triggerArea.x, py, testNinja, (zoePosF < 0 ? 3 : 2), true,
-                            (zoePosF < 0 ? 1 : 0) != 0);
+                            zoePosF < 0);
                         testNinja.pos.x = triggerArea.x;
                         px = testNinja.pos.x;
 
                         scene.addSSWorldObjScript(bussed, bussed + 200, 0, 2,
                             px, py, px, py, testNinja, (zoePosF > 0 ? 3 : 2), false,
-                            (zoePosF < 0 ? 1 : 0) != 0);
+                            zoePosF < 0);
 
                         int start = bussed + 200;//ptr to current time
                         scene.addSSWorldObjScript(start, start + 2400, 0, 2,
@@ -2548,7 +2548,7 @@ namespace Castlevania_OoS
                     }
                 case 9:
                     {
-                        m_gameState = scene = new gs_AnimatedScene((AppStateHandler)this, m_world, "",
+                        m_gameState = scene = new gs_AnimatedScene(this, m_world, "",
                             "", DashResourceProvider.ScreenHeight - 20, false,
                             (m_world.GetTileSize() == 16 ? DashResourceProvider.getFont(SPDefines_Fields.FNT_LARGE) : DashResourceProvider.getFont(SPDefines_Fields.FNT_SMALL)), isCinematic1);
 
@@ -2559,13 +2559,13 @@ namespace Castlevania_OoS
                         int bussed = (Math.Abs(zoePosF) / (ts)) * 333;
                         scene.addSSWorldObjScript_SceneWalk(0, bussed, 0, 2, testNinja.pos.x,
                            py, triggerArea.x, py, testNinja, (zoePosF < 0 ? 3 : 2), true,
-                            (zoePosF < 0 ? 1 : 0) != 0);
+                            zoePosF < 0);
                         testNinja.pos.x = triggerArea.x;
                         px = testNinja.pos.x;
 
                         scene.addSSWorldObjScript(bussed, bussed + 200, 0, 2,
                             px, py, px, py, testNinja, (zoePosF > 0 ? 3 : 2), false,
-                            (zoePosF < 0 ? 1 : 0) != 0);
+                            zoePosF < 0);
 
                         int start = bussed + 200;//ptr to current time
                         scene.addSSWorldObjScript(start, start + 4400, 0, 2,
@@ -2598,7 +2598,7 @@ namespace Castlevania_OoS
                         {
                         }
 
-                        m_gameState = scene = new gs_AnimatedScene((AppStateHandler)this, m_world,
+                        m_gameState = scene = new gs_AnimatedScene(this, m_world,
                             "", "", DashResourceProvider.ScreenHeight - 20, false,
                             (m_world.GetTileSize() == 16 ? DashResourceProvider.getFont(SPDefines_Fields.FNT_LARGE) : DashResourceProvider.getFont(SPDefines_Fields.FNT_SMALL)), isCinematic1);
 
@@ -2609,12 +2609,12 @@ namespace Castlevania_OoS
                         int bussed = (Math.Abs(zoePosF) / (ts)) * 333;
                         scene.addSSWorldObjScript_SceneWalk(0, bussed, 0, 2, testNinja.pos.x,
                             py, triggerArea.x, py, testNinja, (zoePosF < 0 ? 3 : 2), true,
-                            (zoePosF < 0 ? 1 : 0) != 0);
+                            zoePosF < 0);
                         testNinja.pos.x = triggerArea.x;
                         px = testNinja.pos.x;
                         scene.addSSWorldObjScript(bussed, bussed + 200, 0, 2,
                             px, py, px, py, testNinja, (zoePosF > 0 ? 3 : 2), false,
-                            (zoePosF < 0 ? 1 : 0) != 0);
+                            zoePosF < 0);
                         int start = bussed + 200;//ptr to current time
 
                         scene.addSSWorldObjScript(start, start + 4400, 0, 2,
@@ -2632,7 +2632,7 @@ namespace Castlevania_OoS
                     }
                 case 11:
                     {//double jump unlocked
-                        m_gameState = scene = new gs_AnimatedScene((AppStateHandler)this, m_world,
+                        m_gameState = scene = new gs_AnimatedScene(this, m_world,
                             "", "", DashResourceProvider.ScreenHeight - 20, false,
                             (m_world.GetTileSize() == 16 ? DashResourceProvider.getFont(SPDefines_Fields.FNT_LARGE) : DashResourceProvider.getFont(SPDefines_Fields.FNT_SMALL)), isCinematic1);
 
@@ -2643,12 +2643,12 @@ namespace Castlevania_OoS
                         int bussed = (Math.Abs(zoePosF) / (ts)) * 333;
                         scene.addSSWorldObjScript_SceneWalk(0, bussed, 0, 2, testNinja.pos.x,
                            py, triggerArea.x, py, testNinja, (zoePosF < 0 ? 3 : 2), true,
-                            (zoePosF < 0 ? 1 : 0) != 0);
+                            zoePosF < 0);
                         testNinja.pos.x = triggerArea.x;
                         px = testNinja.pos.x;
                         scene.addSSWorldObjScript(bussed, bussed + 200, 0, 2,
                             px, py, px, py, testNinja, (zoePosF > 0 ? 3 : 2), false,
-                            (zoePosF < 0 ? 1 : 0) != 0);
+                            zoePosF < 0);
 
                         int start = bussed + 200;//ptr to current time
                         scene.addSSWorldObjScript(start, start + 4400, 0, 2,
