@@ -129,7 +129,7 @@ namespace Castlevania_OoS
         }
         
         public  Projectile(int xpos, int ypos, int animSpeed, bool loopingAnim, int xVel, int yVel, bool constantVel, bool fromPlayer, bool facingR, int activeTime, bool tail, int tailColor, int resID
-        , int pattern, bool worldCollision, int damage, gs_SideScrolling bowtothemaster, int ghostTime, bool breakable)
+        , int pattern, bool worldCollision, int damage, gs_SideScrolling gs_sidescrolling, int ghostTime, bool breakable)
         {
             
             pos.x = xpos;
@@ -155,7 +155,7 @@ namespace Castlevania_OoS
             m_ghostTime = ghostTime;
             m_hasTail = tail;
             m_tailColor = tailColor;
-            m_maingameState = bowtothemaster;
+            m_maingameState = gs_sidescrolling;
             m_pattern = pattern;
             m_sinWaveUp = true;
             m_collideWithWorld = worldCollision;
@@ -184,7 +184,7 @@ namespace Castlevania_OoS
             if (m_pattern == 8)
             {
                 m_maingameState.addProjectile(new Projectile(xpos, ypos, animSpeed, loopingAnim, xVel, yVel + 2, constantVel, fromPlayer, facingR, activeTime, tail, tailColor, resID, 9,
-                worldCollision, damage, bowtothemaster, 0, false));
+                worldCollision, damage, gs_sidescrolling, 0, false));
             }
         }
         
@@ -352,11 +352,11 @@ namespace Castlevania_OoS
             {
                 if (facingRight)
                 {
-                    m_imgSprite.draw(g, offsetX + getPos().x, offsetY + getPos().y, m_animFrame, 20);
+                    m_imgSprite.draw(g, offsetX + getPos().x, offsetY + getPos().y, m_animFrame, GraphicsEngine.LEFT | GraphicsEngine.TOP);
                 }
                 else
                 {
-                    m_imgSprite.drawFlipped(g, offsetX + getPos().x, offsetY + getPos().y, m_animFrame, 20);
+                    m_imgSprite.drawFlipped(g, offsetX + getPos().x, offsetY + getPos().y, m_animFrame, GraphicsEngine.LEFT | GraphicsEngine.TOP);
                 }
             }
         }

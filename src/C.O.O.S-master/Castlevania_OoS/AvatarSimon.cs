@@ -252,7 +252,7 @@ namespace Castlevania_OoS
             get
             {
                 AEERect result = new AEERect();
-                bool flag = this.m_torsoAnim < 7 || this.m_torsoAnim > 20;
+                bool flag = this.m_torsoAnim < EAS_TORSO_ATTACK1 || this.m_torsoAnim > EAS_TORSO_OH_ATTACK5b;
                 AEERect result2;
                 if (flag)
                 {
@@ -260,90 +260,78 @@ namespace Castlevania_OoS
                 }
                 else
                 {
-                    bool flag2 = this.m_weapon.type == 0;
-                    int num;
+                    bool flag2 = this.m_weapon.type == EWT_FOWARDSLASH;
+                    int firstFrame;
                     if (flag2)
                     {
-                        num = 7;
+                        firstFrame = EAS_TORSO_ATTACK1;
                     }
                     else
                     {
-                        bool flag3 = this.m_weapon.type == 1;
-                        if (flag3)
+                        if (this.m_weapon.type == EWT_OVERHEAD)
                         {
-                            num = 13;
+                            firstFrame = EAS_TORSO_OH_ATTACK1;
                         }
                         else
                         {
-                            num = 0;
+                            firstFrame = 0;
                         }
                     }
-                    int num2 = this.m_torsoAnim - num;
-                    bool flag4 = this.m_weapon.type == 0;
-                    if (flag4)
+                    int frame = this.m_torsoAnim - firstFrame;
+                    if (this.m_weapon.type == EWT_FOWARDSLASH)
                     {
-                        bool flag5 = this.m_torsoAnim > 9;
-                        if (flag5)
+                        if (this.m_torsoAnim > EAS_TORSO_ATTACK3)
                         {
-                            num2--;
+                            frame--;
                         }
                     }
                     else
                     {
-                        bool flag6 = this.m_weapon.type == 1;
-                        if (flag6)
+                        if (this.m_weapon.type == EWT_OVERHEAD)
                         {
-                            bool flag7 = this.m_torsoAnim > 15;
-                            if (flag7)
+                            if (this.m_torsoAnim > EAS_TORSO_OH_ATTACK3)
                             {
-                                num2--;
+                                frame--;
                             }
-                            bool flag8 = this.m_torsoAnim > 17;
-                            if (flag8)
+                            if (this.m_torsoAnim > EAS_TORSO_OH_ATTACK4)
                             {
-                                num2--;
+                                frame--;
                             }
-                            bool flag9 = this.m_torsoAnim > 19;
-                            if (flag9)
+                            if (this.m_torsoAnim > EAS_TORSO_OH_ATTACK5)
                             {
-                                num2--;
+                                frame--;
                             }
                         }
                     }
-                    bool facingRight = this.facingRight;
-                    if (facingRight)
+                    if (this.facingRight)
                     {
-                        result.x = this.pos.x + this.m_weapon.frameOffsetsX[num2];
-                        result.dx = this.m_weapon.frameCollisionX[num2];
-                        bool flag10 = (this.m_weapon.wtype == 0 || this.m_weapon.wtype == 1 || this.m_weapon.wtype == 2) && this.m_torsoAnim == 9;
-                        if (flag10)
+                        result.x = this.pos.x + this.m_weapon.frameOffsetsX[frame];
+                        result.dx = this.m_weapon.frameCollisionX[frame];
+                        if ((this.m_weapon.wtype == EWT_LEATHER || this.m_weapon.wtype == EWT_CHAIN || this.m_weapon.wtype == EWT_EXTENDED) && this.m_torsoAnim == EAS_TORSO_ATTACK3)
                         {
-                            result.x -= (int)this.TILE_SIZE;
-                            result.dx += (int)this.TILE_SIZE;
+                            result.x -= this.TILE_SIZE;
+                            result.dx += this.TILE_SIZE;
                         }
                     }
                     else
                     {
-                        result.x = this.pos.x + this.pos.dx - this.m_weapon.frameOffsetsX[num2] - this.m_weapon.frameWidth + (this.m_weapon.frameWidth - this.m_weapon.frameCollisionX[num2]);
-                        result.dx = this.m_weapon.frameCollisionX[num2];
-                        bool flag11 = this.m_weapon.wtype == 0 || this.m_weapon.wtype == 1 || this.m_weapon.wtype == 2;
-                        if (flag11)
+                        result.x = this.pos.x + this.pos.dx - this.m_weapon.frameOffsetsX[frame] - this.m_weapon.frameWidth + (this.m_weapon.frameWidth - this.m_weapon.frameCollisionX[frame]);
+                        result.dx = this.m_weapon.frameCollisionX[frame];
+                        if (this.m_weapon.wtype == EWT_LEATHER || this.m_weapon.wtype == EWT_CHAIN || this.m_weapon.wtype == EWT_EXTENDED)
                         {
-                            bool flag12 = this.m_torsoAnim == 9;
-                            if (flag12)
+                            if (this.m_torsoAnim == EAS_TORSO_ATTACK3)
                             {
-                                result.dx += (int)this.TILE_SIZE;
+                                result.dx += this.TILE_SIZE;
                             }
                         }
                     }
-                    int num3 = this.pos.y + this.m_weapon.frameOffsetsY[num2];
-                    bool flag13 = this.m_legAnim == 8;
-                    if (flag13)
+                    int attackY = this.pos.y + this.m_weapon.frameOffsetsY[frame];
+                    if (this.m_legAnim == EAS_LEG_KNEEL)
                     {
-                        num3 += this.m_imgTorso.Height / 2;
+                        attackY += this.m_imgTorso.Height / 2;
                     }
-                    result.y = num3;
-                    result.dy = this.m_weapon.frameCollisionY[num2];
+                    result.y = attackY;
+                    result.dy = this.m_weapon.frameCollisionY[frame];
                     result2 = result;
                 }
                 return result2;
@@ -354,8 +342,7 @@ namespace Castlevania_OoS
         {
             get
             {
-                bool flag = this.m_invulnerableTime > 0L;
-                return flag || false;
+                return this.m_invulnerableTime > 0L;
             }
         }
 
@@ -379,7 +366,7 @@ namespace Castlevania_OoS
         {
             get
             {
-                return (int)this.m_pStats.maxHP;
+                return this.m_pStats.maxHP;
             }
         }
 
@@ -387,7 +374,7 @@ namespace Castlevania_OoS
         {
             get
             {
-                return (int)this.m_pStats.currMP;
+                return this.m_pStats.currMP;
             }
         }
 
@@ -395,7 +382,7 @@ namespace Castlevania_OoS
         {
             get
             {
-                return (int)this.m_pStats.maxMP;
+                return this.m_pStats.maxMP;
             }
         }
 
@@ -411,7 +398,7 @@ namespace Castlevania_OoS
         {
             get
             {
-                return (int)this.m_weapon.imgID;
+                return this.m_weapon.imgID;
             }
         }
 
@@ -435,11 +422,10 @@ namespace Castlevania_OoS
         {
             get
             {
-                int i = (int)this.m_pStats.attackPower;
-                bool flag = this.m_gamblerTimer > 0L && this.GamblorAttackBuff;
-                if (flag)
+                int i = this.m_pStats.attackPower;
+                if (this.m_gamblerTimer > 0L && this.GamblorAttackBuff)
                 {
-                    i += (int)this.m_pStats.attackPower / 2;
+                    i += this.m_pStats.attackPower / 2;
                 }
                 return i;
             }
@@ -489,7 +475,7 @@ namespace Castlevania_OoS
         {
             get
             {
-                return this.m_torsoAnim >= 7 && this.m_torsoAnim <= 20;
+                return this.m_torsoAnim >= EAS_TORSO_ATTACK1 && this.m_torsoAnim <= EAS_TORSO_OH_ATTACK5b;
             }
         }
 
@@ -497,7 +483,7 @@ namespace Castlevania_OoS
         {
             get
             {
-                return this.m_legAnim != 8 && this.m_torsoAnim >= 7 && this.m_torsoAnim <= 12 && this.WeaponWType <= 2 && this.m_specialAnim == 0 && !this.m_onStairs;
+                return this.m_legAnim != EAS_LEG_KNEEL && this.m_torsoAnim >= EAS_TORSO_ATTACK1 && this.m_torsoAnim <= EAS_TORSO_ATTACK5 && this.WeaponWType <= EWT_EXTENDED && this.m_specialAnim == 0 && !this.m_onStairs;
             }
         }
 
@@ -513,7 +499,7 @@ namespace Castlevania_OoS
         {
             get
             {
-                return this.m_legAnim == 8;
+                return this.m_legAnim == EAS_LEG_KNEEL;
             }
         }
 
@@ -532,12 +518,11 @@ namespace Castlevania_OoS
 
         public override void Init()
         {
-            this.m_torsoAnim = 28;
-            this.m_legAnim = 12;
+            this.m_torsoAnim = EAS_TORSO_IDLE;
+            this.m_legAnim = EAS_LEG_IDLE;
             this.m_specialAnim = 0;
             this.TILE_SIZE = (sbyte)DashResourceProvider.getImage(SPDefines_Fields.IMG_LEVEL_01).Height;
-            bool flag = !this.bUnderAnimation;
-            if (flag)
+            if (!this.bUnderAnimation)
             {
                 this.m_animSpeed = 1L;
             }
@@ -545,7 +530,7 @@ namespace Castlevania_OoS
             {
                 this.m_animSpeed = 100L;
             }
-            this.m_walkSpeed = (sbyte)((int)this.TILE_SIZE / 2);
+            this.m_walkSpeed = (sbyte)(this.TILE_SIZE / 2);
             this.m_canUseStairs = false;
             this.m_walkingOnStairs = false;
             this.m_canContinueClimbing = false;
@@ -582,14 +567,12 @@ namespace Castlevania_OoS
             this.m_toLevel[6] = 3500;
             this.m_toLevel[7] = 6000;
             this.m_toLevel[8] = 9999;
-            bool flag2 = this.m_weapon == null;
-            if (flag2)
+            if (this.m_weapon == null)
             {
                 this.m_weapon = new Weapon();
             }
             this.m_subweapon = 0;
-            bool flag3 = this.m_weapon.wtype <= 2;
-            if (flag3)
+            if (this.m_weapon.wtype <= EWT_EXTENDED)
             {
                 this.m_currWhip = this.m_weapon.wtype;
             }
@@ -611,22 +594,18 @@ namespace Castlevania_OoS
 
         public override void handleAction(int wParam, bool start)
         {
-            bool flag = (this.m_torsoAnim > 5 && this.m_torsoAnim != 28 && this.m_torsoAnim != 29) || this.m_specialAnim != 0;
+            bool flag = (this.m_torsoAnim > EAS_TORSO_WALK6 && this.m_torsoAnim != EAS_TORSO_IDLE && this.m_torsoAnim != EAS_TORSO_LANDED) || this.m_specialAnim != 0;
             switch (wParam)
             {
                 case 0:
                 case 9:
-                    bool flag3 = (this.m_canUseStairs || this.m_onStairs) && start && this.m_backdashVel == 0 && this.m_slideVel == 0 && this.m_torsoAnim != 6 && this.onGround;
-                    if (flag3)
+                    if ((this.m_canUseStairs || this.m_onStairs) && start && this.m_backdashVel == 0 && this.m_slideVel == 0 && this.m_torsoAnim != EAS_TORSO_HIT && this.onGround)
                     {
-                        bool flag4 = this.m_legAnim == 8;
-                        if (!flag4)
+                        if (this.m_legAnim != EAS_LEG_KNEEL)
                         {
-                            bool flag5 = !this.m_onStairs && DashResourceProvider.getTime(1) - this.m_exitStairsTimer > 500L;
-                            if (flag5)
+                            if (!this.m_onStairs && DashResourceProvider.getTime(1) - this.m_exitStairsTimer > 500L)
                             {
-                                bool flag6 = this.m_stairEventDir == 1;
-                                if (flag6)
+                                if (this.m_stairEventDir == 1)
                                 {
                                     this.pos.x = this.m_stairBottom.x;
                                     this.pos.y = this.m_stairBottom.y;
@@ -640,27 +619,23 @@ namespace Castlevania_OoS
                                     this.pos.y -= this.pos.dy - this.m_stairBottom.dy;
                                 }
                             }
-                            bool flag7 = !this.facingRight;
-                            if (flag7)
+                            if (!this.facingRight)
                             {
-                                bool flag8 = this.m_stairEventDir == 1 || this.m_stairEventDir == 2;
-                                if (flag8)
+                                if (this.m_stairEventDir == 1 || this.m_stairEventDir == 2)
                                 {
                                     this.facingRight = true;
                                 }
                             }
-                            bool flag9 = this.facingRight;
-                            if (flag9)
+                            if (this.facingRight)
                             {
-                                bool flag10 = this.m_stairEventDir == 3 || this.m_stairEventDir == 4;
-                                if (flag10)
+                                if (this.m_stairEventDir == 3 || this.m_stairEventDir == 4)
                                 {
                                     this.facingRight = false;
                                 }
                             }
                             this.velX = this.velY = 0;
-                            this.m_torsoAnim = 28;
-                            this.m_legAnim = 6;
+                            this.m_torsoAnim = EAS_TORSO_IDLE;
+                            this.m_legAnim = EAS_LEG_STAIR_UP1;
                             this.m_walkingOnStairs = true;
                             this.ignoreGravity = true;
                             this.m_onStairs = true;
@@ -668,20 +643,17 @@ namespace Castlevania_OoS
                     }
                     else
                     {
-                        bool flag11 = start && !this.m_onStairs && this.m_slideVel == 0 && this.m_torsoAnim != 6 && this.m_legAnim != 8;
-                        if (flag11)
+                        if (start && !this.m_onStairs && this.m_slideVel == 0 && this.m_torsoAnim != EAS_TORSO_HIT && this.m_legAnim != EAS_LEG_KNEEL)
                         {
-                            bool flag12 = this.m_torsoAnim < 7 || this.m_torsoAnim > 20;
-                            if (flag12)
+                            if (this.m_torsoAnim < EAS_TORSO_ATTACK1 || this.m_torsoAnim > EAS_TORSO_OH_ATTACK5b)
                             {
-                                bool flag13 = !flag && this.onGround;
-                                if (flag13)
+                                if (!flag && this.onGround)
                                 {
-                                    this.m_specialAnim = 55;
-                                    this.m_torsoAnim = 28;
+                                    this.m_specialAnim = EAS_SPECIAL_JUMP;
+                                    this.m_torsoAnim = EAS_TORSO_IDLE;
                                     this.m_tAnimStart = DashResourceProvider.getTime(1);
-                                    this.velX = (int)this.m_walkSpeed * ((!this.facingRight) ? -1 : 1);
-                                    this.velY -= (int)this.TILE_SIZE + (int)this.TILE_SIZE / 8;
+                                    this.velX = this.m_walkSpeed * ((!this.facingRight) ? -1 : 1);
+                                    this.velY -= this.TILE_SIZE + this.TILE_SIZE / 8;
                                     this.pos.dy -= this.m_imgLegs.Height / 2;
                                     this.onGround = false;
                                     this.m_jumpFrameCounter = 0;
@@ -689,35 +661,32 @@ namespace Castlevania_OoS
                                 }
                                 else
                                 {
-                                    bool flag14 = !this.m_doubleJump && this.doubleJumpUnlocked;
-                                    if (flag14)
+                                    if (!this.m_doubleJump && this.doubleJumpUnlocked)
                                     {
                                         this.m_doubleJump = true;
                                         this.m_tAnimStart = DashResourceProvider.getTime(1);
-                                        this.velX = (int)this.m_walkSpeed * ((!this.facingRight) ? -1 : 1);
-                                        this.velY = -1 * ((int)this.TILE_SIZE / 2 + (int)this.TILE_SIZE / 8);
+                                        this.velX = this.m_walkSpeed * ((!this.facingRight) ? -1 : 1);
+                                        this.velY = -1 * (this.TILE_SIZE / 2 + this.TILE_SIZE / 8);
                                         this.onGround = false;
-                                        bool flag15 = this.m_jumpFrameCounter == -1 || (this.m_specialAnim != 55 && !this.onGround);
-                                        if (flag15)
+                                        if (this.m_jumpFrameCounter == -1 || (this.m_specialAnim != EAS_SPECIAL_JUMP && !this.onGround))
                                         {
                                             this.pos.dy -= this.m_imgLegs.Height / 2;
                                         }
                                         this.m_jumpFrameCounter = 0;
-                                        this.m_specialAnim = 55;
+                                        this.m_specialAnim = EAS_SPECIAL_JUMP;
                                     }
                                 }
                             }
                         }
-                        bool flag16 = start && this.m_kneelTimer > 0L && this.m_legAnim == 8 && (this.m_torsoAnim < 7 || this.m_torsoAnim > 12);
-                        if (flag16)
+                        if (start && this.m_kneelTimer > 0L && this.m_legAnim == EAS_LEG_KNEEL && (this.m_torsoAnim < EAS_TORSO_ATTACK1 || this.m_torsoAnim > EAS_TORSO_ATTACK5))
                         {
-                            this.m_legAnim = 12;
+                            this.m_legAnim = EAS_LEG_IDLE;
                             this.m_tAnimStart = DashResourceProvider.getTime(1);
                             this.m_kneelTimer = -1L;
                         }
                         if (!start)
                         {
-                            if (this.m_specialAnim == 55)
+                            if (this.m_specialAnim == EAS_SPECIAL_JUMP)
                             {
                                 this.velX = 0;
                             }
@@ -731,28 +700,22 @@ namespace Castlevania_OoS
                 case 1:
                 case 15:
                     {
-                        bool flag17 = this.m_onStairs;
-                        if (flag17)
+                        if (this.m_onStairs)
                         {
-                            bool flag18 = !start && this.m_walkingOnStairs;
-                            if (flag18)
+                            if (!start && this.m_walkingOnStairs)
                             {
                                 this.m_stopOnStairs = true;
                             }
-                            bool flag19 = this.m_torsoAnim == 6;
-                            if (!flag19)
+                            if (this.m_torsoAnim != EAS_TORSO_HIT)
                             {
-                                bool flag20 = (this.m_legAnim == 6 || this.m_legAnim == 7) && start;
-                                if (flag20)
+                                if ((this.m_legAnim == EAS_LEG_STAIR_UP1 || this.m_legAnim == EAS_LEG_STAIR_DOWN1) && start)
                                 {
-                                    this.m_legAnim = 7;
-                                    bool flag21 = this.facingRight && (this.m_stairEventDir == 1 || this.m_stairEventDir == 2);
-                                    if (flag21)
+                                    this.m_legAnim = EAS_LEG_STAIR_DOWN1;
+                                    if (this.facingRight && (this.m_stairEventDir == 1 || this.m_stairEventDir == 2))
                                     {
                                         this.facingRight = false;
                                     }
-                                    bool flag22 = !this.facingRight && (this.m_stairEventDir == 3 || this.m_stairEventDir == 4);
-                                    if (flag22)
+                                    if (!this.facingRight && (this.m_stairEventDir == 3 || this.m_stairEventDir == 4))
                                     {
                                         this.facingRight = true;
                                     }
@@ -764,30 +727,25 @@ namespace Castlevania_OoS
                         }
                         else
                         {
-                            bool canContinueClimbing = this.m_canContinueClimbing;
-                            if (canContinueClimbing)
+                            if (this.m_canContinueClimbing)
                             {
-                                bool flag23 = start && this.m_slideVel == 0;
-                                if (flag23)
+                                if (start && this.m_slideVel == 0)
                                 {
-                                    bool flag24 = this.m_torsoAnim == 6;
-                                    if (flag24)
+                                    if (this.m_torsoAnim == EAS_TORSO_HIT)
                                     {
                                         return;
                                     }
-                                    bool flag25 = !this.facingRight && this.m_stairEventDir == 2;
-                                    if (flag25)
+                                    if (!this.facingRight && this.m_stairEventDir == 2)
                                     {
-                                        this.pos.x = this.m_stairBottom.x - (int)this.TILE_SIZE;
-                                        this.pos.y = this.m_stairBottom.y - this.pos.dy + (int)this.TILE_SIZE;
+                                        this.pos.x = this.m_stairBottom.x - this.TILE_SIZE;
+                                        this.pos.y = this.m_stairBottom.y - this.pos.dy + this.TILE_SIZE;
                                     }
                                     else
                                     {
-                                        bool flag26 = this.facingRight && this.m_stairEventDir == 4;
-                                        if (flag26)
+                                        if (this.facingRight && this.m_stairEventDir == 4)
                                         {
                                             this.pos.x = this.m_stairBottom.x;
-                                            this.pos.y = this.m_stairBottom.y - this.pos.dy + (int)this.TILE_SIZE;
+                                            this.pos.y = this.m_stairBottom.y - this.pos.dy + this.TILE_SIZE;
                                         }
                                         else
                                         {
@@ -797,41 +755,35 @@ namespace Castlevania_OoS
                                         }
                                     }
                                     this.velX = this.velY = 0;
-                                    this.m_torsoAnim = 28;
+                                    this.m_torsoAnim = EAS_TORSO_IDLE;
                                     this.m_tAnimStart = DashResourceProvider.getTime(1);
                                     this.m_walkingOnStairs = true;
                                     this.ignoreGravity = true;
                                     this.m_onStairs = true;
-                                    this.m_legAnim = 7;
+                                    this.m_legAnim = EAS_LEG_STAIR_DOWN1;
                                     return;
                                 }
                             }
-                            bool flag27 = this.onGround;
-                            if (flag27)
+                            if (this.onGround)
                             {
-                                bool flag28 = start;
-                                if (flag28)
+                                if (start)
                                 {
-                                    bool flag29 = this.m_kneelTimer > 0L && this.slideUnlocked && this.m_backdashVel == 0;
-                                    if (flag29)
+                                    if (this.m_kneelTimer > 0L && this.slideUnlocked && this.m_backdashVel == 0)
                                     {
-                                        bool flag30 = this.m_torsoAnim < 7 || this.m_torsoAnim > 12;
-                                        if (flag30)
+                                        if (this.m_torsoAnim < EAS_TORSO_ATTACK1 || this.m_torsoAnim > EAS_TORSO_ATTACK5)
                                         {
                                             this.doSlide();
                                             this.m_kneelTimer = -1L;
                                             break;
                                         }
                                     }
-                                    bool flag31 = this.m_torsoAnim == 28;
-                                    if (flag31)
+                                    if (this.m_torsoAnim == EAS_TORSO_IDLE)
                                     {
-                                        this.m_legAnim = 8;
+                                        this.m_legAnim = EAS_LEG_KNEEL;
                                         this.m_tAnimStart = DashResourceProvider.getTime(1);
                                         break;
                                     }
-                                    bool flag32 = this.m_torsoAnim >= 7 && this.m_torsoAnim <= 12;
-                                    if (flag32)
+                                    if (this.m_torsoAnim >= EAS_TORSO_ATTACK1 && this.m_torsoAnim <= EAS_TORSO_ATTACK5)
                                     {
                                         this.m_kneelTimer = DashResourceProvider.getTime(1);
                                     }
@@ -839,8 +791,7 @@ namespace Castlevania_OoS
                                 }
                                 else
                                 {
-                                    bool flag33 = this.m_legAnim != 8;
-                                    if (!flag33)
+                                    if (this.m_legAnim == EAS_LEG_KNEEL)
                                     {
                                         this.m_kneelTimer = DashResourceProvider.getTime(1);
                                     }
@@ -858,55 +809,47 @@ namespace Castlevania_OoS
                 case 11:
                 case 13:
                     {
-                        bool flag34 = this.m_onStairs;
-                        if (!flag34)
+                        if (!this.m_onStairs)
                         {
                             bool flag35 = (this.facingRight && (wParam == 2 || wParam == 11)) || (!this.facingRight && (wParam == 3 || wParam == 13));
                             if (start)
                             {
-                                bool flag36 = this.m_subWeaponMidAirTimer > 0L;
-                                if (flag36)
+                                if (this.m_subWeaponMidAirTimer > 0L)
                                 {
-                                    bool flag37 = !flag35;
-                                    if (flag37)
+                                    if (!flag35)
                                     {
                                         this.useItem();
                                     }
                                 }
                                 else
                                 {
-                                    bool flag38 = this.m_kneelTimer > 0L;
-                                    if (flag38)
+                                    if (this.m_kneelTimer > 0L)
                                     {
                                         if (flag35)
                                         {
-                                            bool flag39 = start && !this.m_onStairs && this.m_backdashVel == 0 && this.onGround && this.m_slideVel == 0 && this.m_torsoAnim != 6 && this.backdashUnlocked;
-                                            if (flag39)
+                                            if (start && !this.m_onStairs && this.m_backdashVel == 0 && this.onGround && this.m_slideVel == 0 && this.m_torsoAnim != EAS_TORSO_HIT && this.backdashUnlocked)
                                             {
-                                                bool flag40 = this.m_specialAnim == 0 && this.m_torsoAnim <= 5;
-                                                if (flag40)
+                                                if (this.m_specialAnim == 0 && this.m_torsoAnim <= EAS_TORSO_WALK6)
                                                 {
-                                                    this.m_torsoAnim = 28;
-                                                    this.m_legAnim = 12;
+                                                    this.m_torsoAnim = EAS_TORSO_IDLE;
+                                                    this.m_legAnim = EAS_LEG_IDLE;
                                                     this.m_tAnimStart = DashResourceProvider.getTime(1);
                                                     this.velX = 0;
                                                 }
-                                                this.m_backdashVel = (int)this.TILE_SIZE;
-                                                this.m_torsoAnim = 26;
-                                                this.m_legAnim = 9;
+                                                this.m_backdashVel = this.TILE_SIZE;
+                                                this.m_torsoAnim = EAS_TORSO_BACKDASH;
+                                                this.m_legAnim = EAS_LEG_BACKDASH;
                                                 this.m_kneelTimer = -1L;
                                                 this.camOffset = 0;
                                             }
                                         }
                                         else
                                         {
-                                            bool flag41 = this.m_torsoAnim < 7 || this.m_torsoAnim > 12;
-                                            if (flag41)
+                                            if (this.m_torsoAnim < EAS_TORSO_ATTACK1 || this.m_torsoAnim > EAS_TORSO_ATTACK5)
                                             {
-                                                bool flag42 = this.m_legAnim == 8;
-                                                if (flag42)
+                                                if (this.m_legAnim == EAS_LEG_KNEEL)
                                                 {
-                                                    this.m_legAnim = 12;
+                                                    this.m_legAnim = EAS_LEG_IDLE;
                                                     this.m_tAnimStart = DashResourceProvider.getTime(1);
                                                     this.m_kneelTimer = -1L;
                                                 }
@@ -917,30 +860,27 @@ namespace Castlevania_OoS
                                     }
                                     else
                                     {
-                                        bool flag43 = !flag || (this.m_specialAnim != 0 && (this.m_torsoAnim < 7 || this.m_torsoAnim > 20));
-                                        if (flag43)
+                                        if (!flag || (this.m_specialAnim != 0 && (this.m_torsoAnim < EAS_TORSO_ATTACK1 || this.m_torsoAnim > EAS_TORSO_OH_ATTACK5b)))
                                         {
                                             this.facingRight = (wParam == 3 || wParam == 13);
                                         }
                                     }
-                                    bool flag44 = this.m_torsoAnim == 28 && this.m_legAnim != 8 && this.m_specialAnim == 0;
-                                    if (flag44)
+                                    if (this.m_torsoAnim == EAS_TORSO_IDLE && this.m_legAnim != EAS_LEG_KNEEL && this.m_specialAnim == 0)
                                     {
-                                        this.m_torsoAnim = 1;
-                                        this.m_legAnim = 1;
+                                        this.m_torsoAnim = EAS_TORSO_WALK2;
+                                        this.m_legAnim = EAS_LEG_WALK2;
                                         this.m_tAnimStart = DashResourceProvider.getTime(1);
-                                        this.velX = (int)this.m_walkSpeed * ((!this.facingRight) ? -1 : 1);
+                                        this.velX = this.m_walkSpeed * ((!this.facingRight) ? -1 : 1);
                                     }
                                 }
                             }
                             else
                             {
                                 this.m_walkAfterSubweapon = false;
-                                bool flag45 = this.m_specialAnim != 0 || this.m_torsoAnim > 5;
-                                if (!flag45)
+                                if (!(this.m_specialAnim != 0 || this.m_torsoAnim > EAS_TORSO_WALK6))
                                 {
-                                    this.m_torsoAnim = 28;
-                                    this.m_legAnim = 12;
+                                    this.m_torsoAnim = EAS_TORSO_IDLE;
+                                    this.m_legAnim = EAS_LEG_IDLE;
                                     this.m_tAnimStart = DashResourceProvider.getTime(1);
                                     this.velX = 0;
                                 }
@@ -951,30 +891,25 @@ namespace Castlevania_OoS
                 case 4:
                 case 12:
                     {
-                        bool flag46 = start && (!flag || this.m_specialAnim != 0) && (this.m_torsoAnim < 7 || this.m_torsoAnim > 20) && this.m_torsoAnim != 6;
-                        if (flag46)
+                        if (start && (!flag || this.m_specialAnim != 0) && (this.m_torsoAnim < EAS_TORSO_ATTACK1 || this.m_torsoAnim > EAS_TORSO_OH_ATTACK5b) && this.m_torsoAnim != EAS_TORSO_HIT)
                         {
-                            bool flag47 = this.m_weapon.wtype != this.m_currWhip;
-                            if (flag47)
+                            if (this.m_weapon.wtype != this.m_currWhip)
                             {
                                 this.switchWeapon(this.m_currWhip);
                             }
-                            bool flag48 = this.m_weapon.type == 0;
-                            if (flag48)
+                            if (this.m_weapon.type == EWT_FOWARDSLASH)
                             {
-                                this.m_torsoAnim = 7;
+                                this.m_torsoAnim = EAS_TORSO_ATTACK1;
                             }
                             else
                             {
-                                bool flag49 = this.m_weapon.type == 1;
-                                if (flag49)
+                                if (this.m_weapon.type == EWT_OVERHEAD)
                                 {
-                                    this.m_torsoAnim = 13;
+                                    this.m_torsoAnim = EAS_TORSO_OH_ATTACK1;
                                 }
                             }
                             this.m_tAnimStart = DashResourceProvider.getTime(1);
-                            bool flag50 = !this.bUnderAnimation;
-                            if (flag50)
+                            if (!this.bUnderAnimation)
                             {
                                 this.m_animSpeed = 1L;
                             }
@@ -982,8 +917,7 @@ namespace Castlevania_OoS
                             {
                                 this.m_animSpeed = 100L;
                             }
-                            bool flag51 = this.m_specialAnim == 0;
-                            if (flag51)
+                            if (this.m_specialAnim == 0)
                             {
                                 this.velX = 0;
                             }
@@ -997,31 +931,27 @@ namespace Castlevania_OoS
                     break;
                 case 8:
                     {
-                        bool flag52 = start && !this.m_onStairs && this.m_backdashVel == 0 && this.onGround && this.m_slideVel == 0 && this.m_torsoAnim != 6 && this.backdashUnlocked;
-                        if (flag52)
+                        if (start && !this.m_onStairs && this.m_backdashVel == 0 && this.onGround && this.m_slideVel == 0 && this.m_torsoAnim != EAS_TORSO_HIT && this.backdashUnlocked)
                         {
-                            bool flag53 = this.m_specialAnim == 0 && this.m_torsoAnim <= 5;
-                            if (flag53)
+                            if (this.m_specialAnim == 0 && this.m_torsoAnim <= EAS_TORSO_WALK6)
                             {
-                                this.m_torsoAnim = 28;
-                                this.m_legAnim = 12;
+                                this.m_torsoAnim = EAS_TORSO_IDLE;
+                                this.m_legAnim = EAS_LEG_IDLE;
                                 this.m_tAnimStart = DashResourceProvider.getTime(1);
                                 this.velX = 0;
                             }
-                            this.m_backdashVel = (int)this.TILE_SIZE;
-                            this.m_torsoAnim = 26;
-                            this.m_legAnim = 9;
+                            this.m_backdashVel = this.TILE_SIZE;
+                            this.m_torsoAnim = EAS_TORSO_BACKDASH;
+                            this.m_legAnim = EAS_LEG_BACKDASH;
                             this.camOffset = 0;
                         }
                         break;
                     }
                 case 14:
                     {
-                        bool flag54 = start && !this.m_onStairs && this.m_backdashVel == 0 && this.onGround && this.m_slideVel == 0 && this.m_torsoAnim != 6 && this.slideUnlocked;
-                        if (flag54)
+                        if (start && !this.m_onStairs && this.m_backdashVel == 0 && this.onGround && this.m_slideVel == 0 && this.m_torsoAnim != EAS_TORSO_HIT && this.slideUnlocked)
                         {
-                            bool flag55 = this.m_torsoAnim < 7 || this.m_torsoAnim > 12;
-                            if (flag55)
+                            if (this.m_torsoAnim < EAS_TORSO_ATTACK1 || this.m_torsoAnim > EAS_TORSO_ATTACK5)
                             {
                                 this.doSlide();
                             }
@@ -1036,104 +966,76 @@ namespace Castlevania_OoS
         public override void Update()
         {
             long animTimeDiff = DashResourceProvider.getTime(1) - this.m_tAnimStart;
-            bool flag = this.m_invulnerableTime > 0L;
-            if (flag)
+            if (this.m_invulnerableTime > 0L)
             {
                 this.m_invulnerableTime -= DashResourceProvider.getTime(1) - this.m_tLastUpdate;
             }
             this.m_tLastUpdate = DashResourceProvider.getTime(1);
-            bool flag2 = this.m_stoneTimer > 0L && DashResourceProvider.getTime(1) - this.m_stoneTimer > 3000L;
-            if (flag2)
+            if (this.m_stoneTimer > 0L && DashResourceProvider.getTime(1) - this.m_stoneTimer > 3000L)
             {
                 this.m_stoneTimer = -1L;
             }
-            bool flag3 = this.m_silenceTimer > 0L && DashResourceProvider.getTime(1) - this.m_silenceTimer > 3000L;
-            if (flag3)
+            if (this.m_silenceTimer > 0L && DashResourceProvider.getTime(1) - this.m_silenceTimer > 3000L)
             {
                 this.m_silenceTimer = -1L;
             }
-            bool flag4 = this.m_bubbleTimer > 0L && DashResourceProvider.getTime(1) - this.m_bubbleTimer > 5000L;
-            if (flag4)
+            if (this.m_bubbleTimer > 0L && DashResourceProvider.getTime(1) - this.m_bubbleTimer > 5000L)
             {
                 this.m_bubbleTimer = -1L;
             }
-            bool flag5 = this.m_reflectTimer > 0L && DashResourceProvider.getTime(1) - this.m_reflectTimer > 3500L;
-            if (flag5)
+            if (this.m_reflectTimer > 0L && DashResourceProvider.getTime(1) - this.m_reflectTimer > 3500L)
             {
                 this.m_reflectTimer = -1L;
             }
-            bool flag6 = this.m_gamblerTimer > 0L && DashResourceProvider.getTime(1) - this.m_gamblerTimer > 25000L;
-            if (flag6)
+            if (this.m_gamblerTimer > 0L && DashResourceProvider.getTime(1) - this.m_gamblerTimer > 25000L)
             {
                 this.m_gamblerTimer = -1L;
             }
-            bool flag7 = DashResourceProvider.getTime(1) - this.m_manaRegenTimer > 7000L;
-            if (flag7)
+            if (DashResourceProvider.getTime(1) - this.m_manaRegenTimer > 7000L)
             {
                 playerStats pStats = this.m_pStats;
-                bool flag8 = pStats.currMP < pStats.maxMP;
-                if (flag8)
+                if (pStats.currMP < pStats.maxMP)
                 {
-                    int thousandth = pStats.maxMP / 100;
-                    bool flag9 = thousandth < 1;
-                    if (flag9)
+                    int hundredth = pStats.maxMP / 100;
+                    if (hundredth < 1)
                     {
-                        thousandth = 1;
+                        hundredth = 1;
                     }
-                    pStats.currMP += thousandth;
+                    pStats.currMP += hundredth;
                 }
-                bool flag10 = pStats.currMP > pStats.maxMP;
-                if (flag10)
+                if (pStats.currMP > pStats.maxMP)
                 {
                     pStats.currMP = pStats.maxMP;
                 }
                 this.m_manaRegenTimer = DashResourceProvider.getTime(1);
             }
-            bool flag11 = this.m_pStats.level < 9 && (int)this.m_pStats.currXP >= this.m_toLevel[(int)this.m_pStats.level];
-            if (flag11)
+            if (this.m_pStats.level < 9 && this.m_pStats.currXP >= this.m_toLevel[this.m_pStats.level])
             {
-                playerStats pStats2 = this.m_pStats;
-                int playerStats_level = pStats2.level;
-                pStats2.level = (sbyte)(playerStats_level + 1);
-                bool flag12 = this.m_pStats.level < 3;
-                if (flag12)
+                this.m_pStats.level++;
+                if (this.m_pStats.level < 3)
                 {
-                    playerStats pStats3 = this.m_pStats;
-                    pStats3.strength = (sbyte)((int)pStats3.strength + DashResourceProvider.getRand(3, 5));
-                    playerStats pStats4 = this.m_pStats;
-                    pStats4.stamina = (sbyte)((int)pStats4.stamina + DashResourceProvider.getRand(3, 5));
-                    playerStats pStats5 = this.m_pStats;
-                    pStats5.defense = (sbyte)((int)pStats5.defense + DashResourceProvider.getRand(3, 5));
-                    playerStats pStats6 = this.m_pStats;
-                    pStats6.intelligence = (sbyte)((int)pStats6.intelligence + DashResourceProvider.getRand(3, 5));
+                    this.m_pStats.strength = (sbyte)(this.m_pStats.strength + DashResourceProvider.getRand(3, 5));
+                    this.m_pStats.stamina = (sbyte)(this.m_pStats.stamina + DashResourceProvider.getRand(3, 5));
+                    this.m_pStats.defense = (sbyte)(this.m_pStats.defense + DashResourceProvider.getRand(3, 5));
+                    this.m_pStats.intelligence = (sbyte)(this.m_pStats.intelligence + DashResourceProvider.getRand(3, 5));
                 }
                 else
                 {
-                    bool flag13 = this.m_pStats.level >= 3 && this.m_pStats.level < 7;
-                    if (flag13)
+                    if (this.m_pStats.level >= 3 && this.m_pStats.level < 7)
                     {
-                        playerStats pStats7 = this.m_pStats;
-                        pStats7.strength = (sbyte)((int)pStats7.strength + DashResourceProvider.getRand(5, 8));
-                        playerStats pStats8 = this.m_pStats;
-                        pStats8.stamina = (sbyte)((int)pStats8.stamina + DashResourceProvider.getRand(5, 8));
-                        playerStats pStats9 = this.m_pStats;
-                        pStats9.defense = (sbyte)((int)pStats9.defense + DashResourceProvider.getRand(5, 8));
-                        playerStats pStats10 = this.m_pStats;
-                        pStats10.intelligence = (sbyte)((int)pStats10.intelligence + DashResourceProvider.getRand(5, 8));
+                        this.m_pStats.strength = (sbyte)(this.m_pStats.strength + DashResourceProvider.getRand(5, 8));
+                        this.m_pStats.stamina = (sbyte)(this.m_pStats.stamina + DashResourceProvider.getRand(5, 8));
+                        this.m_pStats.defense = (sbyte)(this.m_pStats.defense + DashResourceProvider.getRand(5, 8));
+                        this.m_pStats.intelligence = (sbyte)(this.m_pStats.intelligence + DashResourceProvider.getRand(5, 8));
                     }
                     else
                     {
-                        bool flag14 = this.m_pStats.level >= 7;
-                        if (flag14)
+                        if (this.m_pStats.level >= 7)
                         {
-                            playerStats pStats11 = this.m_pStats;
-                            pStats11.strength = (sbyte)((int)pStats11.strength + DashResourceProvider.getRand(9, 12));
-                            playerStats pStats12 = this.m_pStats;
-                            pStats12.stamina = (sbyte)((int)pStats12.stamina + DashResourceProvider.getRand(9, 12));
-                            playerStats pStats13 = this.m_pStats;
-                            pStats13.defense = (sbyte)((int)pStats13.defense + DashResourceProvider.getRand(9, 12));
-                            playerStats pStats14 = this.m_pStats;
-                            pStats14.intelligence = (sbyte)((int)pStats14.intelligence + DashResourceProvider.getRand(9, 12));
+                            this.m_pStats.strength = (sbyte)(this.m_pStats.strength + DashResourceProvider.getRand(9, 12));
+                            this.m_pStats.stamina = (sbyte)(this.m_pStats.stamina + DashResourceProvider.getRand(9, 12));
+                            this.m_pStats.defense = (sbyte)(this.m_pStats.defense + DashResourceProvider.getRand(9, 12));
+                            this.m_pStats.intelligence = (sbyte)(this.m_pStats.intelligence + DashResourceProvider.getRand(9, 12));
                         }
                     }
                 }
@@ -1143,67 +1045,55 @@ namespace Castlevania_OoS
                 this.m_maingameState.ParticleSystem.createDamageNumbers(this.pos.x + this.pos.dx / 2, this.pos.y + this.pos.dy / 2, "LEVEL UP!");
                 DashResourceProvider.playSound(SPDefines_Fields.SE_7, 1, true);
             }
-            bool flag15 = this.m_kneelTimer != -1L && DashResourceProvider.getTime(1) - this.m_kneelTimer > 750L && this.m_legAnim == 8;
-            if (flag15)
+            if (this.m_kneelTimer != -1L && DashResourceProvider.getTime(1) - this.m_kneelTimer > KNEEL_TIME && this.m_legAnim == EAS_LEG_KNEEL)
             {
-                bool flag16 = this.m_torsoAnim < 7 || this.m_torsoAnim > 12;
-                if (flag16)
+                if (this.m_torsoAnim < EAS_TORSO_ATTACK1 || this.m_torsoAnim > EAS_TORSO_ATTACK5)
                 {
-                    this.m_legAnim = 12;
+                    this.m_legAnim = EAS_LEG_IDLE;
                     this.m_tAnimStart = DashResourceProvider.getTime(1);
                     this.m_kneelTimer = -1L;
                 }
             }
-            bool flag17 = this.m_subWeaponMidAirTimer != -1L && DashResourceProvider.getTime(1) - this.m_subWeaponMidAirTimer > 750L;
-            if (flag17)
+            if (this.m_subWeaponMidAirTimer != -1L && DashResourceProvider.getTime(1) - this.m_subWeaponMidAirTimer > 750L)
             {
                 this.m_subWeaponMidAirTimer = -1L;
             }
-            bool walkingOnStairs = this.m_walkingOnStairs;
-            if (walkingOnStairs)
+            if (this.m_walkingOnStairs)
             {
-                bool flag18 = animTimeDiff > this.m_animSpeed;
-                if (flag18)
+                if (animTimeDiff > this.m_animSpeed)
                 {
                     this.m_tAnimStart = DashResourceProvider.getTime(1);
-                    bool flag19 = this.m_legAnim == 6 || this.m_legAnim == 7;
-                    if (flag19)
+                    if (this.m_legAnim == EAS_LEG_STAIR_UP1 || this.m_legAnim == EAS_LEG_STAIR_DOWN1)
                     {
-                        bool canContinueClimbing = this.m_canContinueClimbing;
-                        if (canContinueClimbing)
+                        if (this.m_canContinueClimbing)
                         {
-                            bool flag20 = this.m_legAnim == 6 && this.facingRight && this.m_stairEventDir == 1;
-                            if (flag20)
+                            if (this.m_legAnim == EAS_LEG_STAIR_UP1 && this.facingRight && this.m_stairEventDir == 1)
                             {
-                                this.pos.y -= (int)this.TILE_SIZE;
+                                this.pos.y -= this.TILE_SIZE;
                             }
                             else
                             {
-                                bool flag21 = this.m_legAnim == 7 && !this.facingRight && this.m_stairEventDir == 2;
-                                if (flag21)
+                                if (this.m_legAnim == EAS_LEG_STAIR_DOWN1 && !this.facingRight && this.m_stairEventDir == 2)
                                 {
-                                    this.pos.x -= (int)this.TILE_SIZE;
+                                    this.pos.x -= this.TILE_SIZE;
                                 }
                                 else
                                 {
-                                    bool flag22 = this.m_legAnim == 6 && !this.facingRight && this.m_stairEventDir == 3;
-                                    if (flag22)
+                                    if (this.m_legAnim == EAS_LEG_STAIR_UP1 && !this.facingRight && this.m_stairEventDir == 3)
                                     {
-                                        this.pos.y -= (int)this.TILE_SIZE;
+                                        this.pos.y -= this.TILE_SIZE;
                                     }
                                     else
                                     {
-                                        bool flag23 = this.m_legAnim == 7 && this.facingRight && this.m_stairEventDir == 4;
-                                        if (flag23)
+                                        if (this.m_legAnim == EAS_LEG_STAIR_DOWN1 && this.facingRight && this.m_stairEventDir == 4)
                                         {
-                                            this.pos.x += (int)this.TILE_SIZE;
+                                            this.pos.x += this.TILE_SIZE;
                                         }
                                     }
                                 }
                             }
-                            this.m_legAnim = 8;
-                            bool flag24 = !this.bUnderAnimation;
-                            if (flag24)
+                            this.m_legAnim = EAS_LEG_KNEEL;
+                            if (!this.bUnderAnimation)
                             {
                                 this.m_animSpeed = 1L;
                             }
@@ -1214,33 +1104,29 @@ namespace Castlevania_OoS
                         }
                         else
                         {
-                            bool flag25 = this.m_legAnim == 6 && this.facingRight && this.m_stairEventDir == 1;
-                            if (flag25)
+                            if (this.m_legAnim == EAS_LEG_STAIR_UP1 && this.facingRight && this.m_stairEventDir == 1)
                             {
-                                this.pos.x += (int)this.TILE_SIZE;
-                                this.pos.y -= (int)this.TILE_SIZE;
+                                this.pos.x += this.TILE_SIZE;
+                                this.pos.y -= this.TILE_SIZE;
                             }
                             else
                             {
-                                bool flag26 = this.m_legAnim == 7 && !this.facingRight && this.m_stairEventDir == 2;
-                                if (flag26)
+                                if (this.m_legAnim == EAS_LEG_STAIR_DOWN1 && !this.facingRight && this.m_stairEventDir == 2)
                                 {
-                                    this.pos.x -= (int)this.TILE_SIZE;
+                                    this.pos.x -= this.TILE_SIZE;
                                 }
                                 else
                                 {
-                                    bool flag27 = this.m_legAnim == 6 && !this.facingRight && this.m_stairEventDir == 3;
-                                    if (flag27)
+                                    if (this.m_legAnim == EAS_LEG_STAIR_UP1 && !this.facingRight && this.m_stairEventDir == 3)
                                     {
-                                        this.pos.x -= (int)this.TILE_SIZE;
-                                        this.pos.y -= (int)this.TILE_SIZE;
+                                        this.pos.x -= this.TILE_SIZE;
+                                        this.pos.y -= this.TILE_SIZE;
                                     }
                                     else
                                     {
-                                        bool flag28 = this.m_legAnim == 7 && this.facingRight && this.m_stairEventDir == 4;
-                                        if (flag28)
+                                        if (this.m_legAnim == EAS_LEG_STAIR_DOWN1 && this.facingRight && this.m_stairEventDir == 4)
                                         {
-                                            this.pos.x += (int)this.TILE_SIZE;
+                                            this.pos.x += this.TILE_SIZE;
                                         }
                                     }
                                 }
@@ -1250,50 +1136,44 @@ namespace Castlevania_OoS
                             this.m_stopOnStairs = false;
                             this.m_onStairs = false;
                             this.m_exitStairsTimer = DashResourceProvider.getTime(1);
-                            this.m_torsoAnim = 28;
-                            this.m_legAnim = 12;
+                            this.m_torsoAnim = EAS_TORSO_IDLE;
+                            this.m_legAnim = EAS_LEG_IDLE;
                         }
                     }
                     else
                     {
-                        bool flag29 = this.m_legAnim == 8;
-                        if (flag29)
+                        if (this.m_legAnim == EAS_LEG_KNEEL)
                         {
-                            bool flag30 = this.facingRight && this.m_stairEventDir == 1;
-                            if (flag30)
+                            if (this.facingRight && this.m_stairEventDir == 1)
                             {
-                                this.m_legAnim = 6;
-                                this.pos.x += (int)this.TILE_SIZE;
+                                this.m_legAnim = EAS_LEG_STAIR_UP1;
+                                this.pos.x += this.TILE_SIZE;
                             }
                             else
                             {
-                                bool flag31 = !this.facingRight && this.m_stairEventDir == 2;
-                                if (flag31)
+                                if (!this.facingRight && this.m_stairEventDir == 2)
                                 {
-                                    this.m_legAnim = 7;
-                                    this.pos.y += (int)this.TILE_SIZE;
+                                    this.m_legAnim = EAS_LEG_STAIR_DOWN1;
+                                    this.pos.y += this.TILE_SIZE;
                                 }
                                 else
                                 {
-                                    bool flag32 = !this.facingRight && this.m_stairEventDir == 3;
-                                    if (flag32)
+                                    if (!this.facingRight && this.m_stairEventDir == 3)
                                     {
-                                        this.m_legAnim = 6;
-                                        this.pos.x -= (int)this.TILE_SIZE;
+                                        this.m_legAnim = EAS_LEG_STAIR_UP1;
+                                        this.pos.x -= this.TILE_SIZE;
                                     }
                                     else
                                     {
-                                        bool flag33 = this.facingRight && this.m_stairEventDir == 4;
-                                        if (flag33)
+                                        if (this.facingRight && this.m_stairEventDir == 4)
                                         {
-                                            this.m_legAnim = 7;
-                                            this.pos.y += (int)this.TILE_SIZE;
+                                            this.m_legAnim = EAS_LEG_STAIR_DOWN1;
+                                            this.pos.y += this.TILE_SIZE;
                                         }
                                     }
                                 }
                             }
-                            bool flag34 = !this.bUnderAnimation;
-                            if (flag34)
+                            if (!this.bUnderAnimation)
                             {
                                 this.m_animSpeed = 1L;
                             }
@@ -1301,8 +1181,7 @@ namespace Castlevania_OoS
                             {
                                 this.m_animSpeed = 100L;
                             }
-                            bool stopOnStairs = this.m_stopOnStairs;
-                            if (stopOnStairs)
+                            if (this.m_stopOnStairs)
                             {
                                 this.m_stopOnStairs = false;
                                 this.m_walkingOnStairs = false;
@@ -1313,11 +1192,9 @@ namespace Castlevania_OoS
             }
             else
             {
-                bool flag35 = this.m_backdashVel > 0;
-                if (flag35)
+                if (this.m_backdashVel > 0)
                 {
-                    bool facingRight = this.facingRight;
-                    if (facingRight)
+                    if (this.facingRight)
                     {
                         this.velX = -1 * this.m_backdashVel;
                     }
@@ -1326,14 +1203,12 @@ namespace Castlevania_OoS
                         this.velX = this.m_backdashVel;
                     }
                     this.m_backdashVel--;
-                    bool flag36 = this.m_backdashVel == 0;
-                    if (flag36)
+                    if (this.m_backdashVel == 0)
                     {
-                        this.m_torsoAnim = 28;
-                        this.m_legAnim = 12;
+                        this.m_torsoAnim = EAS_TORSO_IDLE;
+                        this.m_legAnim = EAS_LEG_IDLE;
                         this.velX = 0;
-                        bool flag37 = !this.bUnderAnimation;
-                        if (flag37)
+                        if (!this.bUnderAnimation)
                         {
                             this.m_animSpeed = 1L;
                         }
@@ -1344,22 +1219,18 @@ namespace Castlevania_OoS
                     }
                 }
             }
-            bool flag38 = this.m_specialAnim == 55 && !this.onGround;
-            if (flag38)
+            if (this.m_specialAnim == EAS_SPECIAL_JUMP && !this.onGround)
             {
-                bool flag39 = (int)this.m_jumpFrameCounter >= 0;
-                if (flag39)
+                if (this.m_jumpFrameCounter >= 0)
                 {
-                    this.m_jumpFrameCounter = (sbyte)((int)this.m_jumpFrameCounter + 1);
+                    this.m_jumpFrameCounter = (sbyte)(this.m_jumpFrameCounter + 1);
                 }
-                bool flag40 = (int)this.m_jumpFrameCounter > 12;
-                if (flag40)
+                if (this.m_jumpFrameCounter > 12)
                 {
                     this.m_jumpFrameCounter = -1;
                     AEERect pos = new AEERect(this.pos);
                     pos.dy += this.m_imgLegs.Height / 2 + this.m_imgLegs.Height / 2;
-                    bool flag41 = this.m_maingameState.m_world.QueryStaticCollision(pos, 27);
-                    if (flag41)
+                    if (this.m_maingameState.m_world.QueryStaticCollision(pos, 27))
                     {
                         this.m_jumpFrameCounter = -2;
                     }
@@ -1371,50 +1242,45 @@ namespace Castlevania_OoS
             }
             switch (this.m_torsoAnim)
             {
-                case 0:
-                case 1:
-                case 2:
-                case 3:
-                case 4:
-                case 5:
+                case EAS_TORSO_WALK1:
+                case EAS_TORSO_WALK2:
+                case EAS_TORSO_WALK3:
+                case EAS_TORSO_WALK4:
+                case EAS_TORSO_WALK5:
+                case EAS_TORSO_WALK6:
                     {
-                        bool flag42 = animTimeDiff > this.m_animSpeed + 20L;
-                        if (flag42)
+                        if (animTimeDiff > this.m_animSpeed + 20L)
                         {
                             this.m_tAnimStart = DashResourceProvider.getTime(1);
                             this.m_torsoAnim++;
                             this.m_legAnim++;
-                            bool flag43 = this.m_torsoAnim > 5;
-                            if (flag43)
+                            if (this.m_torsoAnim > EAS_TORSO_WALK6)
                             {
-                                this.m_torsoAnim = 0;
-                                this.m_legAnim = 0;
+                                this.m_torsoAnim = EAS_TORSO_WALK1;
+                                this.m_legAnim = EAS_LEG_WALK1;
                             }
                         }
                         break;
                     }
-                case 29:
+                case EAS_TORSO_LANDED:
                     {
-                        bool flagLanded = animTimeDiff > this.m_animSpeed;
-                        if (flagLanded)
+                        if (animTimeDiff > this.m_animSpeed)
                         {
                             this.m_tAnimStart = DashResourceProvider.getTime(1);
                             this.m_kneelTimer = -1L;
-                            this.m_torsoAnim = 28;
-                            this.m_legAnim = 12;
+                            this.m_torsoAnim = EAS_TORSO_IDLE;
+                            this.m_legAnim = EAS_LEG_IDLE;
                         }
                         break;
                     }
-                case 6:
+                case EAS_TORSO_HIT:
                     {
-                        bool flag44 = animTimeDiff > 500L;
-                        if (flag44)
+                        if (animTimeDiff > 500L)
                         {
-                            this.m_torsoAnim = 28;
-                            bool flag45 = !this.m_onStairs;
-                            if (flag45)
+                            this.m_torsoAnim = EAS_TORSO_IDLE;
+                            if (!this.m_onStairs)
                             {
-                                this.m_legAnim = 12;
+                                this.m_legAnim = EAS_LEG_IDLE;
                             }
                             this.velX = 0;
                             this.m_tAnimStart = DashResourceProvider.getTime(1);
@@ -1422,26 +1288,23 @@ namespace Castlevania_OoS
                         }
                         break;
                     }
-                case 7:
-                case 8:
-                case 9:
-                case 11:
-                case 12:
-                case 13:
-                case 14:
-                case 15:
-                case 17:
-                case 19:
+                case EAS_TORSO_ATTACK1:
+                case EAS_TORSO_ATTACK2:
+                case EAS_TORSO_ATTACK3:
+                case EAS_TORSO_ATTACK4:
+                case EAS_TORSO_ATTACK5:
+                case EAS_TORSO_OH_ATTACK1:
+                case EAS_TORSO_OH_ATTACK2:
+                case EAS_TORSO_OH_ATTACK3:
+                case EAS_TORSO_OH_ATTACK4:
+                case EAS_TORSO_OH_ATTACK5:
                     {
-                        bool flag46 = animTimeDiff > this.m_animSpeed * (long)this.m_weapon.speed / 100L;
-                        if (flag46)
+                        if (animTimeDiff > this.m_animSpeed * this.m_weapon.speed / 100L)
                         {
                             this.m_tAnimStart = DashResourceProvider.getTime(1);
-                            bool flag47 = this.m_torsoAnim == 9 && this.WeaponWType <= 2;
-                            if (flag47)
+                            if (this.m_torsoAnim == EAS_TORSO_ATTACK3 && this.WeaponWType <= EWT_EXTENDED)
                             {
-                                bool flag48 = !this.bUnderAnimation;
-                                if (flag48)
+                                if (!this.bUnderAnimation)
                                 {
                                     this.m_animSpeed = 1L;
                                 }
@@ -1451,11 +1314,9 @@ namespace Castlevania_OoS
                                 }
                             }
                             this.m_torsoAnim++;
-                            bool flag49 = this.m_torsoAnim == 9 && this.WeaponWType <= 2;
-                            if (flag49)
+                            if (this.m_torsoAnim == EAS_TORSO_ATTACK3 && this.WeaponWType <= EWT_EXTENDED)
                             {
-                                bool flag50 = this.WeaponWType == 0;
-                                if (flag50)
+                                if (this.WeaponWType == EWT_LEATHER)
                                 {
                                     DashResourceProvider.playSound(SPDefines_Fields.SE_1, 1, true);
                                 }
@@ -1464,16 +1325,13 @@ namespace Castlevania_OoS
                                     DashResourceProvider.playSound(SPDefines_Fields.SE_9, 1, true);
                                 }
                             }
-                            bool flag51 = this.m_torsoAnim == 10 || this.m_torsoAnim == 16 || this.m_torsoAnim == 18 || this.m_torsoAnim == 20;
-                            if (flag51)
+                            if (this.m_torsoAnim == EAS_TORSO_ATTACK3b || this.m_torsoAnim == EAS_TORSO_OH_ATTACK3b || this.m_torsoAnim == EAS_TORSO_OH_ATTACK4b || this.m_torsoAnim == EAS_TORSO_OH_ATTACK5b)
                             {
                                 this.m_torsoAnim++;
                             }
-                            bool flag52 = this.m_torsoAnim == 9 && this.WeaponWType <= 2;
-                            if (flag52)
+                            if (this.m_torsoAnim == EAS_TORSO_ATTACK3 && this.WeaponWType <= EWT_EXTENDED)
                             {
-                                bool flag53 = !this.bUnderAnimation;
-                                if (flag53)
+                                if (!this.bUnderAnimation)
                                 {
                                     this.m_animSpeed = 1L;
                                 }
@@ -1482,8 +1340,7 @@ namespace Castlevania_OoS
                                     this.m_animSpeed = 100L;
                                 }
                             }
-                            bool flag54 = !this.landedDuringAttack && this.m_legAnim != 8 && this.WeaponWType <= 2 && this.m_specialAnim == 0 && !this.m_onStairs && this.m_torsoAnim <= 12;
-                            if (flag54)
+                            if (!this.landedDuringAttack && this.m_legAnim != EAS_LEG_KNEEL && this.WeaponWType <= EWT_EXTENDED && this.m_specialAnim == 0 && !this.m_onStairs && this.m_torsoAnim <= EAS_TORSO_ATTACK5)
                             {
                                 int[] animToLegAnim = new int[]
                                 {
@@ -1495,19 +1352,18 @@ namespace Castlevania_OoS
                                 };
                                 int[] animToLegAnimPos = new int[]
                                 {
-                                    (int)this.TILE_SIZE / 4,
-                                    (int)this.TILE_SIZE / 2,
+                                    this.TILE_SIZE / 4,
+                                    this.TILE_SIZE / 2,
                                     0,
-                                    -(int)this.TILE_SIZE / 2,
-                                    -(int)this.TILE_SIZE / 4
+                                    -this.TILE_SIZE / 2,
+                                    -this.TILE_SIZE / 4
                                 };
                                 this.m_legAnim = animToLegAnim[this.m_torsoAnim - 7 - 1];
                                 int forward = this.facingRight ? animToLegAnimPos[this.m_torsoAnim - 7 - 1] : (-animToLegAnimPos[this.m_torsoAnim - 7 - 1]);
                                 this.pos.x += forward;
                                 this.camOffset += forward;
                             }
-                            bool flag55 = this.WeaponWType == 8 && this.m_torsoAnim == 19;
-                            if (flag55)
+                            if (this.WeaponWType == 8 && this.m_torsoAnim == EAS_TORSO_OH_ATTACK5)
                             {
                                 AEERect aoe = this.AttackArea;
                                 int projx = this.facingRight ? (aoe.x + aoe.dx - DashResourceProvider.getImage(SPDefines_Fields.IMG_PROJECTILE_ARC).Width / 2) : (aoe.x - DashResourceProvider.getImage(SPDefines_Fields.IMG_PROJECTILE_ARC).Width / 2);
@@ -1517,102 +1373,88 @@ namespace Castlevania_OoS
                                 this.m_maingameState.addProjectile(proj);
                             }
                             int attackEndPoint = -1;
-                            bool flag56 = this.m_weapon.type == 0;
-                            if (flag56)
+                            if (this.m_weapon.type == EWT_FOWARDSLASH)
                             {
                                 attackEndPoint = 12;
                             }
                             else
                             {
-                                bool flag57 = this.m_weapon.type == 1;
-                                if (flag57)
+                                if (this.m_weapon.type == EWT_OVERHEAD)
                                 {
                                     attackEndPoint = 19;
                                 }
                             }
-                            bool flag58 = this.m_torsoAnim > attackEndPoint;
-                            if (flag58)
+                            if (this.m_torsoAnim > attackEndPoint)
                             {
                                 this.camOffset = 0;
                                 this.landedDuringAttack = false;
-                                bool flag59 = this.WeaponWType > 2;
-                                if (flag59)
+                                if (this.WeaponWType > EWT_EXTENDED)
                                 {
                                     this.switchWeapon(this.m_currWhip);
                                 }
-                                this.m_torsoAnim = 28;
-                                bool flag60 = this.m_specialAnim == 0 && !this.m_onStairs;
-                                if (flag60)
+                                this.m_torsoAnim = EAS_TORSO_IDLE;
+                                if (this.m_specialAnim == 0 && !this.m_onStairs)
                                 {
-                                    this.m_legAnim = 12;
+                                    this.m_legAnim = EAS_LEG_IDLE;
                                     this.m_kneelTimer = -1L;
-                                    bool walkAfterSubweapon = this.m_walkAfterSubweapon;
-                                    if (walkAfterSubweapon)
+                                    if (this.m_walkAfterSubweapon)
                                     {
-                                        this.m_torsoAnim = 1;
-                                        this.m_legAnim = 1;
+                                        this.m_torsoAnim = EAS_TORSO_WALK2;
+                                        this.m_legAnim = EAS_LEG_WALK2;
                                         this.m_tAnimStart = DashResourceProvider.getTime(1);
-                                        this.velX = (int)this.m_walkSpeed * ((!this.facingRight) ? -1 : 1);
+                                        this.velX = this.m_walkSpeed * ((!this.facingRight) ? -1 : 1);
                                     }
                                 }
                             }
                         }
                         break;
                     }
-                case 21:
-                case 22:
+                case EAS_TORSO_MAGIC1:
+                case EAS_TORSO_MAGIC2:
                     {
-                        bool flag61 = animTimeDiff > this.m_animSpeed;
-                        if (flag61)
+                        if (animTimeDiff > this.m_animSpeed)
                         {
                             this.m_tAnimStart = DashResourceProvider.getTime(1);
                             this.m_torsoAnim++;
-                            bool flag62 = this.m_torsoAnim == 23;
-                            if (flag62)
+                            if (this.m_torsoAnim == EAS_TORSO_MAGIC2b)
                             {
                                 this.m_torsoAnim++;
                             }
-                            bool flag63 = this.m_torsoAnim > 23;
-                            if (flag63)
+                            if (this.m_torsoAnim > EAS_TORSO_MAGIC2b)
                             {
-                                this.m_torsoAnim = 28;
-                                bool flag64 = this.m_specialAnim == 0 && !this.m_onStairs;
-                                if (flag64)
+                                this.m_torsoAnim = EAS_TORSO_IDLE;
+                                if (this.m_specialAnim == 0 && !this.m_onStairs)
                                 {
-                                    this.m_legAnim = 12;
-                                    bool walkAfterSubweapon = this.m_walkAfterSubweapon;
-                                    if (walkAfterSubweapon)
+                                    this.m_legAnim = EAS_LEG_IDLE;
+                                    if (this.m_walkAfterSubweapon)
                                     {
-                                        this.m_torsoAnim = 1;
-                                        this.m_legAnim = 1;
+                                        this.m_torsoAnim = EAS_TORSO_WALK2;
+                                        this.m_legAnim = EAS_LEG_WALK2;
                                         this.m_tAnimStart = DashResourceProvider.getTime(1);
-                                        this.velX = (int)this.m_walkSpeed * ((!this.facingRight) ? -1 : 1);
+                                        this.velX = this.m_walkSpeed * ((!this.facingRight) ? -1 : 1);
                                     }
                                 }
                             }
                         }
                         break;
                     }
-                case 27:
+                case EAS_TORSO_SHOOT:
                     {
-                        bool flag65 = animTimeDiff > 500L;
-                        if (flag65)
+                        if (animTimeDiff > 500L)
                         {
-                            this.m_torsoAnim = 28;
-                            bool flag66 = !this.m_onStairs;
-                            if (flag66)
+                            this.m_torsoAnim = EAS_TORSO_IDLE;
+                            if (!this.m_onStairs)
                             {
-                                this.m_legAnim = 12;
+                                this.m_legAnim = EAS_LEG_IDLE;
                             }
                             this.velX = 0;
                             this.m_tAnimStart = DashResourceProvider.getTime(1);
                         }
                         break;
                     }
-                case 30:
+                case EAS_TORSO_SLIDE:
                     {
-                        bool flag67 = this.facingRight;
-                        if (flag67)
+                        if (this.facingRight)
                         {
                             this.velX = this.m_slideVel;
                         }
@@ -1620,35 +1462,31 @@ namespace Castlevania_OoS
                         {
                             this.velX = -1 * this.m_slideVel;
                         }
-                        this.m_slideVel -= (int)this.TILE_SIZE / 8;
-                        bool flag68 = this.m_slideVel <= 0 && DashResourceProvider.getTime(1) - this.m_slideTimer < 650L;
-                        if (flag68)
+                        this.m_slideVel -= this.TILE_SIZE / 8;
+                        if (this.m_slideVel <= 0 && DashResourceProvider.getTime(1) - this.m_slideTimer < 650L)
                         {
-                            this.m_slideVel = (int)this.TILE_SIZE / 8;
+                            this.m_slideVel = this.TILE_SIZE / 8;
                         }
-                        bool flag69 = this.m_slideVel <= 0 || DashResourceProvider.getTime(1) - this.m_slideTimer > 650L;
-                        if (flag69)
+                        if (this.m_slideVel <= 0 || DashResourceProvider.getTime(1) - this.m_slideTimer > 650L)
                         {
                             this.m_slideVel = 0;
                             this.velX = 0;
-                            this.m_torsoAnim = 28;
-                            this.m_legAnim = 12;
-                            this.pos.y -= (int)this.TILE_SIZE * 2;
-                            this.pos.dy += (int)this.TILE_SIZE * 2;
-                            this.pos.dx -= (int)this.TILE_SIZE * 2;
-                            bool facingRight = this.facingRight;
-                            if (facingRight)
+                            this.m_torsoAnim = EAS_TORSO_IDLE;
+                            this.m_legAnim = EAS_LEG_IDLE;
+                            this.pos.y -= this.TILE_SIZE * 2;
+                            this.pos.dy += this.TILE_SIZE * 2;
+                            this.pos.dx -= this.TILE_SIZE * 2;
+                            if (this.facingRight)
                             {
-                                this.pos.x += (int)this.TILE_SIZE * 2;
+                                this.pos.x += this.TILE_SIZE * 2;
                             }
-                            bool facingRight2 = this.facingRight;
-                            if (facingRight2)
+                            if (this.facingRight)
                             {
-                                this.m_camSlideExit = -(int)this.TILE_SIZE;
+                                this.m_camSlideExit = -this.TILE_SIZE;
                             }
                             else
                             {
-                                this.m_camSlideExit = (int)this.TILE_SIZE;
+                                this.m_camSlideExit = this.TILE_SIZE;
                             }
                         }
                         break;
@@ -1658,11 +1496,9 @@ namespace Castlevania_OoS
 
         public override void draw(GraphicsEngine g, int offsetX, int offsetY)
         {
-            bool flag = this.m_invulnerableTime > 0L;
-            if (flag)
+            if (this.m_invulnerableTime > 0L)
             {
-                bool invulnerableDraw = this.m_invulnerableDraw;
-                if (!invulnerableDraw)
+                if (!this.m_invulnerableDraw)
                 {
                     this.m_invulnerableDraw = true;
                     return;
@@ -1672,66 +1508,56 @@ namespace Castlevania_OoS
                     this.m_invulnerableDraw = false;
                 }
             }
-            bool flag2 = this.m_stoneTimer > 0L;
-            if (flag2)
+            if (this.m_stoneTimer > 0L)
             {
-                bool facingRight = this.facingRight;
-                if (facingRight)
+                if (this.facingRight)
                 {
-                    DashResourceProvider.getImage(SPDefines_Fields.IMG_AVATAR_STONE).draw(g, offsetX + this.pos.x, offsetY + this.pos.y, 0, 20);
+                    DashResourceProvider.getImage(SPDefines_Fields.IMG_AVATAR_STONE).draw(g, offsetX + this.pos.x, offsetY + this.pos.y, 0, GraphicsEngine.LEFT | GraphicsEngine.TOP);
                 }
                 else
                 {
-                    DashResourceProvider.getImage(SPDefines_Fields.IMG_AVATAR_STONE).drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y, 0, 20);
+                    DashResourceProvider.getImage(SPDefines_Fields.IMG_AVATAR_STONE).drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y, 0, GraphicsEngine.LEFT | GraphicsEngine.TOP);
                 }
                 return;
             }
             else
             {
-                bool flag3 = this.m_legAnim == 8;
-                if (flag3)
+                if (this.m_legAnim == EAS_LEG_KNEEL)
                 {
                     offsetY += this.m_imgTorso.Height / 2;
                 }
                 else
                 {
-                    bool flag4 = this.m_legAnim <= 5 || this.m_legAnim == 12;
-                    if (flag4)
+                    if (this.m_legAnim <= EAS_LEG_WALK6 || this.m_legAnim == EAS_LEG_IDLE)
                     {
                         offsetY++;
                     }
                 }
-                bool flag5 = this.m_specialAnim == 55;
-                if (flag5)
+                if (this.m_specialAnim == EAS_SPECIAL_JUMP)
                 {
                     int extra = this.m_doubleJump ? 2 : 0;
-                    bool facingRight2 = this.facingRight;
-                    if (facingRight2)
+                    if (this.facingRight)
                     {
-                        bool flag7 = !this.drawAttacking(g, offsetX, offsetY);
-                        if (flag7)
+                        if (!this.drawAttacking(g, offsetX, offsetY))
                         {
-                            this.m_imgTorso.draw(g, offsetX + this.pos.x, offsetY + this.pos.y, (this.m_torsoAnim == 28) ? extra : this.m_torsoAnim, 20);
+                            this.m_imgTorso.draw(g, offsetX + this.pos.x, offsetY + this.pos.y, (this.m_torsoAnim == EAS_TORSO_IDLE) ? extra : this.m_torsoAnim, GraphicsEngine.LEFT | GraphicsEngine.TOP);
                         }
-                        this.m_imgLegs.draw(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, (this.m_jumpFrameCounter == -1) ? 7 : 8, 20);
-                        int torsoAnim = this.m_torsoAnim;
-                        if (torsoAnim == 22)
+                        this.m_imgLegs.draw(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, (this.m_jumpFrameCounter == -1) ? 7 : 8, GraphicsEngine.LEFT | GraphicsEngine.TOP);
+                        if (this.m_torsoAnim == EAS_TORSO_MAGIC2)
                         {
-                            this.m_imgTorso.draw(g, offsetX + this.pos.x + this.m_imgTorso.Width, offsetY + this.pos.y, this.m_torsoAnim + 1, 20);
+                            this.m_imgTorso.draw(g, offsetX + this.pos.x + this.m_imgTorso.Width, offsetY + this.pos.y, this.m_torsoAnim + 1, GraphicsEngine.LEFT | GraphicsEngine.TOP);
                         }
                     }
                     else
                     {
-                        bool flag8 = !this.drawAttacking(g, offsetX, offsetY);
-                        if (flag8)
+                        if (!this.drawAttacking(g, offsetX, offsetY))
                         {
-                            this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y, (this.m_torsoAnim == 28) ? extra : this.m_torsoAnim, 20);
+                            this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y, (this.m_torsoAnim == EAS_TORSO_IDLE) ? extra : this.m_torsoAnim, GraphicsEngine.LEFT | GraphicsEngine.TOP);
                         }
-                        this.m_imgLegs.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, (this.m_jumpFrameCounter == -1) ? 7 : 8, 20);
-                        int torsoAnim = this.m_torsoAnim;
-                        if (torsoAnim == 22)
+                        this.m_imgLegs.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, (this.m_jumpFrameCounter == -1) ? 7 : 8, GraphicsEngine.LEFT | GraphicsEngine.TOP);
+                        if (this.m_torsoAnim == EAS_TORSO_MAGIC2)
                         {
-                            this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x - this.m_imgTorso.Width, offsetY + this.pos.y, this.m_torsoAnim + 1, 20);
+                            this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x - this.m_imgTorso.Width, offsetY + this.pos.y, this.m_torsoAnim + 1, GraphicsEngine.LEFT | GraphicsEngine.TOP);
                         }
                     }
                 }
@@ -1739,222 +1565,201 @@ namespace Castlevania_OoS
                 {
                     switch (this.m_torsoAnim)
                     {
-                        case 0:
-                        case 1:
-                        case 2:
-                        case 3:
-                        case 4:
-                        case 5:
-                        case 6:
+                        case EAS_TORSO_WALK1:
+                        case EAS_TORSO_WALK2:
+                        case EAS_TORSO_WALK3:
+                        case EAS_TORSO_WALK4:
+                        case EAS_TORSO_WALK5:
+                        case EAS_TORSO_WALK6:
+                        case EAS_TORSO_HIT:
                             {
-                                bool facingRight3 = this.facingRight;
-                                if (facingRight3)
+                                if (this.facingRight)
                                 {
-                                    this.m_imgTorso.draw(g, offsetX + this.pos.x, offsetY + this.pos.y, this.m_torsoAnim, 20);
-                                    this.m_imgLegs.draw(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, (this.m_legAnim == 12) ? 0 : this.m_legAnim, 20);
+                                    this.m_imgTorso.draw(g, offsetX + this.pos.x, offsetY + this.pos.y, this.m_torsoAnim, GraphicsEngine.LEFT | GraphicsEngine.TOP);
+                                    this.m_imgLegs.draw(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, (this.m_legAnim == EAS_LEG_IDLE) ? 0 : this.m_legAnim, GraphicsEngine.LEFT | GraphicsEngine.TOP);
                                 }
                                 else
                                 {
-                                    this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y, this.m_torsoAnim, 20);
-                                    this.m_imgLegs.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, (this.m_legAnim == 12) ? 0 : this.m_legAnim, 20);
+                                    this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y, this.m_torsoAnim, GraphicsEngine.LEFT | GraphicsEngine.TOP);
+                                    this.m_imgLegs.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, (this.m_legAnim == EAS_LEG_IDLE) ? 0 : this.m_legAnim, GraphicsEngine.LEFT | GraphicsEngine.TOP);
                                 }
                                 break;
                             }
-                        case 28:
+                        case EAS_TORSO_IDLE:
                             {
-                                bool facingRight4 = this.facingRight;
-                                if (facingRight4)
+                                if (this.facingRight)
                                 {
-                                    this.m_imgTorso.draw(g, offsetX + this.pos.x, offsetY + this.pos.y, 0, 20);
-                                    this.m_imgLegs.draw(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, (this.m_legAnim == 12) ? 0 : this.m_legAnim, 20);
+                                    this.m_imgTorso.draw(g, offsetX + this.pos.x, offsetY + this.pos.y, 0, GraphicsEngine.LEFT | GraphicsEngine.TOP);
+                                    this.m_imgLegs.draw(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, (this.m_legAnim == EAS_LEG_IDLE) ? 0 : this.m_legAnim, GraphicsEngine.LEFT | GraphicsEngine.TOP);
                                 }
                                 else
                                 {
-                                    this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y, 0, 20);
-                                    this.m_imgLegs.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, (this.m_legAnim == 12) ? 0 : this.m_legAnim, 20);
+                                    this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y, 0, GraphicsEngine.LEFT | GraphicsEngine.TOP);
+                                    this.m_imgLegs.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, (this.m_legAnim == EAS_LEG_IDLE) ? 0 : this.m_legAnim, GraphicsEngine.LEFT | GraphicsEngine.TOP);
                                 }
                                 break;
                             }
-                        case 29:
+                        case EAS_TORSO_LANDED:
                             {
-                                bool facingRight5 = this.facingRight;
-                                if (facingRight5)
+                                if (this.facingRight)
                                 {
-                                    this.m_imgTorso.draw(g, offsetX + this.pos.x, offsetY + this.pos.y, 0, 20);
-                                    this.m_imgLegs.draw(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, 8, 20);
+                                    this.m_imgTorso.draw(g, offsetX + this.pos.x, offsetY + this.pos.y, 0, GraphicsEngine.LEFT | GraphicsEngine.TOP);
+                                    this.m_imgLegs.draw(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, 8, GraphicsEngine.LEFT | GraphicsEngine.TOP);
                                 }
                                 else
                                 {
-                                    this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y, 0, 20);
-                                    this.m_imgLegs.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, 8, 20);
+                                    this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y, 0, GraphicsEngine.LEFT | GraphicsEngine.TOP);
+                                    this.m_imgLegs.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, 8, GraphicsEngine.LEFT | GraphicsEngine.TOP);
                                 }
                                 break;
                             }
-                        case 7:
-                        case 8:
-                        case 9:
-                        case 11:
-                        case 12:
-                        case 13:
-                        case 14:
-                        case 15:
-                        case 17:
-                        case 19:
+                        case EAS_TORSO_ATTACK1:
+                        case EAS_TORSO_ATTACK2:
+                        case EAS_TORSO_ATTACK3:
+                        case EAS_TORSO_ATTACK4:
+                        case EAS_TORSO_ATTACK5:
+                        case EAS_TORSO_OH_ATTACK1:
+                        case EAS_TORSO_OH_ATTACK2:
+                        case EAS_TORSO_OH_ATTACK3:
+                        case EAS_TORSO_OH_ATTACK4:
+                        case EAS_TORSO_OH_ATTACK5:
                             {
-                                bool facingRight6 = this.facingRight;
-                                if (facingRight6)
+                                if (this.facingRight)
                                 {
                                     this.drawAttacking(g, offsetX, offsetY);
-                                    this.m_imgLegs.draw(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, (this.m_legAnim == 12) ? 0 : this.m_legAnim, 20);
+                                    this.m_imgLegs.draw(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, (this.m_legAnim == EAS_LEG_IDLE) ? 0 : this.m_legAnim, GraphicsEngine.LEFT | GraphicsEngine.TOP);
                                 }
                                 else
                                 {
                                     this.drawAttacking(g, offsetX, offsetY);
-                                    this.m_imgLegs.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, (this.m_legAnim == 12) ? 0 : this.m_legAnim, 20);
+                                    this.m_imgLegs.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, (this.m_legAnim == EAS_LEG_IDLE) ? 0 : this.m_legAnim, GraphicsEngine.LEFT | GraphicsEngine.TOP);
                                 }
                                 break;
                             }
-                        case 21:
-                        case 22:
+                        case EAS_TORSO_MAGIC1:
+                        case EAS_TORSO_MAGIC2:
                             {
-                                bool facingRight7 = this.facingRight;
-                                if (facingRight7)
+                                if (this.facingRight)
                                 {
-                                    this.m_imgTorso.draw(g, offsetX + this.pos.x, offsetY + this.pos.y, this.m_torsoAnim, 20);
-                                    this.m_imgLegs.draw(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, (this.m_legAnim == 12) ? 0 : this.m_legAnim, 20);
-                                    bool flag15 = this.m_torsoAnim != 22;
-                                    if (!flag15)
+                                    this.m_imgTorso.draw(g, offsetX + this.pos.x, offsetY + this.pos.y, this.m_torsoAnim, GraphicsEngine.LEFT | GraphicsEngine.TOP);
+                                    this.m_imgLegs.draw(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, (this.m_legAnim == EAS_LEG_IDLE) ? 0 : this.m_legAnim, GraphicsEngine.LEFT | GraphicsEngine.TOP);
+                                    if (this.m_torsoAnim == EAS_TORSO_MAGIC2)
                                     {
-                                        this.m_imgTorso.draw(g, offsetX + this.pos.x + this.m_imgTorso.Width, offsetY + this.pos.y, this.m_torsoAnim + 1, 20);
+                                        this.m_imgTorso.draw(g, offsetX + this.pos.x + this.m_imgTorso.Width, offsetY + this.pos.y, this.m_torsoAnim + 1, GraphicsEngine.LEFT | GraphicsEngine.TOP);
                                     }
                                 }
                                 else
                                 {
-                                    this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y, this.m_torsoAnim, 20);
-                                    this.m_imgLegs.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, (this.m_legAnim == 12) ? 0 : this.m_legAnim, 20);
-                                    bool flag16 = this.m_torsoAnim != 22;
-                                    if (!flag16)
+                                    this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y, this.m_torsoAnim, GraphicsEngine.LEFT | GraphicsEngine.TOP);
+                                    this.m_imgLegs.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, (this.m_legAnim == EAS_LEG_IDLE) ? 0 : this.m_legAnim, GraphicsEngine.LEFT | GraphicsEngine.TOP);
+                                    if (this.m_torsoAnim == EAS_TORSO_MAGIC2)
                                     {
-                                        this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x - this.m_imgTorso.Width, offsetY + this.pos.y, this.m_torsoAnim + 1, 20);
+                                        this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x - this.m_imgTorso.Width, offsetY + this.pos.y, this.m_torsoAnim + 1, GraphicsEngine.LEFT | GraphicsEngine.TOP);
                                     }
                                 }
                                 break;
                             }
-                        case 24:
+                        case EAS_TORSO_DEAD:
                             {
                                 int xmod = -1 * this.m_imgTorso.Width;
-                                bool facingRight8 = this.facingRight;
-                                if (facingRight8)
+                                if (this.facingRight)
                                 {
-                                    this.m_imgTorso.draw(g, offsetX + this.pos.x, offsetY + this.pos.y, this.m_torsoAnim, 20);
-                                    this.m_imgTorso.draw(g, offsetX + this.pos.x - xmod, offsetY + this.pos.y, this.m_torsoAnim + 1, 20);
+                                    this.m_imgTorso.draw(g, offsetX + this.pos.x, offsetY + this.pos.y, this.m_torsoAnim, GraphicsEngine.LEFT | GraphicsEngine.TOP);
+                                    this.m_imgTorso.draw(g, offsetX + this.pos.x - xmod, offsetY + this.pos.y, this.m_torsoAnim + 1, GraphicsEngine.LEFT | GraphicsEngine.TOP);
                                 }
                                 else
                                 {
-                                    this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x + xmod, offsetY + this.pos.y, this.m_torsoAnim + 1, 20);
-                                    this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y, this.m_torsoAnim, 20);
+                                    this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x + xmod, offsetY + this.pos.y, this.m_torsoAnim + 1, GraphicsEngine.LEFT | GraphicsEngine.TOP);
+                                    this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y, this.m_torsoAnim, GraphicsEngine.LEFT | GraphicsEngine.TOP);
                                 }
                                 break;
                             }
-                        case 26:
+                        case EAS_TORSO_BACKDASH:
                             {
-                                bool facingRight9 = this.facingRight;
-                                if (facingRight9)
+                                if (this.facingRight)
                                 {
-                                    this.m_imgTorso.draw(g, offsetX + this.pos.x, offsetY + this.pos.y, 26, 20);
-                                    this.m_imgLegs.draw(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, 9, 20);
+                                    this.m_imgTorso.draw(g, offsetX + this.pos.x, offsetY + this.pos.y, 26, GraphicsEngine.LEFT | GraphicsEngine.TOP);
+                                    this.m_imgLegs.draw(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, 9, GraphicsEngine.LEFT | GraphicsEngine.TOP);
                                 }
                                 else
                                 {
-                                    this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y, 26, 20);
-                                    this.m_imgLegs.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, 9, 20);
+                                    this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y, 26, GraphicsEngine.LEFT | GraphicsEngine.TOP);
+                                    this.m_imgLegs.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, 9, GraphicsEngine.LEFT | GraphicsEngine.TOP);
                                 }
                                 break;
                             }
-                        case 27:
+                        case EAS_TORSO_SHOOT:
                             {
-                                bool facingRight10 = this.facingRight;
-                                if (facingRight10)
+                                if (this.facingRight)
                                 {
-                                    this.m_imgTorso.draw(g, offsetX + this.pos.x, offsetY + this.pos.y, this.m_torsoAnim, 20);
-                                    this.m_imgLegs.draw(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, (this.m_legAnim == 12) ? 0 : this.m_legAnim, 20);
+                                    this.m_imgTorso.draw(g, offsetX + this.pos.x, offsetY + this.pos.y, this.m_torsoAnim, GraphicsEngine.LEFT | GraphicsEngine.TOP);
+                                    this.m_imgLegs.draw(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, (this.m_legAnim == EAS_LEG_IDLE) ? 0 : this.m_legAnim, GraphicsEngine.LEFT | GraphicsEngine.TOP);
                                 }
                                 else
                                 {
-                                    this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y, this.m_torsoAnim, 20);
-                                    this.m_imgLegs.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, (this.m_legAnim == 12) ? 0 : this.m_legAnim, 20);
+                                    this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y, this.m_torsoAnim, GraphicsEngine.LEFT | GraphicsEngine.TOP);
+                                    this.m_imgLegs.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y + this.m_imgTorso.Height, (this.m_legAnim == EAS_LEG_IDLE) ? 0 : this.m_legAnim, GraphicsEngine.LEFT | GraphicsEngine.TOP);
                                 }
                                 break;
                             }
-                        case 30:
+                        case EAS_TORSO_SLIDE:
                             {
-                                bool facingRight11 = this.facingRight;
-                                if (facingRight11)
+                                if (this.facingRight)
                                 {
-                                    this.m_imgLegs.draw(g, offsetX + this.pos.x, offsetY + this.pos.y, 10, 20);
-                                    this.m_imgLegs.draw(g, offsetX + this.pos.x + (int)this.TILE_SIZE * 2, offsetY + this.pos.y, 11, 20);
+                                    this.m_imgLegs.draw(g, offsetX + this.pos.x, offsetY + this.pos.y, 10, GraphicsEngine.LEFT | GraphicsEngine.TOP);
+                                    this.m_imgLegs.draw(g, offsetX + this.pos.x + this.TILE_SIZE * 2, offsetY + this.pos.y, 11, GraphicsEngine.LEFT | GraphicsEngine.TOP);
                                 }
                                 else
                                 {
-                                    this.m_imgLegs.drawFlipped(g, offsetX + this.pos.x + (int)this.TILE_SIZE * 2, offsetY + this.pos.y, 10, 20);
-                                    this.m_imgLegs.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y, 11, 20);
+                                    this.m_imgLegs.drawFlipped(g, offsetX + this.pos.x + this.TILE_SIZE * 2, offsetY + this.pos.y, 10, GraphicsEngine.LEFT | GraphicsEngine.TOP);
+                                    this.m_imgLegs.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y, 11, GraphicsEngine.LEFT | GraphicsEngine.TOP);
                                 }
                                 break;
                             }
                     }
                 }
             }
-            bool flag17 = this.m_bubbleTimer > 0L;
-            if (flag17)
+            if (this.m_bubbleTimer > 0L)
             {
-                DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_BUBBLE).draw(g, this.pos.x + this.m_imgTorso.Width / 2 - DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_BUBBLE).Width / 2 + offsetX, this.pos.y + (this.m_imgTorso.Height + this.m_imgLegs.Height) / 2 - DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_BUBBLE).Height / 2 + offsetY, 0, 20);
+                DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_BUBBLE).draw(g, this.pos.x + this.m_imgTorso.Width / 2 - DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_BUBBLE).Width / 2 + offsetX, this.pos.y + (this.m_imgTorso.Height + this.m_imgLegs.Height) / 2 - DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_BUBBLE).Height / 2 + offsetY, 0, GraphicsEngine.LEFT | GraphicsEngine.TOP);
             }
-            bool flag18 = this.m_reflectTimer > 0L;
-            if (flag18)
+            if (this.m_reflectTimer > 0L)
             {
-                bool facingRight12 = this.facingRight;
-                if (facingRight12)
+                if (this.facingRight)
                 {
-                    DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_REFLECT).draw(g, this.pos.x + this.pos.dx + offsetX, this.pos.y + offsetY, this.m_reflectFrame % 2, 20);
+                    DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_REFLECT).draw(g, this.pos.x + this.pos.dx + offsetX, this.pos.y + offsetY, this.m_reflectFrame % 2, GraphicsEngine.LEFT | GraphicsEngine.TOP);
                 }
                 else
                 {
-                    DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_REFLECT).drawFlipped(g, this.pos.x - DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_REFLECT).Width + offsetX, this.pos.y + offsetY, this.m_reflectFrame % 2, 20);
+                    DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_REFLECT).drawFlipped(g, this.pos.x - DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_REFLECT).Width + offsetX, this.pos.y + offsetY, this.m_reflectFrame % 2, GraphicsEngine.LEFT | GraphicsEngine.TOP);
                 }
                 this.m_reflectFrame++;
             }
-            bool flag19 = this.m_healFrame > -1;
-            if (flag19)
+            if (this.m_healFrame > -1)
             {
-                DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_HEAL).draw(g, this.pos.x + this.pos.dx / 2 - DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_HEAL).Width / 2 + offsetX, this.pos.y + (this.m_imgTorso.Height + this.m_imgLegs.Height) / 2 - DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_HEAL).Height / 2 + offsetY, this.m_healFrame % 2, 20);
+                DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_HEAL).draw(g, this.pos.x + this.pos.dx / 2 - DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_HEAL).Width / 2 + offsetX, this.pos.y + (this.m_imgTorso.Height + this.m_imgLegs.Height) / 2 - DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_HEAL).Height / 2 + offsetY, this.m_healFrame % 2, GraphicsEngine.LEFT | GraphicsEngine.TOP);
                 this.m_healFrame++;
-                bool flag20 = this.m_healFrame > 3;
-                if (flag20)
+                if (this.m_healFrame > 3)
                 {
                     this.m_healFrame = -1;
                 }
             }
-            bool flag21 = this.m_gamblerFrame > -1;
-            if (flag21)
+            if (this.m_gamblerFrame > -1)
             {
-                DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_GAMBLER).draw(g, this.pos.x + this.pos.dx / 2 - DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_GAMBLER).Width / 2 + offsetX, this.pos.y + (this.m_imgTorso.Height + this.m_imgLegs.Height) / 2 - DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_GAMBLER).Height / 2 + offsetY, this.m_gamblerFrame % 3, 20);
+                DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_GAMBLER).draw(g, this.pos.x + this.pos.dx / 2 - DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_GAMBLER).Width / 2 + offsetX, this.pos.y + (this.m_imgTorso.Height + this.m_imgLegs.Height) / 2 - DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_GAMBLER).Height / 2 + offsetY, this.m_gamblerFrame % 3, GraphicsEngine.LEFT | GraphicsEngine.TOP);
                 this.m_gamblerFrame++;
-                bool flag22 = this.m_gamblerFrame > 15;
-                if (flag22)
+                if (this.m_gamblerFrame > 15)
                 {
-                    bool flag23 = this.m_gamblerTimer < 0L;
-                    if (flag23)
+                    if (this.m_gamblerTimer < 0L)
                     {
                         this.m_gamblerTimer = DashResourceProvider.getTime(1);
                     }
-                    bool gamblerAttackBuff = this.m_gamblerAttackBuff;
-                    if (gamblerAttackBuff)
+                    if (this.m_gamblerAttackBuff)
                     {
                         while (true)
                         {
                             this.m_gamblerFrame++;
-                            bool flag24 = this.m_gamblerFrame % 3 == 2;
-                            if (flag24)
+                            if (this.m_gamblerFrame % 3 == 2)
                             {
                                 break;
                             }
@@ -1965,16 +1770,14 @@ namespace Castlevania_OoS
                         while (true)
                         {
                             this.m_gamblerFrame++;
-                            bool flag25 = this.m_gamblerFrame % 3 == 0;
-                            if (flag25)
+                            if (this.m_gamblerFrame % 3 == 0)
                             {
                                 break;
                             }
                         }
                     }
                 }
-                bool flag26 = this.m_gamblerFrame > 60;
-                if (flag26)
+                if (this.m_gamblerFrame > 60)
                 {
                     this.m_gamblerFrame = -1;
                 }
@@ -1987,29 +1790,24 @@ namespace Castlevania_OoS
 
         public override void eventHitGround()
         {
-            bool flag = !this.onGround && !this.Dead;
-            if (flag)
+            if (!this.onGround && !this.Dead)
             {
-                bool flag2 = this.m_torsoAnim >= 7 && this.m_torsoAnim <= 12;
-                if (flag2)
+                if (this.m_torsoAnim >= EAS_TORSO_ATTACK1 && this.m_torsoAnim <= EAS_TORSO_ATTACK5)
                 {
                     this.landedDuringAttack = true;
                 }
-                bool flag3 = this.m_torsoAnim == 30;
-                if (flag3)
+                if (this.m_torsoAnim == EAS_TORSO_SLIDE)
                 {
-                    this.pos.y -= (int)this.TILE_SIZE * 2;
-                    this.pos.dy += (int)this.TILE_SIZE * 2;
-                    this.pos.dx -= (int)this.TILE_SIZE * 2;
-                    bool facingRight = this.facingRight;
-                    if (facingRight)
+                    this.pos.y -= this.TILE_SIZE * 2;
+                    this.pos.dy += this.TILE_SIZE * 2;
+                    this.pos.dx -= this.TILE_SIZE * 2;
+                    if (this.facingRight)
                     {
-                        this.pos.x += (int)this.TILE_SIZE * 2;
+                        this.pos.x += this.TILE_SIZE * 2;
                     }
                     this.m_slideVel = 0;
                 }
-                bool flag4 = this.m_specialAnim == 55 && this.pos.dy < this.m_imgTorso.Height + this.m_imgLegs.Height;
-                if (flag4)
+                if (this.m_specialAnim == EAS_SPECIAL_JUMP && this.pos.dy < this.m_imgTorso.Height + this.m_imgLegs.Height)
                 {
                     this.pos.y -= this.m_imgLegs.Height / 2;
                     this.pos.dy += this.m_imgLegs.Height / 2;
@@ -2018,11 +1816,10 @@ namespace Castlevania_OoS
                 this.onGround = true;
                 this.m_doubleJump = false;
                 this.m_jumpFrameCounter = 0;
-                bool flag5 = this.m_torsoAnim < 7 || this.m_torsoAnim > 9;
-                if (flag5)
+                if (this.m_torsoAnim < EAS_TORSO_ATTACK1 || this.m_torsoAnim > EAS_TORSO_ATTACK3)
                 {
-                    this.m_torsoAnim = 29;
-                    this.m_legAnim = 8;
+                    this.m_torsoAnim = EAS_TORSO_LANDED;
+                    this.m_legAnim = EAS_LEG_KNEEL;
                     this.m_tAnimStart = DashResourceProvider.getTime(1);
                 }
                 this.velX = 0;
@@ -2032,8 +1829,7 @@ namespace Castlevania_OoS
 
         public override void eventCanUseStairs(bool yesorno, AEERect stairBottom, int dir)
         {
-            bool flag = !yesorno;
-            if (flag)
+            if (!yesorno)
             {
                 this.m_canUseStairs = yesorno;
             }
@@ -2047,8 +1843,7 @@ namespace Castlevania_OoS
 
         public override void eventCanContinueClimbing(bool yesorno, AEERect stairBottom, int dir)
         {
-            bool flag = !yesorno;
-            if (flag)
+            if (!yesorno)
             {
                 this.m_canContinueClimbing = yesorno;
             }
@@ -2072,17 +1867,14 @@ namespace Castlevania_OoS
             else
             {
                 pStats.currMP -= this.m_magix[this.m_projectile].cost;
-                bool flag2 = pStats.currMP < 0;
-                if (flag2)
+                if (pStats.currMP < 0)
                 {
                     pStats.currMP = 0;
                 }
                 DashResourceProvider.playSound(SPDefines_Fields.SE_10, 1, true);
-                bool flag3 = this.m_magix[this.m_projectile].type != 4;
-                if (flag3)
+                if (this.m_magix[this.m_projectile].type != 4)
                 {
-                    bool flag4 = this.m_kneelTimer > 0L;
-                    if (flag4)
+                    if (this.m_kneelTimer > 0L)
                     {
                         this.m_kneelTimer = -1L;
                     }
@@ -2090,16 +1882,14 @@ namespace Castlevania_OoS
                 }
                 else
                 {
-                    bool flag5 = this.m_projectile == 3;
-                    if (flag5)
+                    if (this.m_projectile == 3)
                     {
                         this.m_bubbleTimer = DashResourceProvider.getTime(1);
                         this.m_reflectTimer = -1L;
                     }
                     else
                     {
-                        bool flag6 = this.m_projectile == 4;
-                        if (flag6)
+                        if (this.m_projectile == 4)
                         {
                             this.m_reflectTimer = DashResourceProvider.getTime(1);
                             this.m_reflectFrame = 0;
@@ -2107,8 +1897,7 @@ namespace Castlevania_OoS
                         }
                         else
                         {
-                            bool flag7 = this.m_projectile == 6;
-                            if (flag7)
+                            if (this.m_projectile == 6)
                             {
                                 int fireBaseX = this.pos.x + this.pos.dx / 2 - DashResourceProvider.getImage(SPDefines_Fields.IMG_BOSS_SPOTFIRE).Width * 5;
                                 Projectile proj = null;
@@ -2118,19 +1907,18 @@ namespace Castlevania_OoS
                                     try
                                     {
                                         int width = DashResourceProvider.getImage(SPDefines_Fields.IMG_BOSS_SPOTFIRE).Width;
-                                        bool flag10 = this.m_maingameState.m_world.m_projectiles.Count < 90;
-                                        if (flag10)
+                                        if (this.m_maingameState.m_world.m_projectiles.Count < 90)
                                         {
                                             for (int i = 0; i < 10; i++)
                                             {
                                                 int x = DashResourceProvider.getRand(0, -3);
-                                                proj = new Projectile(fireBaseX + i * width + DashResourceProvider.getRand(-(width / 2), width / 2), this.pos.y - this.pos.dy * 3 / 2, 100, true, 0, x, false, true, this.facingRight, 5500, false, 0, SPDefines_Fields.IMG_BOSS_SPOTFIRE, 0, true, (int)this.m_magix[this.m_projectile].damage, this.m_maingameState, 0, false);
+                                                proj = new Projectile(fireBaseX + i * width + DashResourceProvider.getRand(-(width / 2), width / 2), this.pos.y - this.pos.dy * 3 / 2, 100, true, 0, x, false, true, this.facingRight, 5500, false, 0, SPDefines_Fields.IMG_BOSS_SPOTFIRE, 0, true, this.m_magix[this.m_projectile].damage, this.m_maingameState, 0, false);
                                                 this.m_maingameState.addProjectile(proj);
                                                 x--;
-                                                proj = new Projectile(fireBaseX + i * width + DashResourceProvider.getRand(-(width / 2), width / 2), this.pos.y - this.pos.dy * 3 / 2, 100, true, 0, x, false, true, this.facingRight, 5500, false, 0, SPDefines_Fields.IMG_BOSS_SPOTFIRE, 0, true, (int)this.m_magix[this.m_projectile].damage, this.m_maingameState, 0, false);
+                                                proj = new Projectile(fireBaseX + i * width + DashResourceProvider.getRand(-(width / 2), width / 2), this.pos.y - this.pos.dy * 3 / 2, 100, true, 0, x, false, true, this.facingRight, 5500, false, 0, SPDefines_Fields.IMG_BOSS_SPOTFIRE, 0, true, this.m_magix[this.m_projectile].damage, this.m_maingameState, 0, false);
                                                 this.m_maingameState.addProjectile(proj);
                                                 x--;
-                                                proj = new Projectile(fireBaseX + i * width + DashResourceProvider.getRand(-(width / 2), width / 2), this.pos.y - this.pos.dy * 3 / 2, 100, true, 0, x, false, true, this.facingRight, 5500, false, 0, SPDefines_Fields.IMG_BOSS_SPOTFIRE, 0, true, (int)this.m_magix[this.m_projectile].damage, this.m_maingameState, 0, false);
+                                                proj = new Projectile(fireBaseX + i * width + DashResourceProvider.getRand(-(width / 2), width / 2), this.pos.y - this.pos.dy * 3 / 2, 100, true, 0, x, false, true, this.facingRight, 5500, false, 0, SPDefines_Fields.IMG_BOSS_SPOTFIRE, 0, true, this.m_magix[this.m_projectile].damage, this.m_maingameState, 0, false);
                                                 this.m_maingameState.addProjectile(proj);
                                             }
                                         }
@@ -2146,12 +1934,10 @@ namespace Castlevania_OoS
                             }
                             else
                             {
-                                bool flag11 = this.m_projectile == 8;
-                                if (flag11)
+                                if (this.m_projectile == 8)
                                 {
                                     pStats.currHP += (short)this.m_magix[this.m_projectile].damage;
-                                    bool flag12 = pStats.currHP > pStats.maxHP;
-                                    if (flag12)
+                                    if (pStats.currHP > pStats.maxHP)
                                     {
                                         pStats.currHP = pStats.maxHP;
                                     }
@@ -2159,14 +1945,12 @@ namespace Castlevania_OoS
                                 }
                                 else
                                 {
-                                    bool flag13 = this.m_projectile == 9;
-                                    if (flag13)
+                                    if (this.m_projectile == 9)
                                     {
                                         Projectile proj2 = null;
                                         AEERect worldCoord = this.m_maingameState.m_world.VisibleWorldCoords;
                                         int attack;
-                                        bool facingRight = this.facingRight;
-                                        if (facingRight)
+                                        if (this.facingRight)
                                         {
                                             attack = worldCoord.x - DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_METEOR).Width;
                                         }
@@ -2175,7 +1959,7 @@ namespace Castlevania_OoS
                                             attack = worldCoord.x + worldCoord.dx + DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_METEOR).Width;
                                         }
                                         int yRand = worldCoord.y - DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_METEOR).Height;
-                                        proj2 = new Projectile(attack, yRand, this.m_magix[this.m_projectile].animSpeed, false, (int)this.TILE_SIZE / 5, (int)this.TILE_SIZE / 3, true, true, this.facingRight, this.m_magix[this.m_projectile].lifetime, false, 0, SPDefines_Fields.IMG_MAGIC_METEOR, 7, true, (int)this.m_magix[this.m_projectile].damage, this.m_maingameState, 0, false);
+                                        proj2 = new Projectile(attack, yRand, this.m_magix[this.m_projectile].animSpeed, false, this.TILE_SIZE / 5, this.TILE_SIZE / 3, true, true, this.facingRight, this.m_magix[this.m_projectile].lifetime, false, 0, SPDefines_Fields.IMG_MAGIC_METEOR, 7, true, this.m_magix[this.m_projectile].damage, this.m_maingameState, 0, false);
                                         Monitor.Enter(gs_SideScrolling.LockProjectile);
                                         try
                                         {
@@ -2188,34 +1972,30 @@ namespace Castlevania_OoS
                                     }
                                     else
                                     {
-                                        bool flag14 = this.m_projectile == 12;
-                                        if (flag14)
+                                        if (this.m_projectile == 12)
                                         {
                                             this.m_gamblerFrame = 0;
                                             this.m_gamblerAttackBuff = DashResourceProvider.getRand(0, 1) == 1;
-                                            bool flag15 = this.m_gamblerTimer > 0L;
-                                            if (flag15)
+                                            if (this.m_gamblerTimer > 0L)
                                             {
                                                 this.m_gamblerTimer = -1L;
                                             }
                                         }
                                         else
                                         {
-                                            bool flag16 = this.m_projectile == 13;
-                                            if (flag16)
+                                            if (this.m_projectile == 13)
                                             {
                                                 Monitor.Enter(gs_SideScrolling.LockProjectile);
                                                 try
                                                 {
-                                                    bool flag18 = this.m_maingameState.m_world.m_projectiles.Count < 90;
-                                                    if (flag18)
+                                                    if (this.m_maingameState.m_world.m_projectiles.Count < 90)
                                                     {
                                                         Projectile proj3 = null;
-                                                        proj3 = new Projectile(this.pos.x + (this.facingRight ? this.pos.dx : (-DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_FIREBALL).Width)), this.pos.y, 100, true, (int)this.TILE_SIZE / 4, 0, true, true, this.facingRight, 6000, false, 0, SPDefines_Fields.IMG_MAGIC_FIREBALL, 0, false, 45, this.m_maingameState, 0, false);
+                                                        proj3 = new Projectile(this.pos.x + (this.facingRight ? this.pos.dx : (-DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_FIREBALL).Width)), this.pos.y, 100, true, this.TILE_SIZE / 4, 0, true, true, this.facingRight, 6000, false, 0, SPDefines_Fields.IMG_MAGIC_FIREBALL, 0, false, 45, this.m_maingameState, 0, false);
                                                         this.m_maingameState.addProjectile(proj3);
-                                                        proj3 = new Projectile(this.pos.x + (this.facingRight ? this.pos.dx : (-DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_FIREBALL).Width)), this.pos.y + this.pos.dy / 2 - DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_FIREBALL).Height / 2, 100, true, (int)this.TILE_SIZE / 4, 0, true, true, this.facingRight, 6000, false, 0, SPDefines_Fields.IMG_MAGIC_FIREBALL, 0, false, 45, this.m_maingameState, 0, false);
+                                                        proj3 = new Projectile(this.pos.x + (this.facingRight ? this.pos.dx : (-DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_FIREBALL).Width)), this.pos.y + this.pos.dy / 2 - DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_FIREBALL).Height / 2, 100, true, this.TILE_SIZE / 4, 0, true, true, this.facingRight, 6000, false, 0, SPDefines_Fields.IMG_MAGIC_FIREBALL, 0, false, 45, this.m_maingameState, 0, false);
                                                         this.m_maingameState.addProjectile(proj3);
-                                                        proj3 = new Projectile(this.pos.x + (this.facingRight ? this.pos.dx : (-DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_FIREBALL).Width)), this.pos.y + this.pos.dy - DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_FIREBALL).Height, 100, true, (int)this.TILE_SIZE / 4, 0, true, true, this.facingRight, 6000, false, 0, SPDefines_Fields.IMG_MAGIC_FIREBALL, 0, false, 45, this.m_maingameState, 0, false);
+                                                        proj3 = new Projectile(this.pos.x + (this.facingRight ? this.pos.dx : (-DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_FIREBALL).Width)), this.pos.y + this.pos.dy - DashResourceProvider.getImage(SPDefines_Fields.IMG_MAGIC_FIREBALL).Height, 100, true, this.TILE_SIZE / 4, 0, true, true, this.facingRight, 6000, false, 0, SPDefines_Fields.IMG_MAGIC_FIREBALL, 0, false, 45, this.m_maingameState, 0, false);
                                                         this.m_maingameState.addProjectile(proj3);
                                                     }
                                                 }
@@ -2246,28 +2026,21 @@ namespace Castlevania_OoS
             }
             else
             {
-                bool flag2 = this.m_offhand < 21;
-                if (flag2)
+                if (this.m_offhand < 21)
                 {
-                    bool flag3 = !this.doItemUsed(this.m_offhand);
-                    if (flag3)
+                    if (!this.doItemUsed(this.m_offhand))
                     {
                         return null;
                     }
-                    bool flag4 = this.m_inventory[this.m_offhand] != 999;
-                    if (flag4)
+                    if (this.m_inventory[this.m_offhand] != 999)
                     {
-                        int[] inventory = this.m_inventory;
-                        int offhand = this.m_offhand;
-                        int num = offhand;
-                        inventory[num]--;
+                        this.m_inventory[this.m_offhand]--;
                     }
                     DashResourceProvider.playSound(SPDefines_Fields.SE_10, 1, true);
                 }
                 else
                 {
-                    bool flag5 = this.m_offhand < 32;
-                    if (flag5)
+                    if (this.m_offhand < 32)
                     {
                         int[] subToMag = new int[]
                         {
@@ -2326,59 +2099,51 @@ namespace Castlevania_OoS
             Projectile result;
             if (flag)
             {
-                bool flag2 = this.m_torsoAnim > 5 && this.m_torsoAnim != 28 && this.m_torsoAnim != 29 || this.m_specialAnim != 0;
+                bool flag2 = this.m_torsoAnim > EAS_TORSO_WALK6 && this.m_torsoAnim != EAS_TORSO_IDLE && this.m_torsoAnim != EAS_TORSO_LANDED || this.m_specialAnim != 0;
                 if (flag2 && this.m_specialAnim == 0)
                 {
                     result = null;
                     return result;
                 }
-                bool flag5 = this.m_torsoAnim >= 7 && this.m_torsoAnim <= 20;
-                if (flag5)
+                if (this.m_torsoAnim >= EAS_TORSO_ATTACK1 && this.m_torsoAnim <= EAS_TORSO_OH_ATTACK5b)
                 {
                     result = null;
                 }
                 else
                 {
-                    bool flag6 = pStats.currMP < cost;
-                    if (flag6)
+                    if (pStats.currMP < cost)
                     {
                         result = null;
                     }
                     else
                     {
-                        bool flag7 = this.m_kneelTimer > 0L;
-                        if (flag7)
+                        if (this.m_kneelTimer > 0L)
                         {
                             this.m_kneelTimer = -1L;
                         }
-                        bool flag8 = this.m_weapon.wtype <= 2;
-                        if (flag8)
+                        if (this.m_weapon.wtype <= EWT_EXTENDED)
                         {
                             this.m_currWhip = this.m_weapon.wtype;
                         }
                         this.switchWeapon(subToWeapon[this.m_subweapon]);
                         pStats.currMP -= (short)cost;
-                        bool flag9 = pStats.currMP < 0;
-                        if (flag9)
+                        if (pStats.currMP < 0)
                         {
                             pStats.currMP = 0;
                         }
-                        bool flag10 = this.m_weapon.type == 0;
-                        if (flag10)
+                        if (this.m_weapon.type == EWT_FOWARDSLASH)
                         {
-                            this.m_torsoAnim = 7;
+                            this.m_torsoAnim = EAS_TORSO_ATTACK1;
                         }
                         else
                         {
-                            bool flag11 = this.m_weapon.type == 1;
-                            if (flag11)
+                            if (this.m_weapon.type == EWT_OVERHEAD)
                             {
-                                this.m_torsoAnim = 13;
+                                this.m_torsoAnim = EAS_TORSO_OH_ATTACK1;
                             }
                         }
                         this.m_tAnimStart = DashResourceProvider.getTime(1);
-                        bool flag12 = this.m_specialAnim == 0;
-                        if (flag12)
+                        if (this.m_specialAnim == 0)
                         {
                             this.velX = 0;
                         }
@@ -2398,30 +2163,27 @@ namespace Castlevania_OoS
         public virtual Projectile throwProjectile()
         {
             Projectile proj = null;
-            bool flag = this.m_torsoAnim > 5 && this.m_torsoAnim != 28 && this.m_torsoAnim != 29 || this.m_specialAnim != 0;
+            bool flag = this.m_torsoAnim > EAS_TORSO_WALK6 && this.m_torsoAnim != EAS_TORSO_IDLE && this.m_torsoAnim != EAS_TORSO_LANDED || this.m_specialAnim != 0;
             bool flag2 = !flag || this.m_specialAnim != 0;
-            bool flag3 = this.m_torsoAnim < 21 || this.m_torsoAnim > 23;
-            bool flag4 = this.m_torsoAnim != 27;
+            bool flag3 = this.m_torsoAnim < EAS_TORSO_MAGIC1 || this.m_torsoAnim > EAS_TORSO_MAGIC2b;
+            bool flag4 = this.m_torsoAnim != EAS_TORSO_SHOOT;
             if (flag2 && flag3 && flag4)
             {
                 int yOffset = 0;
                 int xOffset = 0;
-                bool flag5 = this.m_legAnim == 8;
-                if (flag5)
+                if (this.m_legAnim == EAS_LEG_KNEEL)
                 {
-                    yOffset += (int)this.TILE_SIZE;
+                    yOffset += this.TILE_SIZE;
                 }
-                bool flag6 = this.m_projectile == 5;
-                if (flag6)
+                if (this.m_projectile == 5)
                 {
-                    xOffset += (this.facingRight ? ((int)this.TILE_SIZE) : (-(int)this.TILE_SIZE));
+                    xOffset += (this.facingRight ? (this.TILE_SIZE) : (-this.TILE_SIZE));
                     yOffset -= DashResourceProvider.getImage(this.m_magix[this.m_projectile].imgID).Height;
                 }
-                proj = new Projectile((this.facingRight ? (this.pos.x + this.pos.dx) : (this.pos.x - DashResourceProvider.getImage(this.m_magix[this.m_projectile].imgID).Width)) + xOffset, this.pos.y + this.pos.dy / 2 - DashResourceProvider.getImage(this.m_magix[this.m_projectile].imgID).Height / 2 + yOffset, this.m_magix[this.m_projectile].animSpeed, this.m_magix[this.m_projectile].loopingAnimation, (int)this.m_magix[this.m_projectile].initXVel, (int)this.m_magix[this.m_projectile].initYVel, this.m_magix[this.m_projectile].constantVel, true, this.facingRight, this.m_magix[this.m_projectile].lifetime, this.m_magix[this.m_projectile].tail, (int)this.m_magix[this.m_projectile].tailColor, (int)this.m_magix[this.m_projectile].imgID, (int)this.m_magix[this.m_projectile].type, this.m_magix[this.m_projectile].collideWithWorld, (int)this.m_magix[this.m_projectile].damage, this.m_maingameState, 0, false);
-                this.m_torsoAnim = 21;
+                proj = new Projectile((this.facingRight ? (this.pos.x + this.pos.dx) : (this.pos.x - DashResourceProvider.getImage(this.m_magix[this.m_projectile].imgID).Width)) + xOffset, this.pos.y + this.pos.dy / 2 - DashResourceProvider.getImage(this.m_magix[this.m_projectile].imgID).Height / 2 + yOffset, this.m_magix[this.m_projectile].animSpeed, this.m_magix[this.m_projectile].loopingAnimation, this.m_magix[this.m_projectile].initXVel, this.m_magix[this.m_projectile].initYVel, this.m_magix[this.m_projectile].constantVel, true, this.facingRight, this.m_magix[this.m_projectile].lifetime, this.m_magix[this.m_projectile].tail, this.m_magix[this.m_projectile].tailColor, this.m_magix[this.m_projectile].imgID, this.m_magix[this.m_projectile].type, this.m_magix[this.m_projectile].collideWithWorld, this.m_magix[this.m_projectile].damage, this.m_maingameState, 0, false);
+                this.m_torsoAnim = EAS_TORSO_MAGIC1;
                 this.m_tAnimStart = DashResourceProvider.getTime(1);
-                bool flag7 = this.m_specialAnim == 0;
-                if (flag7)
+                if (this.m_specialAnim == 0)
                 {
                     this.velX = 0;
                 }
@@ -2432,8 +2194,7 @@ namespace Castlevania_OoS
         public virtual AEERect getPos()
         {
             AEERect result = new AEERect(this.pos);
-            bool flag = this.m_legAnim == 8 && this.m_torsoAnim != 24 && this.onGround;
-            if (flag)
+            if (this.m_legAnim == EAS_LEG_KNEEL && this.m_torsoAnim != EAS_TORSO_DEAD && this.onGround)
             {
                 result.y += this.m_imgLegs.Height / 2;
                 result.dy -= this.m_imgLegs.Height / 2;
@@ -2444,68 +2205,60 @@ namespace Castlevania_OoS
         public virtual void calculateStats()
         {
             playerStats pStats = this.m_pStats;
-            pStats.maxHP = (short)(9 * (int)pStats.stamina);
-            pStats.maxMP = (short)(3 * (int)pStats.intelligence);
+            pStats.maxHP = (short)(9 * pStats.stamina);
+            pStats.maxMP = (short)(3 * pStats.intelligence);
             this.calculateEquipStats();
         }
 
         public virtual void calculateEquipStats()
         {
             playerStats pStats = this.m_pStats;
-            pStats.attackPower = (short)((int)pStats.strength + this.m_weapon.damage);
-            bool flag = pStats.attackPower < 1;
-            if (flag)
+            pStats.attackPower = (short)(pStats.strength + this.m_weapon.damage);
+            if (pStats.attackPower < 1)
             {
                 pStats.attackPower = 1;
             }
-            pStats.damageReduction = (short)((int)pStats.defense / 2);
+            pStats.damageReduction = (short)(pStats.defense / 2);
         }
 
         public virtual void hit(int damage)
         {
-            bool flag = this.m_torsoAnim != 6 && !this.Invulnerable && this.m_bubbleTimer < 0L;
-            if (flag)
+            if (this.m_torsoAnim != EAS_TORSO_HIT && !this.Invulnerable && this.m_bubbleTimer < 0L)
             {
                 int damageU = damage;
-                bool flag2 = this.m_gamblerTimer > 0L && !this.GamblorAttackBuff;
-                if (flag2)
+                if (this.m_gamblerTimer > 0L && !this.GamblorAttackBuff)
                 {
                     damageU = damageU * 2 / 3;
                 }
                 playerStats pStats = this.m_pStats;
-                int reducedDamage = damageU * (int)pStats.damageReduction / 100;
+                int reducedDamage = damageU * pStats.damageReduction / 100;
                 damageU -= reducedDamage;
-                bool flag3 = damageU < 1;
-                if (flag3)
+                if (damageU < 1)
                 {
                     damageU = 1;
                 }
                 pStats.currHP -= damageU;
-                bool flag5 = this.m_torsoAnim == 30;
-                if (flag5)
+                if (this.m_torsoAnim == EAS_TORSO_SLIDE)
                 {
-                    this.pos.y -= (int)this.TILE_SIZE * 2;
-                    this.pos.dy += (int)this.TILE_SIZE * 2;
-                    this.pos.dx -= (int)this.TILE_SIZE * 2;
-                    bool facingRight = this.facingRight;
-                    if (facingRight)
+                    this.pos.y -= this.TILE_SIZE * 2;
+                    this.pos.dy += this.TILE_SIZE * 2;
+                    this.pos.dx -= this.TILE_SIZE * 2;
+                    if (this.facingRight)
                     {
-                        this.pos.x += (int)this.TILE_SIZE * 2;
+                        this.pos.x += this.TILE_SIZE * 2;
                     }
                     this.m_slideVel = 0;
                 }
-                bool flag6 = this.m_backdashVel != 0;
-                if (flag6)
+                if (this.m_backdashVel != 0)
                 {
                     this.m_backdashVel = 0;
                 }
-                bool flag7 = (int)pStats.currHP <= 0;
-                if (flag7)
+                if (pStats.currHP <= 0)
                 {
                     pStats.currHP = 0;
                     this.m_stoneTimer = -1L;
                     int expLoss = 0;
-                    int levelXPNeed = this.m_toLevel[System.Math.Min((int)this.m_pStats.level, 8)] - ((this.m_pStats.level == 0) ? 0 : this.m_toLevel[(int)(this.m_pStats.level - 1)]);
+                    int levelXPNeed = this.m_toLevel[System.Math.Min(this.m_pStats.level, 8)] - ((this.m_pStats.level == 0) ? 0 : this.m_toLevel[this.m_pStats.level - 1]);
                     bool flag8 = this.m_pStats.level < 4;
                     int percentage;
                     if (flag8)
@@ -2514,8 +2267,7 @@ namespace Castlevania_OoS
                     }
                     else
                     {
-                        bool flag9 = this.m_pStats.level >= 4 && this.m_pStats.level < 8;
-                        if (flag9)
+                        if (this.m_pStats.level >= 4 && this.m_pStats.level < 8)
                         {
                             percentage = 15;
                         }
@@ -2527,25 +2279,22 @@ namespace Castlevania_OoS
                     expLoss = levelXPNeed * percentage / 100;
                     playerStats pStats2 = this.m_pStats;
                     pStats2.currXP -= (short)expLoss;
-                    bool flag10 = (int)pStats2.currXP <= ((this.m_pStats.level == 0) ? 0 : this.m_toLevel[(int)(this.m_pStats.level - 1)]);
-                    if (flag10)
+                    if (pStats2.currXP <= ((this.m_pStats.level == 0) ? 0 : this.m_toLevel[this.m_pStats.level - 1]))
                     {
-                        pStats2.currXP = (short)((this.m_pStats.level == 0) ? 0 : this.m_toLevel[(int)(this.m_pStats.level - 1)]);
+                        pStats2.currXP = (short)((this.m_pStats.level == 0) ? 0 : this.m_toLevel[this.m_pStats.level - 1]);
                     }
-                    this.m_torsoAnim = 24;
-                    this.m_legAnim = 12;
+                    this.m_torsoAnim = EAS_TORSO_DEAD;
+                    this.m_legAnim = EAS_LEG_IDLE;
                     this.m_kneelTimer = -1L;
                     this.m_specialAnim = 0;
                     this.velX = 0;
-                    bool flag11 = this.pos.dx < this.m_imgTorso.Width * 2;
-                    if (flag11)
+                    if (this.pos.dx < this.m_imgTorso.Width * 2)
                     {
                         int offset = this.m_imgTorso.Width * 2 - this.pos.dx;
                         this.pos.dx += offset;
                         this.pos.x -= offset / 2;
                     }
-                    bool flag12 = this.pos.dy > this.m_imgTorso.Height;
-                    if (flag12)
+                    if (this.pos.dy > this.m_imgTorso.Height)
                     {
                         int offset2 = this.pos.dy - this.m_imgTorso.Height;
                         this.pos.y += offset2;
@@ -2554,11 +2303,9 @@ namespace Castlevania_OoS
                 }
                 else
                 {
-                    bool flag13 = this.m_torsoAnim >= 7 && this.m_torsoAnim <= 20;
-                    if (flag13)
+                    if (this.m_torsoAnim >= EAS_TORSO_ATTACK1 && this.m_torsoAnim <= EAS_TORSO_OH_ATTACK5b)
                     {
-                        bool flag14 = !this.bUnderAnimation;
-                        if (flag14)
+                        if (!this.bUnderAnimation)
                         {
                             this.m_animSpeed = 1L;
                         }
@@ -2567,16 +2314,14 @@ namespace Castlevania_OoS
                             this.m_animSpeed = 100L;
                         }
                     }
-                    this.m_torsoAnim = 6;
-                    bool walkingOnStairs = this.m_walkingOnStairs;
-                    if (walkingOnStairs)
+                    this.m_torsoAnim = EAS_TORSO_HIT;
+                    if (this.m_walkingOnStairs)
                     {
                         this.m_stopOnStairs = true;
                     }
                     this.m_tAnimStart = DashResourceProvider.getTime(1);
                     this.m_kneelTimer = -1L;
-                    bool flag15 = this.m_maingameState.m_boss != null;
-                    if (flag15)
+                    if (this.m_maingameState.m_boss != null)
                     {
                         DashResourceProvider.playSound(SPDefines_Fields.SE_13, 1, true);
                     }
@@ -2584,18 +2329,16 @@ namespace Castlevania_OoS
                     {
                         DashResourceProvider.playSound(SPDefines_Fields.SE_8, 1, true);
                     }
-                    bool flag16 = !this.m_onStairs;
-                    if (flag16)
+                    if (!this.m_onStairs)
                     {
-                        this.m_legAnim = 12;
-                        bool facingRight2 = this.facingRight;
-                        if (facingRight2)
+                        this.m_legAnim = EAS_LEG_IDLE;
+                        if (this.facingRight)
                         {
-                            this.velX = -((int)this.TILE_SIZE / 8);
+                            this.velX = -(this.TILE_SIZE / 8);
                         }
                         else
                         {
-                            this.velX = (int)this.TILE_SIZE / 8;
+                            this.velX = this.TILE_SIZE / 8;
                         }
                         this.camOffset = 0;
                     }
@@ -2606,7 +2349,7 @@ namespace Castlevania_OoS
         public virtual void stamPlus()
         {
             playerStats pStats = this.m_pStats;
-            pStats.stamina = (sbyte)((int)pStats.stamina + 5);
+            pStats.stamina = (sbyte)(pStats.stamina + 5);
             this.calculateStats();
             this.m_pStats.currHP = this.m_pStats.maxHP;
         }
@@ -2614,15 +2357,14 @@ namespace Castlevania_OoS
         public virtual void intPlus()
         {
             playerStats pStats = this.m_pStats;
-            pStats.intelligence = (sbyte)((int)pStats.intelligence + 5);
+            pStats.intelligence = (sbyte)(pStats.intelligence + 5);
             this.calculateStats();
             this.m_pStats.currMP = this.m_pStats.maxMP;
         }
 
         public virtual void switchWeapon(int weaponID)
         {
-            bool flag = weaponID >= 9;
-            if (!flag)
+            if (weaponID < 9)
             {
                 int[][] weapons = new int[][]
                 {
@@ -2648,16 +2390,16 @@ namespace Castlevania_OoS
                     "VJAYA",
                     "CRISSAEGRIM"
                 };
-                weapons[0][(int)22] = SPDefines_Fields.IMG_WEAPON_LEATHERWHIP;
-                weapons[1][(int)22] = SPDefines_Fields.IMG_WEAPON_FLAMEWHIP;
-                weapons[2][(int)22] = SPDefines_Fields.IMG_WEAPON_HOLYWHIP;
-                weapons[3][(int)22] = SPDefines_Fields.IMG_WEAPON_PLATINUMBLADE;
-                weapons[4][(int)22] = SPDefines_Fields.IMG_WEAPON_DEMONSWORD;
-                weapons[5][(int)22] = SPDefines_Fields.IMG_WEAPON_LIGHTNINGHAMMER;
-                weapons[6][(int)22] = SPDefines_Fields.IMG_WEAPON_MURAMASA;
-                weapons[7][(int)22] = SPDefines_Fields.IMG_WEAPON_VJAYA;
-                weapons[8][(int)22] = SPDefines_Fields.IMG_WEAPON_CRISSAEGRIM;
-                int[] wep = weapons[(int)weaponID];
+                weapons[0][22] = SPDefines_Fields.IMG_WEAPON_LEATHERWHIP;
+                weapons[1][22] = SPDefines_Fields.IMG_WEAPON_FLAMEWHIP;
+                weapons[2][22] = SPDefines_Fields.IMG_WEAPON_HOLYWHIP;
+                weapons[3][22] = SPDefines_Fields.IMG_WEAPON_PLATINUMBLADE;
+                weapons[4][22] = SPDefines_Fields.IMG_WEAPON_DEMONSWORD;
+                weapons[5][22] = SPDefines_Fields.IMG_WEAPON_LIGHTNINGHAMMER;
+                weapons[6][22] = SPDefines_Fields.IMG_WEAPON_MURAMASA;
+                weapons[7][22] = SPDefines_Fields.IMG_WEAPON_VJAYA;
+                weapons[8][22] = SPDefines_Fields.IMG_WEAPON_CRISSAEGRIM;
+                int[] wep = weapons[weaponID];
                 int cIdx = 0;
                 this.m_weapon.frameWidth = wep[cIdx++];
                 this.m_weapon.frameHeight = wep[cIdx++];
@@ -2681,9 +2423,8 @@ namespace Castlevania_OoS
                 this.m_weapon.speed = wep[cIdx++];
                 this.m_weapon.type = wep[cIdx++];
                 this.m_weapon.damage = wep[cIdx++];
-                this.m_weapon.name = weaponNames[(int)weaponID];
-                bool flag2 = (int)this.TILE_SIZE == 8;
-                if (flag2)
+                this.m_weapon.name = weaponNames[weaponID];
+                if (this.TILE_SIZE == 8)
                 {
                     this.m_weapon.frameWidth /= 2;
                     this.m_weapon.frameHeight /= 2;
@@ -2710,15 +2451,13 @@ namespace Castlevania_OoS
             }
             else
             {
-                bool flag2 = this.m_inventory[itemID] <= 0;
-                if (flag2)
+                if (this.m_inventory[itemID] <= 0)
                 {
                     result = false;
                 }
                 else
                 {
-                    bool flag3 = this.Silenced && itemID >= 12 && itemID <= 20;
-                    if (flag3)
+                    if (this.Silenced && itemID >= 12 && itemID <= 20)
                     {
                         result = false;
                     }
@@ -2748,10 +2487,10 @@ namespace Castlevania_OoS
                                 this.m_pStats.currHP += (short)(this.MaxHealth / 3);
                                 break;
                             case 7:
-                                this.m_pStats.currHP += (short)((sbyte)50);
+                                this.m_pStats.currHP += 50;
                                 break;
                             case 8:
-                                this.m_pStats.currMP += (short)((sbyte)25);
+                                this.m_pStats.currMP += 25;
                                 break;
                             case 9:
                                 this.m_pStats.currHP += (short)this.MaxHealth;
@@ -2792,21 +2531,17 @@ namespace Castlevania_OoS
                                 break;
 
                         }
-                        bool flag4 = this.Health > this.MaxHealth;
-                        if (flag4)
+                        if (this.Health > this.MaxHealth)
                         {
                             this.m_pStats.currHP = (short)this.MaxHealth;
                         }
-                        bool flag5 = this.Mana > this.MaxMana;
-                        if (flag5)
+                        if (this.Mana > this.MaxMana)
                         {
                             this.m_pStats.currMP = (short)this.MaxMana;
                         }
-                        bool flag6 = itemID > 11;
-                        if (flag6)
+                        if (itemID > 11)
                         {
-                            bool flag7 = (int)this.m_pStats.currMP < this.m_magix[this.m_projectile].cost;
-                            if (flag7)
+                            if (this.m_pStats.currMP < this.m_magix[this.m_projectile].cost)
                             {
                                 result = false;
                                 return result;
@@ -2822,8 +2557,7 @@ namespace Castlevania_OoS
 
         public virtual void useItem()
         {
-            bool flag = this.m_offhand > 11;
-            if (flag)
+            if (this.m_offhand > 11)
             {
                 this.m_maingameState.addProjectile(this.useOffhand());
             }
@@ -2842,7 +2576,7 @@ namespace Castlevania_OoS
 
         protected internal virtual bool drawAttacking(GraphicsEngine g, int offsetX, int offsetY)
         {
-            bool flag = this.m_torsoAnim < 7 || this.m_torsoAnim > 20;
+            bool flag = this.m_torsoAnim < EAS_TORSO_ATTACK1 || this.m_torsoAnim > EAS_TORSO_OH_ATTACK5b;
             bool result;
             if (flag)
             {
@@ -2851,70 +2585,59 @@ namespace Castlevania_OoS
             else
             {
                 int attackEndPoint = 0;
-                bool flag2 = this.m_weapon.type == 0;
-                if (flag2)
+                if (this.m_weapon.type == EWT_FOWARDSLASH)
                 {
                     attackEndPoint = 7;
                 }
                 else
                 {
-                    bool flag3 = this.m_weapon.type == 1;
-                    if (flag3)
+                    if (this.m_weapon.type == EWT_OVERHEAD)
                     {
                         attackEndPoint = 13;
                     }
                 }
                 int arrowAnim = this.m_torsoAnim - attackEndPoint;
-                bool flag4 = this.m_weapon.type == 0;
-                if (flag4)
+                if (this.m_weapon.type == EWT_FOWARDSLASH)
                 {
-                    bool flag5 = this.m_torsoAnim > 9;
-                    if (flag5)
+                    if (this.m_torsoAnim > EAS_TORSO_ATTACK3)
                     {
                         arrowAnim--;
                     }
                 }
                 else
                 {
-                    bool flag6 = this.m_weapon.type == 1;
-                    if (flag6)
+                    if (this.m_weapon.type == EWT_OVERHEAD)
                     {
-                        bool flag7 = this.m_torsoAnim > 15;
-                        if (flag7)
+                        if (this.m_torsoAnim > EAS_TORSO_OH_ATTACK3)
                         {
                             arrowAnim--;
                         }
-                        bool flag8 = this.m_torsoAnim > 17;
-                        if (flag8)
+                        if (this.m_torsoAnim > EAS_TORSO_OH_ATTACK4)
                         {
                             arrowAnim--;
                         }
-                        bool flag9 = this.m_torsoAnim > 19;
-                        if (flag9)
+                        if (this.m_torsoAnim > EAS_TORSO_OH_ATTACK5)
                         {
                             arrowAnim--;
                         }
                     }
                 }
-                bool facingRight = this.facingRight;
-                if (facingRight)
+                if (this.facingRight)
                 {
-                    this.m_imgTorso.draw(g, offsetX + this.pos.x, offsetY + this.pos.y, this.m_torsoAnim, 20);
-                    DashResourceProvider.getImage((int)this.m_weapon.imgID).draw(g, offsetX + this.pos.x + (int)this.m_weapon.frameOffsetsX[arrowAnim], offsetY + this.pos.y + (int)this.m_weapon.frameOffsetsY[arrowAnim], arrowAnim, 20);
-                    bool flag10 = this.m_torsoAnim == 9 || this.m_torsoAnim == 15 || this.m_torsoAnim == 17 || this.m_torsoAnim == 19;
-                    if (flag10)
+                    this.m_imgTorso.draw(g, offsetX + this.pos.x, offsetY + this.pos.y, this.m_torsoAnim, GraphicsEngine.LEFT | GraphicsEngine.TOP);
+                    DashResourceProvider.getImage(this.m_weapon.imgID).draw(g, offsetX + this.pos.x + this.m_weapon.frameOffsetsX[arrowAnim], offsetY + this.pos.y + this.m_weapon.frameOffsetsY[arrowAnim], arrowAnim, GraphicsEngine.LEFT | GraphicsEngine.TOP);
+                    if (this.m_torsoAnim == EAS_TORSO_ATTACK3 || this.m_torsoAnim == EAS_TORSO_OH_ATTACK3 || this.m_torsoAnim == EAS_TORSO_OH_ATTACK4 || this.m_torsoAnim == EAS_TORSO_OH_ATTACK5)
                     {
-                        this.m_imgTorso.draw(g, offsetX + this.pos.x + this.m_imgTorso.Width, offsetY + this.pos.y, this.m_torsoAnim + 1, 20);
+                        this.m_imgTorso.draw(g, offsetX + this.pos.x + this.m_imgTorso.Width, offsetY + this.pos.y, this.m_torsoAnim + 1, GraphicsEngine.LEFT | GraphicsEngine.TOP);
                     }
                 }
                 else
                 {
-                    this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y, this.m_torsoAnim, 20);
-                    DashResourceProvider.getImage((int)this.m_weapon.imgID).drawFlipped(g, offsetX + this.pos.x + this.pos.dx - (int)this.m_weapon.frameOffsetsX[arrowAnim], offsetY + this.pos.y + (int)this.m_weapon.frameOffsetsY[arrowAnim], arrowAnim, 24);
-                    bool flag11 = this.m_torsoAnim == 9 || this.m_torsoAnim == 15 || this.m_torsoAnim == 17 || this.m_torsoAnim == 19;
-                    if (flag11)
+                    this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x, offsetY + this.pos.y, this.m_torsoAnim, GraphicsEngine.LEFT | GraphicsEngine.TOP);
+                    DashResourceProvider.getImage(this.m_weapon.imgID).drawFlipped(g, offsetX + this.pos.x + this.pos.dx - this.m_weapon.frameOffsetsX[arrowAnim], offsetY + this.pos.y + this.m_weapon.frameOffsetsY[arrowAnim], arrowAnim, GraphicsEngine.TOP | GraphicsEngine.RIGHT);
+                    if (this.m_torsoAnim == EAS_TORSO_ATTACK3 || this.m_torsoAnim == EAS_TORSO_OH_ATTACK3 || this.m_torsoAnim == EAS_TORSO_OH_ATTACK4 || this.m_torsoAnim == EAS_TORSO_OH_ATTACK5)
                     {
-                        this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x - this.m_imgTorso.Width, offsetY + this.pos.y, this.m_torsoAnim + 1, 20);
+                        this.m_imgTorso.drawFlipped(g, offsetX + this.pos.x - this.m_imgTorso.Width, offsetY + this.pos.y, this.m_torsoAnim + 1, GraphicsEngine.LEFT | GraphicsEngine.TOP);
                     }
                 }
                 result = true;
@@ -2931,8 +2654,8 @@ namespace Castlevania_OoS
             this.m_magix[0].imgID = SPDefines_Fields.IMG_WEAPON_AXEOFPWNAGE;
             this.m_magix[0].animSpeed = 100;
             this.m_magix[0].loopingAnimation = true;
-            this.m_magix[0].initXVel = (int)this.TILE_SIZE * 2 / 4;
-            this.m_magix[0].initYVel = -(int)this.TILE_SIZE / 2;
+            this.m_magix[0].initXVel = this.TILE_SIZE * 2 / 4;
+            this.m_magix[0].initYVel = -this.TILE_SIZE / 2;
             this.m_magix[0].constantVel = false;
             this.m_magix[0].lifetime = 2000;
             this.m_magix[0].tail = false;
@@ -2945,7 +2668,7 @@ namespace Castlevania_OoS
             this.m_magix[1].imgID = SPDefines_Fields.IMG_MAGIC_ICEBOLT;
             this.m_magix[1].animSpeed = 100;
             this.m_magix[1].loopingAnimation = true;
-            this.m_magix[1].initXVel = (int)this.TILE_SIZE * 3 / 4;
+            this.m_magix[1].initXVel = this.TILE_SIZE * 3 / 4;
             this.m_magix[1].initYVel = 0;
             this.m_magix[1].constantVel = true;
             this.m_magix[1].lifetime = 2000;
@@ -2959,7 +2682,7 @@ namespace Castlevania_OoS
             this.m_magix[2].imgID = SPDefines_Fields.IMG_MAGIC_FIREBALL;
             this.m_magix[2].animSpeed = 100;
             this.m_magix[2].loopingAnimation = true;
-            this.m_magix[2].initXVel = (int)this.TILE_SIZE * 3 / 4;
+            this.m_magix[2].initXVel = this.TILE_SIZE * 3 / 4;
             this.m_magix[2].initYVel = 0;
             this.m_magix[2].constantVel = true;
             this.m_magix[2].lifetime = 2000;
@@ -2999,40 +2722,40 @@ namespace Castlevania_OoS
             this.m_magix[4].damage = 0;
             this.m_magix[4].name = "REFLECT";
             this.m_magix[5].imgID = SPDefines_Fields.IMG_MAGIC_LIGHTNING;
-            this.m_magix[5].animSpeed = (int)((short)150);
+            this.m_magix[5].animSpeed = 150;
             this.m_magix[5].loopingAnimation = false;
             this.m_magix[5].initXVel = 0;
             this.m_magix[5].initYVel = 0;
             this.m_magix[5].constantVel = true;
-            this.m_magix[5].lifetime = (int)((short)300);
+            this.m_magix[5].lifetime = 300;
             this.m_magix[5].tail = true;
             this.m_magix[5].tailColor = 9894655;
             this.m_magix[5].type = 0;
             this.m_magix[5].collideWithWorld = false;
             this.m_magix[5].cost = 0;
-            this.m_magix[5].damage = (int)((sbyte)35);
+            this.m_magix[5].damage = 35;
             this.m_magix[5].name = "LIGHTNING";
             this.m_magix[6].imgID = SPDefines_Fields.IMG_BOSS_SPOTFIRE;
-            this.m_magix[6].animSpeed = (int)((short)50);
+            this.m_magix[6].animSpeed = 50;
             this.m_magix[6].loopingAnimation = true;
             this.m_magix[6].initXVel = 0;
             this.m_magix[6].initYVel = 0;
             this.m_magix[6].constantVel = false;
-            this.m_magix[6].lifetime = (int)((short)300);
+            this.m_magix[6].lifetime = 300;
             this.m_magix[6].tail = false;
             this.m_magix[6].tailColor = 0;
             this.m_magix[6].type = 4;
             this.m_magix[6].collideWithWorld = false;
             this.m_magix[6].cost = 0;
-            this.m_magix[6].damage = (int)((sbyte)30);
+            this.m_magix[6].damage = 30;
             this.m_magix[6].name = "FIRE STORM";
             this.m_magix[7].imgID = SPDefines_Fields.IMG_MAGIC_CROSS;
-            this.m_magix[7].animSpeed = (int)((short)100);
+            this.m_magix[7].animSpeed = 100;
             this.m_magix[7].loopingAnimation = true;
-            this.m_magix[7].initXVel = (int)this.TILE_SIZE * 2 / 4;
+            this.m_magix[7].initXVel = this.TILE_SIZE * 2 / 4;
             this.m_magix[7].initYVel = 0;
             this.m_magix[7].constantVel = true;
-            this.m_magix[7].lifetime = (int)((short)4000);
+            this.m_magix[7].lifetime = 4000;
             this.m_magix[7].tail = false;
             this.m_magix[7].tailColor = 0;
             this.m_magix[7].type = 5;
@@ -3041,82 +2764,82 @@ namespace Castlevania_OoS
             this.m_magix[7].damage = 10;
             this.m_magix[7].name = "CROSS";
             this.m_magix[8].imgID = SPDefines_Fields.IMG_MAGIC_HEAL;
-            this.m_magix[8].animSpeed = (int)((short)100);
+            this.m_magix[8].animSpeed = 100;
             this.m_magix[8].loopingAnimation = false;
             this.m_magix[8].initXVel = 0;
             this.m_magix[8].initYVel = 0;
             this.m_magix[8].constantVel = true;
-            this.m_magix[8].lifetime = (int)((short)2000);
+            this.m_magix[8].lifetime = 2000;
             this.m_magix[8].tail = false;
             this.m_magix[8].tailColor = 0;
             this.m_magix[8].type = 4;
             this.m_magix[8].collideWithWorld = false;
             this.m_magix[8].cost = 0;
-            this.m_magix[8].damage = (int)((sbyte)80);
+            this.m_magix[8].damage = 80;
             this.m_magix[8].name = "HEAL";
             this.m_magix[9].imgID = SPDefines_Fields.IMG_MAGIC_METEOR;
-            this.m_magix[9].animSpeed = (int)((short)100);
+            this.m_magix[9].animSpeed = 100;
             this.m_magix[9].loopingAnimation = false;
             this.m_magix[9].initXVel = 0;
             this.m_magix[9].initYVel = 0;
             this.m_magix[9].constantVel = true;
-            this.m_magix[9].lifetime = (int)((short)20000);
+            this.m_magix[9].lifetime = 20000;
             this.m_magix[9].tail = false;
             this.m_magix[9].tailColor = 0;
             this.m_magix[9].type = 4;
             this.m_magix[9].collideWithWorld = true;
             this.m_magix[9].cost = 0;
-            this.m_magix[9].damage = (int)((sbyte)80);
+            this.m_magix[9].damage = 80;
             this.m_magix[9].name = "METEOR";
             this.m_magix[10].imgID = SPDefines_Fields.IMG_MAGIC_DOVES;
-            this.m_magix[10].animSpeed = (int)((short)50);
+            this.m_magix[10].animSpeed = 50;
             this.m_magix[10].loopingAnimation = true;
-            this.m_magix[10].initXVel = (int)this.TILE_SIZE * 2 / 4;
+            this.m_magix[10].initXVel = this.TILE_SIZE * 2 / 4;
             this.m_magix[10].initYVel = 0;
             this.m_magix[10].constantVel = true;
-            this.m_magix[10].lifetime = (int)((short)4000);
+            this.m_magix[10].lifetime = 4000;
             this.m_magix[10].tail = false;
             this.m_magix[10].tailColor = 0;
             this.m_magix[10].type = 8;
             this.m_magix[10].collideWithWorld = false;
             this.m_magix[10].cost = 12;
-            this.m_magix[10].damage = (int)((sbyte)22);
+            this.m_magix[10].damage = 22;
             this.m_magix[10].name = "DOVES";
             this.m_magix[11].imgID = SPDefines_Fields.IMG_MAGIC_SACREDCROSS;
-            this.m_magix[11].animSpeed = (int)((short)100);
+            this.m_magix[11].animSpeed = 100;
             this.m_magix[11].loopingAnimation = true;
-            this.m_magix[11].initXVel = (int)this.TILE_SIZE * 2 / 4;
-            this.m_magix[11].initYVel = -(int)this.TILE_SIZE / 8;
+            this.m_magix[11].initXVel = this.TILE_SIZE * 2 / 4;
+            this.m_magix[11].initYVel = -this.TILE_SIZE / 8;
             this.m_magix[11].constantVel = true;
-            this.m_magix[11].lifetime = (int)((short)4000);
+            this.m_magix[11].lifetime = 4000;
             this.m_magix[11].tail = false;
             this.m_magix[11].tailColor = 0;
             this.m_magix[11].type = 10;
             this.m_magix[11].collideWithWorld = false;
             this.m_magix[11].cost = 7;
-            this.m_magix[11].damage = (int)((sbyte)20);
+            this.m_magix[11].damage = 20;
             this.m_magix[11].name = "SACRED CROSS";
             this.m_magix[12].imgID = SPDefines_Fields.IMG_MAGIC_GAMBLER;
-            this.m_magix[12].animSpeed = (int)((short)75);
+            this.m_magix[12].animSpeed = 75;
             this.m_magix[12].loopingAnimation = true;
             this.m_magix[12].initXVel = 0;
             this.m_magix[12].initYVel = 0;
             this.m_magix[12].constantVel = true;
-            this.m_magix[12].lifetime = (int)((short)2000);
+            this.m_magix[12].lifetime = 2000;
             this.m_magix[12].tail = false;
             this.m_magix[12].tailColor = 0;
             this.m_magix[12].type = 4;
             this.m_magix[12].collideWithWorld = false;
             this.m_magix[12].cost = 0;
-            this.m_magix[12].damage = (int)((sbyte)1);
+            this.m_magix[12].damage = 1;
             this.m_magix[12].name = "GAMBLER";
             this.m_magix[13].imgID = SPDefines_Fields.IMG_MAGIC_FIREBALL;
-            this.m_magix[13].animSpeed = (int)((short)100);
+            this.m_magix[13].animSpeed = 100;
             this.m_magix[13].loopingAnimation = false;
-            this.m_magix[13].initXVel = (int)this.TILE_SIZE / 8;
+            this.m_magix[13].initXVel = this.TILE_SIZE / 8;
             this.m_magix[13].initYVel = 0;
             this.m_magix[13].constantVel = true;
-            this.m_magix[13].lifetime = (int)((short)5000);
+            this.m_magix[13].lifetime = 5000;
             this.m_magix[13].tail = false;
             this.m_magix[13].tailColor = 0;
             this.m_magix[13].type = 4;
@@ -3128,38 +2851,34 @@ namespace Castlevania_OoS
 
         protected internal virtual void doSlide()
         {
-            bool flag = this.m_specialAnim == 0 && this.m_torsoAnim <= 5;
-            if (flag)
+            if (this.m_specialAnim == 0 && this.m_torsoAnim <= EAS_TORSO_WALK6)
             {
-                this.m_torsoAnim = 28;
-                this.m_legAnim = 12;
+                this.m_torsoAnim = EAS_TORSO_IDLE;
+                this.m_legAnim = EAS_LEG_IDLE;
                 this.m_tAnimStart = DashResourceProvider.getTime(1);
                 this.velX = 0;
             }
             AEERect slideCheck = new AEERect(this.pos);
-            slideCheck.y += (int)this.TILE_SIZE * 2;
-            slideCheck.dy -= (int)this.TILE_SIZE * 2 + 1;
-            slideCheck.dx += (int)this.TILE_SIZE * 2 - 1;
-            bool flag2 = !this.facingRight;
-            if (flag2)
+            slideCheck.y += this.TILE_SIZE * 2;
+            slideCheck.dy -= this.TILE_SIZE * 2 + 1;
+            slideCheck.dx += this.TILE_SIZE * 2 - 1;
+            if (!this.facingRight)
             {
-                slideCheck.x -= (int)this.TILE_SIZE * 2;
+                slideCheck.x -= this.TILE_SIZE * 2;
             }
-            bool flag3 = this.m_maingameState.m_world.QueryStaticCollision(slideCheck, 19);
-            if (!flag3)
+            if (!this.m_maingameState.m_world.QueryStaticCollision(slideCheck, 19))
             {
-                this.m_slideVel = (int)this.TILE_SIZE + (int)this.TILE_SIZE / 4;
+                this.m_slideVel = this.TILE_SIZE + this.TILE_SIZE / 4;
                 this.m_slideTimer = DashResourceProvider.getTime(1);
-                this.m_torsoAnim = 30;
-                this.m_legAnim = 10;
-                this.pos.y += (int)this.TILE_SIZE * 2;
-                this.pos.dy -= (int)this.TILE_SIZE * 2;
-                this.pos.dx += (int)this.TILE_SIZE * 2;
+                this.m_torsoAnim = EAS_TORSO_SLIDE;
+                this.m_legAnim = EAS_LEG_SLIDE1;
+                this.pos.y += this.TILE_SIZE * 2;
+                this.pos.dy -= this.TILE_SIZE * 2;
+                this.pos.dx += this.TILE_SIZE * 2;
                 this.m_kneelTimer = -1L;
-                bool flag4 = !this.facingRight;
-                if (flag4)
+                if (!this.facingRight)
                 {
-                    this.pos.x -= (int)this.TILE_SIZE * 2;
+                    this.pos.x -= this.TILE_SIZE * 2;
                 }
             }
         }

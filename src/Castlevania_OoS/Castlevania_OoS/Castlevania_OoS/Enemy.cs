@@ -338,7 +338,7 @@ namespace Castlevania_OoS
 			m_blockTimer = DashResourceProvider.getTime(1);
 			
 			m_dead = false;
-			if (m_numAnims[0] != 0)
+			if (m_numAnims[ENA_SPAWN] != 0)
 			{
 				m_AnimState = ENA_SPAWN;
 			}
@@ -1496,11 +1496,11 @@ namespace Castlevania_OoS
 			{
 				if (facingRight)
 				{
-					m_imgEnemy.draw(g, offsetX + pos.x, offsetY + pos.y, m_Anim, 20);
+					m_imgEnemy.draw(g, offsetX + pos.x, offsetY + pos.y, m_Anim, GraphicsEngine.LEFT | GraphicsEngine.TOP);
 				}
 				else
 				{
-					m_imgEnemy.drawFlipped(g, offsetX + pos.x, offsetY + pos.y, m_Anim, 20);
+					m_imgEnemy.drawFlipped(g, offsetX + pos.x, offsetY + pos.y, m_Anim, GraphicsEngine.LEFT | GraphicsEngine.TOP);
 				}
 			}
 		}
@@ -1703,16 +1703,16 @@ namespace Castlevania_OoS
 		
 		public virtual void  gotoState(int state)
 		{
-			int pos = 0;
+			int frame = 0;
 			int c;
 			
 			for (c = 0;c <= state - 1; c++)
 			{
-				pos += m_numAnims[c];
+				frame += m_numAnims[c];
 			}
 			
 			m_AnimState = state;
-			m_Anim = (sbyte)pos;
+			m_Anim = (sbyte)frame;
 			m_tAnimStart = DashResourceProvider.getTime(1);
 		}
 		
