@@ -1681,7 +1681,7 @@ namespace Castlevania_OoS
 					
 					m_blinkTimer = -1;
 					
-					EntityContainer newPowerUp = new EntityContainer(2, m_maingameState.getDrop(m_dropType), SPDefines_Fields.IMG_ENT_POWERUPS);
+					EntityContainer newPowerUp = new EntityContainer(EntityContainer.KIND_POWERUP, m_maingameState.getDrop(m_dropType), SPDefines_Fields.IMG_ENT_POWERUPS);
 					
 					newPowerUp.pos.x = pos.x;
 					newPowerUp.pos.y = pos.y;

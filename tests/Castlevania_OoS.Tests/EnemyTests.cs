@@ -151,7 +151,7 @@ namespace Castlevania_OoS.Tests
         {
             // a throwing axe (item 26) lies at the player's feet, a zombie stands 4 tiles ahead
             gs_SideScrolling level = Arena(4, 0, "enemy 0 8 9 9 0 1 -1 0");
-            EntityContainer axe = new EntityContainer(2, 26, SPDefines_Fields.IMG_ENT_POWERUPS);
+            EntityContainer axe = new EntityContainer(EntityContainer.KIND_POWERUP, 26, SPDefines_Fields.IMG_ENT_POWERUPS);
             axe.pos.x = 5 * T;
             axe.pos.y = 10 * T;
             level.m_world.m_powerUps.Add(axe);
