@@ -383,7 +383,7 @@ namespace Castlevania_OoS
             else
             {
                 box.y = m_visibleArea.y + m_visibleArea.dy - 25;
-                box.dy = (short)35;
+                box.dy = 35;
             }
             m_text = new DashScrollableText(box, 0xFFFF, 0x0000, font);
             m_text.Align = 17;
@@ -551,8 +551,6 @@ namespace Castlevania_OoS
             }
             catch (System.Exception e)
             {
-                int x123 = 0;
-                x123++;
             }
             m_txtScript.Add(x);
             if (startTime > m_finalTime)
@@ -624,7 +622,7 @@ namespace Castlevania_OoS
                 {
                     AEERect r = img.rect.area;
                     g.setColor(img.rect.color);
-                        g.fillRect((int)(r.x), (int)(r.y), (int)(r.dx), (int)(r.dy));
+                        g.fillRect(r.x, r.y, r.dx, r.dy);
                 }
                 else if (img.type == EIST_SSWOBJ || img.type == EIST_AVATOR_SCENE_1 || img.type == EIST_AVATOR_SCENE_2)
                 {
@@ -669,8 +667,6 @@ namespace Castlevania_OoS
         catch (System.Exception ew)
         {
             m_renderQue.Clear();
-            int x1 = 9;
-            x1++;
         }
         }
 
@@ -699,8 +695,6 @@ namespace Castlevania_OoS
                 }
                 catch (System.Exception e)
                 {
-                    int x2 = 0;
-                    x2++;
                 }
 
                 try
@@ -720,8 +714,6 @@ namespace Castlevania_OoS
                                 }
                                 catch (System.Exception e)
                                 {
-                                    int x3 = 0;
-                                    x3++;
                                 }
                                 i--;
                                 continue;
@@ -730,8 +722,6 @@ namespace Castlevania_OoS
                 }
                 catch (System.Exception e)
                 {
-                    int x5 = 2;
-                    x5++;
                 }
 
                 try
@@ -804,7 +794,7 @@ namespace Castlevania_OoS
                                     bNum = x.rect.bS - (int)(lNum);
 
 
-                                r.rect.color = (int)((rNum << 16) + (gNum << 8) + bNum);
+                                r.rect.color = (rNum << 16) + (gNum << 8) + bNum;
 
 
                                 wDif = (x.rect.wS > x.rect.wE) ? x.rect.wS - x.rect.wE : x.rect.wE - x.rect.wS;
@@ -824,7 +814,7 @@ namespace Castlevania_OoS
                                     height = x.rect.hS - (int)(lNum);
 
 
-                                r.rect.area = new AEERect((int)r.pos[0], (int)r.pos[1], width, height);
+                                r.rect.area = new AEERect(r.pos[0], r.pos[1], width, height);
                                 break;
                             case EIST_SSWORLD:
                                 //see render code
@@ -859,8 +849,8 @@ namespace Castlevania_OoS
                                 {
                                     if (r.ssWObj.obj.ToString().Equals("AvatorSimon") || x.ssWObj.obj.GetType() == typeof(AvatarSimon))
                                     {
-                                        ((AvatarSimon)r.ssWObj.obj).m_legAnim = 12;
-                                        ((AvatarSimon)r.ssWObj.obj).m_torsoAnim = 28;
+                                        ((AvatarSimon)r.ssWObj.obj).m_legAnim = AvatarSimon.EAS_LEG_IDLE;
+                                        ((AvatarSimon)r.ssWObj.obj).m_torsoAnim = AvatarSimon.EAS_TORSO_IDLE;
                                         
                                   }
                                 }
@@ -884,8 +874,6 @@ namespace Castlevania_OoS
                 }
                 catch (System.Exception e)
                 {
-                    int x5 = 3;
-                    x5++;
                 }
             }
             //reorder all the objects by Z layer
@@ -909,8 +897,6 @@ namespace Castlevania_OoS
             }
             catch (System.Exception e)
             {
-                int x4 = 4;
-                x4++;
             }
 
             try
@@ -930,8 +916,6 @@ namespace Castlevania_OoS
             }
             catch (System.Exception e)
             {
-                int x4 = 5;
-                x4++;
             }
 
             //get any text that needs to be placed.
@@ -960,8 +944,6 @@ namespace Castlevania_OoS
             }
             catch (Exception e)
             {
-                int x5 = 7;
-                x5++;
             }
 
 
@@ -983,8 +965,6 @@ namespace Castlevania_OoS
             }
             catch (Exception e)
             {
-                int x6 = 8;
-                x6++;
             }
 
 
@@ -1018,7 +998,7 @@ namespace Castlevania_OoS
 
         public virtual bool KeyPressed(int key)
         {
-            if (key == 4)
+            if (key == DashEngine.KEY_SELECT)
             {
                 long currTime = DashResourceProvider.AppTime - m_startTime;
                 if (m_holdForUserInput)
@@ -1031,7 +1011,7 @@ namespace Castlevania_OoS
                     m_userOverride = true;
                 }
             }
-            else if (key == 7)
+            else if (key == DashEngine.KEY_CLR)
             {
                 m_handler.RequestStateChange(m_cnclState);
                 return true;

@@ -297,7 +297,7 @@ namespace Castlevania_OoS
                     Stylus_CurrState = Stylus_MainMenu;
                     
                     AEERect rect = new AEERect();
-                    rect.dx = m_pFont.Width * GSMS_Highscores;
+                    rect.dx = m_pFont.Width * 12;
                     rect.dy = m_pFont.Height + 6;
 					rect.y = (DashResourceProvider.ScreenHeight * 3 / 4) - rect.dy / 2;
 					if(rect.y < m_logo.Height + 25)
@@ -368,7 +368,7 @@ namespace Castlevania_OoS
                     DashStylus.InitMenuArray();
                     Stylus_CurrState = Stylus_OptionsMenu;
                     AEERect rect2 = new AEERect();
-					rect2.dx = m_pFont.Width * GSMS_Newfeature;
+					rect2.dx = m_pFont.Width * 11;
 					rect2.dy = m_pFont.Height * 3 + 9;
 					rect2.x = DashResourceProvider.ScreenWidth / 2 - rect2.dx / 2;
 					rect2.y = DashResourceProvider.ScreenHeight / 2 - rect2.dy / 2;
@@ -380,7 +380,7 @@ namespace Castlevania_OoS
                     DashStylus.InitMenuArray();
                     Stylus_CurrState = Stylus_DeathMenu;
                     AEERect rect3 = new AEERect();
-					rect3.dx = m_pFont.Width * GSMS_Newfeature;
+					rect3.dx = m_pFont.Width * 11;
 					rect3.dy = m_pFont.Height * 7;
 					rect3.y = DashResourceProvider.ScreenHeight / 2 - rect3.dy / 2;
 					rect3.x = DashResourceProvider.ScreenWidth / 2 - rect3.dx / 2;
@@ -399,7 +399,7 @@ namespace Castlevania_OoS
                     SaveGame saveGame = ((Switcher)m_handler).m_savedGame;
                     m_timeAttackMode = (saveGame.mode == 1);
                     AEERect rect4 = new AEERect();
-                    rect4.dx = m_pFont.Width * GSMS_Newfeature;
+                    rect4.dx = m_pFont.Width * 11;
 					rect4.dy = m_pFont.Height * 7;
 					rect4.y = DashResourceProvider.ScreenHeight / 2 - rect4.dy / 2;
 					rect4.x = DashResourceProvider.ScreenWidth / 2 - rect4.dx / 2;
@@ -414,7 +414,7 @@ namespace Castlevania_OoS
                     Stylus_CurrState = Stylus_UnlockitemsMenu;
                      SaveGame saveGame2 = ((Switcher)m_handler).m_savedGame;
                      AEERect rect5 = new AEERect();
-                     rect5.dx = m_pFont.Width * GSMS_Newfeature;
+                     rect5.dx = m_pFont.Width * 11;
                      rect5.dy = m_pFont.Height * 7;
                      rect5.y = DashResourceProvider.ScreenHeight / 2 - rect5.dy / 2;
                      rect5.x = DashResourceProvider.ScreenWidth / 2 - rect5.dx / 2;
@@ -429,13 +429,13 @@ namespace Castlevania_OoS
                     DashStylus.InitMenuArray();
                     Stylus_CurrState = Stylus_InputNameMenu;
                     AEERect rect6 = new AEERect();
-					rect6.dx = m_pFont.Width * GSMS_QuitConfirm;
-					rect6.dy = m_pFont.Height * GSMS_Newfeature;
+					rect6.dx = m_pFont.Width * 15;
+					rect6.dy = m_pFont.Height * 11;
 					rect6.y = DashResourceProvider.ScreenHeight / 2 - rect6.dy / 2;
 					rect6.x = DashResourceProvider.ScreenWidth / 2 - rect6.dx / 2;
 					
 					AEERect enterText = new AEERect(rect6);
-                    enterText.dy = GSMS_Highscores;
+                    enterText.dy = 12;
 					enterText.y += m_pFont.Height * 6;
 					enterText.dx = m_pFont.Width * 4;
 					enterText.x = rect6.x + rect6.dx / 2 - enterText.dx / 2;
@@ -492,7 +492,7 @@ namespace Castlevania_OoS
                     DashStylus.InitMenuArray();
                     Stylus_CurrState = Stylus_QuitConfirmMenu;
                     AEERect rect7 = new AEERect();
-					rect7.dx = m_pFont.Width * GSMS_QuitConfirm;
+					rect7.dx = m_pFont.Width * 15;
 					rect7.dy = m_pFont.Height * 7;
 					rect7.y = DashResourceProvider.ScreenHeight / 2 - rect7.dy / 2;
 					rect7.x = DashResourceProvider.ScreenWidth / 2 - rect7.dx / 2;
@@ -726,18 +726,18 @@ namespace Castlevania_OoS
 						m_pFont.drawString(g, "TRY", m_border.Area.x + m_border.Area.dx / 2, m_border.Area.y + m_border.Area.dy / 2 - 5, 0x3);
 						m_pFont.drawString(g, "AGAIN?", m_border.Area.x + m_border.Area.dx / 2, m_border.Area.y + m_border.Area.dy / 2 - 5 + m_pFont.Height + 2, 0x3);
 						
-						DashResourceProvider.getImage(SPDefines_Fields.IMG_ARROWS).draw(g,m_border.Area.x,m_border.Area.y + m_border.Area.dy / 2 + (int)(m_pFont.Height * 3 - 2),2,3);
+						DashResourceProvider.getImage(SPDefines_Fields.IMG_ARROWS).draw(g,m_border.Area.x,m_border.Area.y + m_border.Area.dy / 2 + (m_pFont.Height * 3 - 2),2,3);
                         DashStylus.MENUCOUNT = 3;
                         DashStylus.InitMenuArray();
                         Int32 height2 = DashResourceProvider.getImage(SPDefines_Fields.IMG_ARROWS).Height;
                         Int32 width2 = DashResourceProvider.getImage(SPDefines_Fields.IMG_ARROWS).Width;
-                        Int32 thesum = (m_border.Area.y + m_border.Area.dy / 2 + (int)(m_pFont.Height * 3 - 2)) - height2;
+                        Int32 thesum = (m_border.Area.y + m_border.Area.dy / 2 + (m_pFont.Height * 3 - 2)) - height2;
                         DashStylus.FillMenuArray(m_border.Area.x - width2 / 2, thesum, m_border.Area.x - width2 / 2 + width2, (m_pFont.getHeight() * 2));
-						DashResourceProvider.getImage(SPDefines_Fields.IMG_ARROWS).draw(g,m_border.Area.x + m_border.Area.dx,m_border.Area.y + m_border.Area.dy / 2 + (int)(m_pFont.Height * 3 - 2),3,3);
+						DashResourceProvider.getImage(SPDefines_Fields.IMG_ARROWS).draw(g,m_border.Area.x + m_border.Area.dx,m_border.Area.y + m_border.Area.dy / 2 + (m_pFont.Height * 3 - 2),3,3);
                         DashStylus.FillMenuArray(m_border.Area.x + m_border.Area.dx - width2 / 2, thesum, m_border.Area.x + m_border.Area.dx - width2 / 2 + width2, (m_pFont.getHeight() * 2));
 						
 						m_pFont.drawString(g,m_confirm == 1 ? "YES" : "NO", m_border.Area.x + m_border.Area.dx / 2, 
-						              m_border.Area.y + m_border.Area.dy / 2 + (int)(m_pFont.Height * 3 - 2),0x3);
+						              m_border.Area.y + m_border.Area.dy / 2 + (m_pFont.Height * 3 - 2),0x3);
                         DashStylus.FillMenuArray(m_border.Area.x - width2 / 2 + width2, thesum, m_border.Area.x + m_border.Area.dx - width2 / 2 - 1, (m_pFont.getHeight() * 2));
 						break;
 						
@@ -747,18 +747,18 @@ namespace Castlevania_OoS
 						m_pFont.drawString(g, "UNLIMITED", m_border.Area.x + m_border.Area.dx / 2, m_border.Area.y + m_border.Area.dy / 2 - (m_pFont.Height * 2 - 2), 0x3);
 						m_pFont.drawString(g, "ITEMS?", m_border.Area.x + m_border.Area.dx / 2, m_border.Area.y + m_border.Area.dy / 2 - (m_pFont.Height * 1 - 2), 0x3);
 						
-						DashResourceProvider.getImage(SPDefines_Fields.IMG_ARROWS).draw(g,m_border.Area.x,m_border.Area.y + m_border.Area.dy / 2 - (int)(m_pFont.Height * -2 - 2),2,3);
+						DashResourceProvider.getImage(SPDefines_Fields.IMG_ARROWS).draw(g,m_border.Area.x,m_border.Area.y + m_border.Area.dy / 2 - (m_pFont.Height * -2 - 2),2,3);
                         DashStylus.MENUCOUNT = 3;
                         DashStylus.InitMenuArray();
                         Int32 height3 = DashResourceProvider.getImage(SPDefines_Fields.IMG_ARROWS).Height;
                         Int32 width3 = DashResourceProvider.getImage(SPDefines_Fields.IMG_ARROWS).Width;
-                        Int32 yee = (m_border.Area.y + m_border.Area.dy / 2 + (int)(m_pFont.Height * 3 - 2)) - height3;
+                        Int32 yee = (m_border.Area.y + m_border.Area.dy / 2 + (m_pFont.Height * 3 - 2)) - height3;
                         DashStylus.FillMenuArray(m_border.Area.x - width3 / 2, yee, m_border.Area.x - width3 / 2 + width3, (m_pFont.getHeight() * 2));
-						DashResourceProvider.getImage(SPDefines_Fields.IMG_ARROWS).draw(g,m_border.Area.x + m_border.Area.dx,m_border.Area.y + m_border.Area.dy / 2 - (int)(m_pFont.Height * -2 - 2),3,3);
+						DashResourceProvider.getImage(SPDefines_Fields.IMG_ARROWS).draw(g,m_border.Area.x + m_border.Area.dx,m_border.Area.y + m_border.Area.dy / 2 - (m_pFont.Height * -2 - 2),3,3);
                         DashStylus.FillMenuArray(m_border.Area.x + m_border.Area.dx - width3 / 2, yee, m_border.Area.x + m_border.Area.dx - width3 / 2 + width3, (m_pFont.getHeight() * 2));
 						
 						m_pFont.drawString(g,m_confirm == 1 ? "YES" : "NO", m_border.Area.x + m_border.Area.dx / 2, 
-						              m_border.Area.y + m_border.Area.dy / 2 - (int)(m_pFont.Height * -2 - 2),0x3);
+						              m_border.Area.y + m_border.Area.dy / 2 - (m_pFont.Height * -2 - 2),0x3);
                         DashStylus.FillMenuArray(m_border.Area.x - width3 / 2 + width3, yee, m_border.Area.x + m_border.Area.dx - width3 / 2 - 1, (m_pFont.getHeight() * 2));
                         break;
 
@@ -771,18 +771,18 @@ namespace Castlevania_OoS
 						m_pFont.drawString(g, "OVERWRITE", m_border.Area.x + m_border.Area.dx / 2, m_border.Area.y + m_border.Area.dy / 2 - 5, 0x3);
 						m_pFont.drawString(g, "SAVE?", m_border.Area.x + m_border.Area.dx / 2, m_border.Area.y + m_border.Area.dy / 2 - 5 + m_pFont.Height + 2, 0x3);
 						
-						DashResourceProvider.getImage(SPDefines_Fields.IMG_ARROWS).draw(g,m_border.Area.x,m_border.Area.y + m_border.Area.dy / 2 + (int)(m_pFont.Height * 3 - 2),2,3);
+						DashResourceProvider.getImage(SPDefines_Fields.IMG_ARROWS).draw(g,m_border.Area.x,m_border.Area.y + m_border.Area.dy / 2 + (m_pFont.Height * 3 - 2),2,3);
                         DashStylus.MENUCOUNT = 3;
                         DashStylus.InitMenuArray();
                         Int32 height5 = DashResourceProvider.getImage(SPDefines_Fields.IMG_ARROWS).Height;
                         Int32 width5 = DashResourceProvider.getImage(SPDefines_Fields.IMG_ARROWS).Width;
-                        Int32 yee3 = (m_border.Area.y + m_border.Area.dy / 2 + (int)(m_pFont.Height * 3 - 2)) - height5;
+                        Int32 yee3 = (m_border.Area.y + m_border.Area.dy / 2 + (m_pFont.Height * 3 - 2)) - height5;
                         DashStylus.FillMenuArray(m_border.Area.x - width5 / 2, yee3, m_border.Area.x - width5 / 2 + width5, (m_pFont.getHeight() * 2));
-						DashResourceProvider.getImage(SPDefines_Fields.IMG_ARROWS).draw(g,m_border.Area.x + m_border.Area.dx,m_border.Area.y + m_border.Area.dy / 2 + (int)(m_pFont.Height * 3 - 2),3,3);
+						DashResourceProvider.getImage(SPDefines_Fields.IMG_ARROWS).draw(g,m_border.Area.x + m_border.Area.dx,m_border.Area.y + m_border.Area.dy / 2 + (m_pFont.Height * 3 - 2),3,3);
                         DashStylus.FillMenuArray(m_border.Area.x + m_border.Area.dx - width5 / 2, yee3, m_border.Area.x + m_border.Area.dx - width5 / 2 + width5, (m_pFont.getHeight() * 2));
 						
 						m_pFont.drawString(g,m_confirm == 1 ? "CONTINUE" : "CANCEL", m_border.Area.x + m_border.Area.dx / 2, 
-						              m_border.Area.y + m_border.Area.dy / 2 + (int)(m_pFont.Height * 3 - 2),0x3);
+						              m_border.Area.y + m_border.Area.dy / 2 + (m_pFont.Height * 3 - 2),0x3);
                         DashStylus.FillMenuArray(m_border.Area.x - width5 / 2 + width5, yee3, m_border.Area.x + m_border.Area.dx - width5 / 2 - 1, (m_pFont.getHeight() * 2));
 						break;
 
@@ -854,21 +854,21 @@ namespace Castlevania_OoS
                     case GSMS_QuitConfirm:
 						m_border.Draw(g);
 						m_stext.draw(g, DashResourceProvider.ScreenWidth / 2,m_border.Area.y + m_border.Area.dy/2 - 5, 0x11);
-						DashResourceProvider.getImage(SPDefines_Fields.IMG_ARROWS).draw(g,m_border.Area.x,m_border.Area.y + m_border.Area.dy / 2 + (int)(m_pFont.Height * 3 - 2) ,2,3);
+						DashResourceProvider.getImage(SPDefines_Fields.IMG_ARROWS).draw(g,m_border.Area.x,m_border.Area.y + m_border.Area.dy / 2 + (m_pFont.Height * 3 - 2) ,2,3);
                         DashStylus.MENUCOUNT = 3;
                         DashStylus.InitMenuArray();
                         Int32 height4 = DashResourceProvider.getImage(SPDefines_Fields.IMG_ARROWS).Height;
                         Int32 width4 = DashResourceProvider.getImage(SPDefines_Fields.IMG_ARROWS).Width;
-                        Int32 yee2 = (m_border.Area.y + m_border.Area.dy / 2 + (int)(m_pFont.Height * 3 - 2)) - height4;
+                        Int32 yee2 = (m_border.Area.y + m_border.Area.dy / 2 + (m_pFont.Height * 3 - 2)) - height4;
                         DashStylus.FillMenuArray(m_border.Area.x - width4 / 2, yee2, m_border.Area.x - width4 / 2 + width4, (m_pFont.getHeight() * 2));
-						DashResourceProvider.getImage(SPDefines_Fields.IMG_ARROWS).draw(g,m_border.Area.x + m_border.Area.dx,m_border.Area.y + m_border.Area.dy / 2 + (int)(m_pFont.Height * 3 - 2),3,3);
+						DashResourceProvider.getImage(SPDefines_Fields.IMG_ARROWS).draw(g,m_border.Area.x + m_border.Area.dx,m_border.Area.y + m_border.Area.dy / 2 + (m_pFont.Height * 3 - 2),3,3);
                         DashStylus.FillMenuArray(m_border.Area.x + m_border.Area.dx - width4 / 2, yee2, m_border.Area.x + m_border.Area.dx - width4 / 2 + width4, (m_pFont.getHeight() * 2));
 						
 						string[] tempStr2 = m_pFont.wrap(quitConfirm[m_confirm], m_border.Area.dx - 2*DashResourceProvider.getImage(SPDefines_Fields.IMG_ARROWS).Width);
 						for(int i = 0; i < tempStr2.Length; i++)
 						{
                             m_pFont.drawString(g, tempStr2[i], m_border.Area.x + m_border.Area.dx / 2,
-                                          m_border.Area.y + m_border.Area.dy / 2 + (int)(m_pFont.Height * (3 - ((int)tempStr2.Length / 2 - i)) - 2) + i, 0x3);
+                                          m_border.Area.y + m_border.Area.dy / 2 + (m_pFont.Height * (3 - (tempStr2.Length / 2 - i)) - 2) + i, 0x3);
 						}
                         DashStylus.FillMenuArray(m_border.Area.x - width4 / 2 + width4, yee2, m_border.Area.x + m_border.Area.dx - width4 / 2 - 1, (m_pFont.getHeight() * 2));
 						break;
@@ -996,7 +996,7 @@ namespace Castlevania_OoS
 					int divTimeMillisProlEpi = DashResourceProvider.AppTime - m_timer;
 					int divFramesProlEpi = 60;
 					
-					m_timer = DashResourceProvider.AppTime - (((int)(divTimeMillisProlEpi*Stylus_MainMenu/divFramesProlEpi)-((int)divTimeMillisProlEpi/divFramesProlEpi)*Stylus_MainMenu)*divFramesProlEpi)/Stylus_MainMenu;
+					m_timer = DashResourceProvider.AppTime - (((divTimeMillisProlEpi*100/divFramesProlEpi)-(divTimeMillisProlEpi/divFramesProlEpi)*100)*divFramesProlEpi)/100;
 
 					arfsetY1 -= System.Math.Min(1, divTimeMillisProlEpi / divFramesProlEpi);
 
@@ -1020,7 +1020,7 @@ namespace Castlevania_OoS
 					
 					int divTimeMillisEpi = DashResourceProvider.AppTime - m_timer;
 					int divFramesEpi = 80;
-					m_timer = DashResourceProvider.AppTime - (((int)(divTimeMillisEpi*Stylus_MainMenu/divFramesEpi)-((int)divTimeMillisEpi/divFramesEpi)*Stylus_MainMenu)*divFramesEpi)/Stylus_MainMenu;
+					m_timer = DashResourceProvider.AppTime - (((divTimeMillisEpi*100/divFramesEpi)-(divTimeMillisEpi/divFramesEpi)*100)*divFramesEpi)/100;
 
 					int speedLength = 3000;
 
@@ -1036,7 +1036,7 @@ namespace Castlevania_OoS
 					
 					if(arfsetY1 + DashResourceProvider.ScreenHeight > 0)
 					{
-                        divFramesEpi = Stylus_MainMenu;
+                        divFramesEpi = 100;
 						epilogueFlag = 0;
 						arfsetY1 -= System.Math.Min(1,speedLength/divFramesEpi);
 						if(arfsetY1 <= -DashResourceProvider.ScreenHeight/8)
@@ -1665,7 +1665,7 @@ namespace Castlevania_OoS
 					{
 						m_confirm = m_confirm == 1 ? (sbyte)0 : (sbyte)1;
 						SaveGame saveGame = (SaveGame)m_handler.getAsset("SaveGame");
-						saveGame.unlimitedItems = (bool)(m_confirm == 1 ? true : false);
+						saveGame.unlimitedItems = m_confirm == 1 ? true : false;
 						DashResourceProvider.playSound(SPDefines_Fields.SE_12, 1, true);
 						
 						return true;

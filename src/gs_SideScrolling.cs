@@ -1953,7 +1953,7 @@ namespace Castlevania_OoS
                 m_gameState = new gs_MultiState(this, 15, 1);
             }
             else if (state_name.Equals("ss_EquipMenu"))
-                m_gameState = new ss_dushEquipMenu(this);
+                m_gameState = new ss_EquipMenu(this);
             else if (state_name.Equals("ss_InventoryMenu"))
                 m_gameState = new ss_InventoryMenu(this);
             else if (state_name.Equals("ss_PauseMenu"))

@@ -1,7 +1,7 @@
 namespace Castlevania_OoS
 {
 	using System;
-	public class ss_dushEquipMenu : AppState, Game_Defines, SPDefines
+	public class ss_EquipMenu : AppState, Game_Defines, SPDefines
 	{
 		public const int ES_WEAPON = 0;
 		public const int ES_MAGIC = 1;
@@ -46,7 +46,7 @@ namespace Castlevania_OoS
 		
 		public bool renderFlag = true;
 		
-		public ss_dushEquipMenu(AppStateHandler handler)
+		public ss_EquipMenu(AppStateHandler handler)
 		{
 			m_handler = handler;
 			
@@ -151,7 +151,7 @@ namespace Castlevania_OoS
 			PreInit();
 		}
 		
-		~ss_dushEquipMenu()
+		~ss_EquipMenu()
 		{
 			this.t_buffer.Dispose();
 			this.t_buffer = null;
@@ -832,7 +832,7 @@ namespace Castlevania_OoS
 				if (DashStylus.pressedMenu == m_selected)
 				{
 					
-					KeyPressed(4);
+					KeyPressed(DashEngine.KEY_SELECT);
 					return true;
 				}
 				else if (DashStylus.pressedMenu != - 1)
@@ -853,7 +853,7 @@ namespace Castlevania_OoS
 					if (DashStylus.pressedMenu == m_listSelected)
 					{
 						
-						KeyPressed(3);
+						KeyPressed(DashEngine.KEY_RIGHT);
 						return true;
 					}
 					else
@@ -873,7 +873,7 @@ namespace Castlevania_OoS
 				if (DashStylus.pressedMenu - 1 == DashStylus.preIndex)
 				{
 					
-					KeyPressed(3);
+					KeyPressed(DashEngine.KEY_RIGHT);
 					return true;
 				}
 				else if (DashStylus.IsOnMenu(0, x, y, true) == 1)
@@ -883,13 +883,13 @@ namespace Castlevania_OoS
 						if (DashStylus.IsOnMenu(1, x, y, false) == 2)
 						{
 							
-							KeyPressed(0);
+							KeyPressed(DashEngine.KEY_UP);
 							return true;
 						}
 						else if (DashStylus.IsOnMenu(1, x, y, false) == 3)
 						{
 							
-							KeyPressed(1);
+							KeyPressed(DashEngine.KEY_DOWN);
 							return true;
 						}
 						else
@@ -902,13 +902,13 @@ namespace Castlevania_OoS
 						if (DashStylus.IsOnMenu(1, x, y, false) == 2)
 						{
 							
-							KeyPressed(0);
+							KeyPressed(DashEngine.KEY_UP);
 							return true;
 						}
 						else if (DashStylus.IsOnMenu(1, x, y, false) == 3)
 						{
 							
-							KeyPressed(1);
+							KeyPressed(DashEngine.KEY_DOWN);
 							return true;
 						}
 						else
@@ -930,7 +930,7 @@ namespace Castlevania_OoS
 							for (int i = 1; i <= moveCount2; i++)
 							{
 								
-								KeyPressed(1);
+								KeyPressed(DashEngine.KEY_DOWN);
 							}
 							bmode = false;
 						}
@@ -941,7 +941,7 @@ namespace Castlevania_OoS
 							for (int i = 1; i <= moveCount2; i++)
 							{
 								
-								KeyPressed(0);
+								KeyPressed(DashEngine.KEY_UP);
 							}
 							bmode = false;
 						}
@@ -957,7 +957,7 @@ namespace Castlevania_OoS
 			{
 				if (DashStylus.IsOnMenu(x, y) != - 1)
 				{
-					KeyPressed(2);
+					KeyPressed(DashEngine.KEY_LEFT);
 					return true;
 				}
 				return false;
@@ -980,7 +980,7 @@ namespace Castlevania_OoS
 		
 		public virtual bool KeyPressed(int key)
 		{
-			if (key == 7)
+			if (key == DashEngine.KEY_CLR)
 			{
 				if (!m_focus)
 				{
@@ -1011,14 +1011,14 @@ namespace Castlevania_OoS
 				}
 				return true;
 			}
-			else if (key == 2 || key == 3 || key == 11 || key == 13)
+			else if (key == DashEngine.KEY_LEFT || key == DashEngine.KEY_RIGHT || key == DashEngine.KEY_4 || key == DashEngine.KEY_6)
 			{
 				
 				if (m_focus)
 				{
 					m_itemNameScrollTimer = - 1;
 					m_itemNameScroll = 0;
-					if (key == 3 || key == 13)
+					if (key == DashEngine.KEY_RIGHT || key == DashEngine.KEY_6)
 					{
 						if (m_inTransit == 0)
 						{
@@ -1035,7 +1035,7 @@ namespace Castlevania_OoS
 							FillBuffer();
 						}
 					}
-					else if (key == 2 || key == 11)
+					else if (key == DashEngine.KEY_LEFT || key == DashEngine.KEY_4)
 					{
 						if (m_inTransit == EP_ATDETAIL)
 						{
@@ -1045,13 +1045,13 @@ namespace Castlevania_OoS
 				}
 			}
 			
-			if (key == 0 || key == 1 || key == 9 || key == 15)
+			if (key == DashEngine.KEY_UP || key == DashEngine.KEY_DOWN || key == DashEngine.KEY_2 || key == DashEngine.KEY_8)
 			{
 				m_itemNameScrollTimer = - 1;
 				m_itemNameScroll = 0;
 				if (!m_focus)
 				{
-					if (key == 0 || key == 9)
+					if (key == DashEngine.KEY_UP || key == DashEngine.KEY_2)
 					{
 						m_selected --;
 						if (m_selected < 0)
@@ -1060,7 +1060,7 @@ namespace Castlevania_OoS
 						}
 						DashResourceProvider.playSound(SPDefines_Fields.SE_12, 1, true);
 					}
-					if (key == 1 || key == 15)
+					if (key == DashEngine.KEY_DOWN || key == DashEngine.KEY_8)
 					{
 						m_selected ++;
 						if (m_selected >= ES_TOTAL)
@@ -1081,7 +1081,7 @@ namespace Castlevania_OoS
 					{
 						finiteList = actualListSize;
 					}
-					if (key == 0 || key == 9)
+					if (key == DashEngine.KEY_UP || key == DashEngine.KEY_2)
 					{
 						m_listSelected --;
 						DashStylus.preIndex --;
@@ -1130,7 +1130,7 @@ namespace Castlevania_OoS
 							m_itemOffset = m_listSelected;
 						}
 					}
-					else if (key == 1 || key == 15)
+					else if (key == DashEngine.KEY_DOWN || key == DashEngine.KEY_8)
 					{
 						m_listSelected ++;
 						DashStylus.preIndex ++;
@@ -1201,7 +1201,7 @@ namespace Castlevania_OoS
 				}
 				return true;
 			}
-			else if (key == 4 || key == 12)
+			else if (key == DashEngine.KEY_SELECT || key == DashEngine.KEY_5)
 			{
 				if (m_inTransit != 0 && m_inTransit != EP_ATDETAIL)
 				{

@@ -51,19 +51,19 @@ namespace Castlevania_OoS
             AEERect rect = new AEERect();
             int Spacer = 8;
 
-            rect.x = (int)(DashResourceProvider.getImage(SPDefines_Fields.IMG_BDR_CVSML_CNR).Width);
-            rect.y = ((int)(DashResourceProvider.getImage(SPDefines_Fields.IMG_BDR_CVSML_CNR).Height)) +
+            rect.x = DashResourceProvider.getImage(SPDefines_Fields.IMG_BDR_CVSML_CNR).Width;
+            rect.y = DashResourceProvider.getImage(SPDefines_Fields.IMG_BDR_CVSML_CNR).Height +
                       (DashResourceProvider.getFont(SPDefines_Fields.FNT_LARGE).Height * 2) + 2 + Spacer;
-            rect.dx = DashResourceProvider.ScreenWidth - ((int)(DashResourceProvider.getImage(SPDefines_Fields.IMG_BDR_CVSML_CNR).Width) * 2);
+            rect.dx = DashResourceProvider.ScreenWidth - (DashResourceProvider.getImage(SPDefines_Fields.IMG_BDR_CVSML_CNR).Width * 2);
             //Upper 3/4ths
-            rect.dy = (DashResourceProvider.ScreenHeight * 3 / 4) - rect.y - ((int)(DashResourceProvider.getImage(SPDefines_Fields.IMG_BDR_CVSML_CNR).Height) * 2);
+            rect.dy = (DashResourceProvider.ScreenHeight * 3 / 4) - rect.y - (DashResourceProvider.getImage(SPDefines_Fields.IMG_BDR_CVSML_CNR).Height * 2);
 
             m_items = new DashBorderedRect(rect, SPDefines_Fields.IMG_BDR_CVSML_CNR, SPDefines_Fields.IMG_BDR_CVSML_HORIZ, SPDefines_Fields.IMG_BDR_CVSML_VERT, false, 0);
 
-            rect.x = (int)(DashResourceProvider.getImage(SPDefines_Fields.IMG_BDR_CVSML_CNR).Width);
-            rect.y = m_items.Area.y + m_items.Area.dy + ((int)(DashResourceProvider.getImage(SPDefines_Fields.IMG_BDR_CVSML_CNR).Height) * 2);
-            rect.dx = DashResourceProvider.ScreenWidth - ((int)(DashResourceProvider.getImage(SPDefines_Fields.IMG_BDR_CVSML_CNR).Width) * 2);
-            rect.dy = (DashResourceProvider.ScreenHeight / 4) - ((int)(DashResourceProvider.getImage(SPDefines_Fields.IMG_BDR_CVSML_CNR).Height));
+            rect.x = DashResourceProvider.getImage(SPDefines_Fields.IMG_BDR_CVSML_CNR).Width;
+            rect.y = m_items.Area.y + m_items.Area.dy + (DashResourceProvider.getImage(SPDefines_Fields.IMG_BDR_CVSML_CNR).Height * 2);
+            rect.dx = DashResourceProvider.ScreenWidth - (DashResourceProvider.getImage(SPDefines_Fields.IMG_BDR_CVSML_CNR).Width * 2);
+            rect.dy = (DashResourceProvider.ScreenHeight / 4) - (DashResourceProvider.getImage(SPDefines_Fields.IMG_BDR_CVSML_CNR).Height);
 
             m_txtBox = new DashBorderedRect(rect, SPDefines_Fields.IMG_BDR_CVSML_CNR, SPDefines_Fields.IMG_BDR_CVSML_HORIZ, SPDefines_Fields.IMG_BDR_CVSML_VERT, false, 0);
 
@@ -410,19 +410,19 @@ namespace Castlevania_OoS
             AEERect rect = new AEERect();
             int Spacer = 8;
 
-            rect.x = (int)(DashResourceProvider.getImage(SPDefines_Fields.IMG_BDR_CVSML_CNR).Width);
-            rect.y = ((int)(DashResourceProvider.getImage(SPDefines_Fields.IMG_BDR_CVSML_CNR).Height)) +
+            rect.x = DashResourceProvider.getImage(SPDefines_Fields.IMG_BDR_CVSML_CNR).Width;
+            rect.y = DashResourceProvider.getImage(SPDefines_Fields.IMG_BDR_CVSML_CNR).Height +
                       (DashResourceProvider.getFont(SPDefines_Fields.FNT_LARGE).Height * 2) + 2 + Spacer;
-            rect.dx = DashResourceProvider.ScreenWidth - ((int)(DashResourceProvider.getImage(SPDefines_Fields.IMG_BDR_CVSML_CNR).Width) * 2);
+            rect.dx = DashResourceProvider.ScreenWidth - (DashResourceProvider.getImage(SPDefines_Fields.IMG_BDR_CVSML_CNR).Width * 2);
             //Upper 3/4ths
-            rect.dy = (DashResourceProvider.ScreenHeight * 3 / 4) - rect.y - ((int)(DashResourceProvider.getImage(SPDefines_Fields.IMG_BDR_CVSML_CNR).Height) * 2);
+            rect.dy = (DashResourceProvider.ScreenHeight * 3 / 4) - rect.y - (DashResourceProvider.getImage(SPDefines_Fields.IMG_BDR_CVSML_CNR).Height * 2);
 
             m_items = new DashBorderedRect(rect, SPDefines_Fields.IMG_BDR_CVSML_CNR, SPDefines_Fields.IMG_BDR_CVSML_HORIZ, SPDefines_Fields.IMG_BDR_CVSML_VERT, false, 0);
 
-            rect.x = (int)(DashResourceProvider.getImage(SPDefines_Fields.IMG_BDR_CVSML_CNR).Width);
-            rect.y = m_items.Area.y + m_items.Area.dy + ((int)(DashResourceProvider.getImage(SPDefines_Fields.IMG_BDR_CVSML_CNR).Height) * 2);
-            rect.dx = DashResourceProvider.ScreenWidth - ((int)(DashResourceProvider.getImage(SPDefines_Fields.IMG_BDR_CVSML_CNR).Width) * 2);
-            rect.dy = (DashResourceProvider.ScreenHeight / 4) - ((int)(DashResourceProvider.getImage(SPDefines_Fields.IMG_BDR_CVSML_CNR).Height));
+            rect.x = DashResourceProvider.getImage(SPDefines_Fields.IMG_BDR_CVSML_CNR).Width;
+            rect.y = m_items.Area.y + m_items.Area.dy + (DashResourceProvider.getImage(SPDefines_Fields.IMG_BDR_CVSML_CNR).Height * 2);
+            rect.dx = DashResourceProvider.ScreenWidth - (DashResourceProvider.getImage(SPDefines_Fields.IMG_BDR_CVSML_CNR).Width * 2);
+            rect.dy = (DashResourceProvider.ScreenHeight / 4) - (DashResourceProvider.getImage(SPDefines_Fields.IMG_BDR_CVSML_CNR).Height);
 
             m_txtBox = new DashBorderedRect(rect, SPDefines_Fields.IMG_BDR_CVSML_CNR, SPDefines_Fields.IMG_BDR_CVSML_HORIZ, SPDefines_Fields.IMG_BDR_CVSML_VERT, false, 0);
 

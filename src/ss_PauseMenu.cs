@@ -70,15 +70,15 @@ namespace Castlevania_OoS
             }
             m_options = new DashMenu(r, 65535, 16711935, DashResourceProvider.getFont(f));
             DashStylus.MENUCOUNT = 0;
-            m_options.addItem("RESUME", 0);
+            m_options.addItem("RESUME", EMO_RESUME);
             DashStylus.MENUCOUNT++;
-            m_options.addItem("STATS", 1);
+            m_options.addItem("STATS", EMO_STATS);
             DashStylus.MENUCOUNT++;
             if (!m_isDead)
             {
-                m_options.addItem("EQUIP", 2);
+                m_options.addItem("EQUIP", EMO_EQUIP);
                 DashStylus.MENUCOUNT++;
-                m_options.addItem("INVENTORY", 3);
+                m_options.addItem("INVENTORY", EMO_INVENTORY);
                 DashStylus.MENUCOUNT++;
             }
             else
@@ -88,11 +88,11 @@ namespace Castlevania_OoS
                 m_options.addItem("UNAVAILABLE", - 1);
                 DashStylus.MENUCOUNT++;
             }
-            m_options.addItem("HELP", 4);
+            m_options.addItem("HELP", EMO_HELP);
             DashStylus.MENUCOUNT++;
-            m_options.addItem("OPTIONS", 5);
+            m_options.addItem("OPTIONS", EMO_OPTIONS);
             DashStylus.MENUCOUNT++;
-            m_options.addItem("QUIT", 6);
+            m_options.addItem("QUIT", EMO_QUIT);
             DashStylus.MENUCOUNT++;
             DashResourceProvider.RightSoftKey = "BACK";
             DashStylus.InitMenuArray();
@@ -114,7 +114,7 @@ namespace Castlevania_OoS
             }
             if (DashStylus.pressedMenu == DashStylus.currMenu)
             {
-                KeyPressed(4);
+                KeyPressed(DashEngine.KEY_SELECT);
             }
             else
             {
@@ -122,7 +122,7 @@ namespace Castlevania_OoS
                 {
                     for (int i = DashStylus.pressedMenu; i < DashStylus.currMenu; i++)
                     {
-                        m_options.HandleAction(0);
+                        m_options.HandleAction(DashEngine.KEY_UP);
                         DashResourceProvider.playSound(SPDefines_Fields.SE_12, 1, true);
                     }
                 }
@@ -130,7 +130,7 @@ namespace Castlevania_OoS
                 {
                     for (int i = DashStylus.pressedMenu; i > DashStylus.currMenu; i--)
                     {
-                        m_options.HandleAction(1);
+                        m_options.HandleAction(DashEngine.KEY_DOWN);
                         DashResourceProvider.playSound(SPDefines_Fields.SE_12, 1, true);
                     }
                 }
@@ -151,12 +151,12 @@ namespace Castlevania_OoS
         
         public virtual bool KeyPressed(int key)
         {
-            if (key == 7)
+            if (key == DashEngine.KEY_CLR)
             {
                 m_handler.RequestDestroy();
                 return true;
             }
-            if (key == 4 || key == 12)
+            if (key == DashEngine.KEY_SELECT || key == DashEngine.KEY_5)
             {
                 switch (m_options.HandleAction(key))
                 {
@@ -192,7 +192,7 @@ namespace Castlevania_OoS
             }
             else
             {
-                if (key == 0 || key == 1 || key == 9 || key == 15)
+                if (key == DashEngine.KEY_UP || key == DashEngine.KEY_DOWN || key == DashEngine.KEY_2 || key == DashEngine.KEY_8)
                 {
                     DashResourceProvider.playSound(SPDefines_Fields.SE_12, 1, true);
                 }

@@ -157,7 +157,7 @@ namespace Castlevania_OoS.Tests
             level.Ninja.m_pStats.currHP = 10;
             Paused(level, 2);
             E.Press(Keys.Return);
-            ss_dushEquipMenu equip = Assert.IsType<ss_dushEquipMenu>(TestGame.Sub(level));
+            ss_EquipMenu equip = Assert.IsType<ss_EquipMenu>(TestGame.Sub(level));
             E.Press(Keys.Return);
             E.Press(Keys.Down);
             E.Press(Keys.Right);
