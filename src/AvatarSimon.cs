@@ -597,8 +597,8 @@ namespace Castlevania_OoS
             bool flag = (this.m_torsoAnim > EAS_TORSO_WALK6 && this.m_torsoAnim != EAS_TORSO_IDLE && this.m_torsoAnim != EAS_TORSO_LANDED) || this.m_specialAnim != 0;
             switch (wParam)
             {
-                case 0:
-                case 9:
+                case DashEngine.KEY_UP:
+                case DashEngine.KEY_2:
                     if ((this.m_canUseStairs || this.m_onStairs) && start && this.m_backdashVel == 0 && this.m_slideVel == 0 && this.m_torsoAnim != EAS_TORSO_HIT && this.onGround)
                     {
                         if (this.m_legAnim != EAS_LEG_KNEEL)
@@ -697,8 +697,8 @@ namespace Castlevania_OoS
                         }
                     }
                     break;
-                case 1:
-                case 15:
+                case DashEngine.KEY_DOWN:
+                case DashEngine.KEY_8:
                     {
                         if (this.m_onStairs)
                         {
@@ -750,7 +750,7 @@ namespace Castlevania_OoS
                                         else
                                         {
                                             this.m_canContinueClimbing = false;
-                                            this.handleAction(1, true);
+                                            this.handleAction(DashEngine.KEY_DOWN, true);
                                             return;
                                         }
                                     }
@@ -804,14 +804,14 @@ namespace Castlevania_OoS
                         }
                         break;
                     }
-                case 2:
-                case 3:
-                case 11:
-                case 13:
+                case DashEngine.KEY_LEFT:
+                case DashEngine.KEY_RIGHT:
+                case DashEngine.KEY_4:
+                case DashEngine.KEY_6:
                     {
                         if (!this.m_onStairs)
                         {
-                            bool flag35 = (this.facingRight && (wParam == 2 || wParam == 11)) || (!this.facingRight && (wParam == 3 || wParam == 13));
+                            bool flag35 = (this.facingRight && (wParam == DashEngine.KEY_LEFT || wParam == DashEngine.KEY_4)) || (!this.facingRight && (wParam == DashEngine.KEY_RIGHT || wParam == DashEngine.KEY_6));
                             if (start)
                             {
                                 if (this.m_subWeaponMidAirTimer > 0L)
@@ -862,7 +862,7 @@ namespace Castlevania_OoS
                                     {
                                         if (!flag || (this.m_specialAnim != 0 && (this.m_torsoAnim < EAS_TORSO_ATTACK1 || this.m_torsoAnim > EAS_TORSO_OH_ATTACK5b)))
                                         {
-                                            this.facingRight = (wParam == 3 || wParam == 13);
+                                            this.facingRight = (wParam == DashEngine.KEY_RIGHT || wParam == DashEngine.KEY_6);
                                         }
                                     }
                                     if (this.m_torsoAnim == EAS_TORSO_IDLE && this.m_legAnim != EAS_LEG_KNEEL && this.m_specialAnim == 0)
@@ -888,8 +888,8 @@ namespace Castlevania_OoS
                         }
                         break;
                     }
-                case 4:
-                case 12:
+                case DashEngine.KEY_SELECT:
+                case DashEngine.KEY_5:
                     {
                         if (start && (!flag || this.m_specialAnim != 0) && (this.m_torsoAnim < EAS_TORSO_ATTACK1 || this.m_torsoAnim > EAS_TORSO_OH_ATTACK5b) && this.m_torsoAnim != EAS_TORSO_HIT)
                         {
@@ -924,12 +924,12 @@ namespace Castlevania_OoS
                         }
                         break;
                     }
-                case 5:
-                case 6:
-                case 7:
-                case 10:
+                case DashEngine.KEY_SOFTLEFT:
+                case DashEngine.KEY_SOFTRIGHT:
+                case DashEngine.KEY_CLR:
+                case DashEngine.KEY_3:
                     break;
-                case 8:
+                case DashEngine.KEY_1:
                     {
                         if (start && !this.m_onStairs && this.m_backdashVel == 0 && this.onGround && this.m_slideVel == 0 && this.m_torsoAnim != EAS_TORSO_HIT && this.backdashUnlocked)
                         {
@@ -947,7 +947,7 @@ namespace Castlevania_OoS
                         }
                         break;
                     }
-                case 14:
+                case DashEngine.KEY_7:
                     {
                         if (start && !this.m_onStairs && this.m_backdashVel == 0 && this.onGround && this.m_slideVel == 0 && this.m_torsoAnim != EAS_TORSO_HIT && this.slideUnlocked)
                         {

@@ -1398,8 +1398,8 @@ namespace Castlevania_OoS
             //stop the running animation
             else
             {
-                testNinja.handleAction(2, false);
-                testNinja.handleAction(3, false);
+                testNinja.handleAction(DashEngine.KEY_LEFT, false);
+                testNinja.handleAction(DashEngine.KEY_RIGHT, false);
                 DashResourceProvider.pauseTimer(1);
             }
         }
@@ -1484,7 +1484,7 @@ namespace Castlevania_OoS
             }
             if (m_blockInput == false && (testNinja.Dead == false) && fadeFinished())
             {
-                if (key == 16 && testNinja.Petrified == false)
+                if (key == DashEngine.KEY_9 && testNinja.Petrified == false)
                 {
                     Projectile p = testNinja.useOffhand();
                     if (p != null)
@@ -1492,7 +1492,7 @@ namespace Castlevania_OoS
                         m_world.m_projectiles.Add(p);
                     }
                 }
-                else if (key == 0)
+                else if (key == DashEngine.KEY_UP)
                 {
                     m_checkingForDoor = true;
                     IEnumerator e = m_world.m_levelWarps.GetEnumerator();
@@ -1509,8 +1509,8 @@ namespace Castlevania_OoS
                 if (testNinja.Petrified == false)
                 {
                     //handle bug here
-                    if ((testNinja.velX > 0) && (testNinja.onGround) && ((key == 2) || (key == 11)))
-                        testNinja.handleAction(3, false);
+                    if ((testNinja.velX > 0) && (testNinja.onGround) && ((key == DashEngine.KEY_LEFT) || (key == DashEngine.KEY_4)))
+                        testNinja.handleAction(DashEngine.KEY_RIGHT, false);
 
                     testNinja.handleAction(key, true);
                 }
@@ -1855,8 +1855,8 @@ namespace Castlevania_OoS
                 {
                     testNinja.m_stopOnStairs = true;
                 }
-                testNinja.handleAction(2, false);
-                testNinja.handleAction(3, false);
+                testNinja.handleAction(DashEngine.KEY_LEFT, false);
+                testNinja.handleAction(DashEngine.KEY_RIGHT, false);
 
                 if (scene == null || (scene != null && m_gameState == scene))
                 {
