@@ -252,17 +252,15 @@ namespace Castlevania_OoS
             get
             {
                 AEERect result = new AEERect();
-                bool flag = this.m_torsoAnim < EAS_TORSO_ATTACK1 || this.m_torsoAnim > EAS_TORSO_OH_ATTACK5b;
                 AEERect result2;
-                if (flag)
+                if (this.m_torsoAnim < EAS_TORSO_ATTACK1 || this.m_torsoAnim > EAS_TORSO_OH_ATTACK5b)
                 {
                     result2 = result;
                 }
                 else
                 {
-                    bool flag2 = this.m_weapon.type == EWT_FOWARDSLASH;
                     int firstFrame;
-                    if (flag2)
+                    if (this.m_weapon.type == EWT_FOWARDSLASH)
                     {
                         firstFrame = EAS_TORSO_ATTACK1;
                     }
@@ -594,7 +592,7 @@ namespace Castlevania_OoS
 
         public override void handleAction(int wParam, bool start)
         {
-            bool flag = (this.m_torsoAnim > EAS_TORSO_WALK6 && this.m_torsoAnim != EAS_TORSO_IDLE && this.m_torsoAnim != EAS_TORSO_LANDED) || this.m_specialAnim != 0;
+            bool busy = (this.m_torsoAnim > EAS_TORSO_WALK6 && this.m_torsoAnim != EAS_TORSO_IDLE && this.m_torsoAnim != EAS_TORSO_LANDED) || this.m_specialAnim != 0;
             switch (wParam)
             {
                 case DashEngine.KEY_UP:
@@ -647,7 +645,7 @@ namespace Castlevania_OoS
                         {
                             if (this.m_torsoAnim < EAS_TORSO_ATTACK1 || this.m_torsoAnim > EAS_TORSO_OH_ATTACK5b)
                             {
-                                if (!flag && this.onGround)
+                                if (!busy && this.onGround)
                                 {
                                     this.m_specialAnim = EAS_SPECIAL_JUMP;
                                     this.m_torsoAnim = EAS_TORSO_IDLE;
@@ -811,12 +809,12 @@ namespace Castlevania_OoS
                     {
                         if (!this.m_onStairs)
                         {
-                            bool flag35 = (this.facingRight && (wParam == DashEngine.KEY_LEFT || wParam == DashEngine.KEY_4)) || (!this.facingRight && (wParam == DashEngine.KEY_RIGHT || wParam == DashEngine.KEY_6));
+                            bool turningBack = (this.facingRight && (wParam == DashEngine.KEY_LEFT || wParam == DashEngine.KEY_4)) || (!this.facingRight && (wParam == DashEngine.KEY_RIGHT || wParam == DashEngine.KEY_6));
                             if (start)
                             {
                                 if (this.m_subWeaponMidAirTimer > 0L)
                                 {
-                                    if (!flag35)
+                                    if (!turningBack)
                                     {
                                         this.useItem();
                                     }
@@ -825,7 +823,7 @@ namespace Castlevania_OoS
                                 {
                                     if (this.m_kneelTimer > 0L)
                                     {
-                                        if (flag35)
+                                        if (turningBack)
                                         {
                                             if (start && !this.m_onStairs && this.m_backdashVel == 0 && this.onGround && this.m_slideVel == 0 && this.m_torsoAnim != EAS_TORSO_HIT && this.backdashUnlocked)
                                             {
@@ -860,7 +858,7 @@ namespace Castlevania_OoS
                                     }
                                     else
                                     {
-                                        if (!flag || (this.m_specialAnim != 0 && (this.m_torsoAnim < EAS_TORSO_ATTACK1 || this.m_torsoAnim > EAS_TORSO_OH_ATTACK5b)))
+                                        if (!busy || (this.m_specialAnim != 0 && (this.m_torsoAnim < EAS_TORSO_ATTACK1 || this.m_torsoAnim > EAS_TORSO_OH_ATTACK5b)))
                                         {
                                             this.facingRight = (wParam == DashEngine.KEY_RIGHT || wParam == DashEngine.KEY_6);
                                         }
@@ -891,7 +889,7 @@ namespace Castlevania_OoS
                 case DashEngine.KEY_SELECT:
                 case DashEngine.KEY_5:
                     {
-                        if (start && (!flag || this.m_specialAnim != 0) && (this.m_torsoAnim < EAS_TORSO_ATTACK1 || this.m_torsoAnim > EAS_TORSO_OH_ATTACK5b) && this.m_torsoAnim != EAS_TORSO_HIT)
+                        if (start && (!busy || this.m_specialAnim != 0) && (this.m_torsoAnim < EAS_TORSO_ATTACK1 || this.m_torsoAnim > EAS_TORSO_OH_ATTACK5b) && this.m_torsoAnim != EAS_TORSO_HIT)
                         {
                             if (this.m_weapon.wtype != this.m_currWhip)
                             {
@@ -1858,9 +1856,8 @@ namespace Castlevania_OoS
         public virtual Projectile castMagix()
         {
             playerStats pStats = this.m_pStats;
-            bool flag = pStats.currMP < this.m_magix[this.m_projectile].cost;
             Projectile result;
-            if (flag)
+            if (pStats.currMP < this.m_magix[this.m_projectile].cost)
             {
                 result = null;
             }
@@ -2018,9 +2015,8 @@ namespace Castlevania_OoS
 
         public virtual Projectile useOffhand()
         {
-            bool flag = this.m_offhand == -1;
             Projectile result;
-            if (flag)
+            if (this.m_offhand == -1)
             {
                 result = null;
             }
@@ -2095,12 +2091,11 @@ namespace Castlevania_OoS
             };
             playerStats pStats = this.m_pStats;
             int cost = subToMana[this.m_subweapon];
-            bool flag = this.m_subweapon < 6;
             Projectile result;
-            if (flag)
+            if (this.m_subweapon < 6)
             {
-                bool flag2 = this.m_torsoAnim > EAS_TORSO_WALK6 && this.m_torsoAnim != EAS_TORSO_IDLE && this.m_torsoAnim != EAS_TORSO_LANDED || this.m_specialAnim != 0;
-                if (flag2 && this.m_specialAnim == 0)
+                bool busy = this.m_torsoAnim > EAS_TORSO_WALK6 && this.m_torsoAnim != EAS_TORSO_IDLE && this.m_torsoAnim != EAS_TORSO_LANDED || this.m_specialAnim != 0;
+                if (busy && this.m_specialAnim == 0)
                 {
                     result = null;
                     return result;
@@ -2163,11 +2158,11 @@ namespace Castlevania_OoS
         public virtual Projectile throwProjectile()
         {
             Projectile proj = null;
-            bool flag = this.m_torsoAnim > EAS_TORSO_WALK6 && this.m_torsoAnim != EAS_TORSO_IDLE && this.m_torsoAnim != EAS_TORSO_LANDED || this.m_specialAnim != 0;
-            bool flag2 = !flag || this.m_specialAnim != 0;
-            bool flag3 = this.m_torsoAnim < EAS_TORSO_MAGIC1 || this.m_torsoAnim > EAS_TORSO_MAGIC2b;
-            bool flag4 = this.m_torsoAnim != EAS_TORSO_SHOOT;
-            if (flag2 && flag3 && flag4)
+            bool busy = this.m_torsoAnim > EAS_TORSO_WALK6 && this.m_torsoAnim != EAS_TORSO_IDLE && this.m_torsoAnim != EAS_TORSO_LANDED || this.m_specialAnim != 0;
+            bool canAct = !busy || this.m_specialAnim != 0;
+            bool notCasting = this.m_torsoAnim < EAS_TORSO_MAGIC1 || this.m_torsoAnim > EAS_TORSO_MAGIC2b;
+            bool notShooting = this.m_torsoAnim != EAS_TORSO_SHOOT;
+            if (canAct && notCasting && notShooting)
             {
                 int yOffset = 0;
                 int xOffset = 0;
@@ -2259,9 +2254,8 @@ namespace Castlevania_OoS
                     this.m_stoneTimer = -1L;
                     int expLoss = 0;
                     int levelXPNeed = this.m_toLevel[System.Math.Min(this.m_pStats.level, 8)] - ((this.m_pStats.level == 0) ? 0 : this.m_toLevel[this.m_pStats.level - 1]);
-                    bool flag8 = this.m_pStats.level < 4;
                     int percentage;
-                    if (flag8)
+                    if (this.m_pStats.level < 4)
                     {
                         percentage = 20;
                     }
@@ -2443,9 +2437,8 @@ namespace Castlevania_OoS
 
         public virtual bool doItemUsed(int itemID)
         {
-            bool flag = itemID < 0 || itemID >= this.m_inventory.Length;
             bool result;
-            if (flag)
+            if (itemID < 0 || itemID >= this.m_inventory.Length)
             {
                 result = false;
             }
@@ -2576,9 +2569,8 @@ namespace Castlevania_OoS
 
         protected internal virtual bool drawAttacking(GraphicsEngine g, int offsetX, int offsetY)
         {
-            bool flag = this.m_torsoAnim < EAS_TORSO_ATTACK1 || this.m_torsoAnim > EAS_TORSO_OH_ATTACK5b;
             bool result;
-            if (flag)
+            if (this.m_torsoAnim < EAS_TORSO_ATTACK1 || this.m_torsoAnim > EAS_TORSO_OH_ATTACK5b)
             {
                 result = false;
             }
